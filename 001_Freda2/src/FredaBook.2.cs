@@ -666,7 +666,7 @@ namespace Freda2 {
                 foreach (ZipEntry e in zf) {
                     string shortName = Path.GetFileName(e.FileName);
                     if (shortName.EndsWith("ncx", StringComparison.InvariantCultureIgnoreCase)) {
-                        using (Ionic.Zlib.CrcCalculatorStream s = e.OpenReader()) {
+                        using (Ionic.Crc.CrcCalculatorStream s = e.OpenReader()) {
                             List<byte[]> blocks = new List<byte[]>();
                             List<int> actualLength = new List<int>();
 

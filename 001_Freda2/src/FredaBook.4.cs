@@ -14,15 +14,8 @@ using Microsoft.WindowsMobile.Status;
 
 namespace Freda2
 {
-    public class FredaBook
+    public partial class FredaBook
     {
-        //Relative path to the OPF folder. If empty, the opfFolderName is the root of the zip.
-        string _mOpfFolderName;
-
-        /////<summary>
-        ///// Chapters in the book
-        /////</summary>
-        public List<Chapter> chapters;
         /////<summary>
         ///// Load one chapter of the EPUB Archive into the in-memory reader list of chapters
         /////</summary>
@@ -90,7 +83,7 @@ namespace Freda2
 
             // Retrieve the file name of the entry. 
             string chapterEntryFileName = Path.GetFileName(entryExists.FileName);
-            using (Ionic.Zlib.CrcCalculatorStream entryReader = entryExists.OpenReader())
+            using (Ionic.Crc.CrcCalculatorStream entryReader = entryExists.OpenReader())
             {
                 // Read the decompressed stream into the byte array byteStreamDecompressed
                 List<byte[]> bigStream = new List<byte[]>();

@@ -482,7 +482,7 @@ namespace Freda2
               }
               finally {
                 // Releases the COM image at once so image memory is not held until finalization.
-                if (image!=null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(image);
+                if (image!=null && System.Runtime.InteropServices.Marshal.IsComObject(image)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(image);
               }
               float intendedwidth = dim * 0.9F;
               float scaleforwidth = intendedwidth/width;

@@ -9,7 +9,6 @@ using System.Drawing.Drawing2D;
 using System.Threading;
 using System.Globalization;
 using System.Runtime.InteropServices;
-using FredaUtilities;
 
 namespace Freda2
 {

@@ -943,7 +943,7 @@ namespace Freda2
                     // to it.
                     _mOpfFolderName = Path.GetDirectoryName(e.FileName);
 
-                    using (Ionic.Zlib.CrcCalculatorStream reader = e.OpenReader())
+                    using (Ionic.Crc.CrcCalculatorStream reader = e.OpenReader())
                     {
                         List<byte[]> buffers = new List<byte[]>();
                         List<int> sizes = new List<int>();
