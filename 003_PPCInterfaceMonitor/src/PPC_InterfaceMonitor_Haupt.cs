@@ -14,8 +14,8 @@ namespace PPC_InterfaceMonitor
         /// <summary>
         /// Both XML files sit in the directory of the executing assembly.
         /// </summary>
-        private static string HISTORY_FILE = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Data.xml";
-        private static string SETTINGS_FILE = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Settings.xml";
+        private static string HISTORY_FILE = Path.Combine(Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), "Data.xml");
+        private static string SETTINGS_FILE = Path.Combine(Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), "Settings.xml");
 
         private TrafficGraph tGraph;
         private string interfaceName = "";
@@ -407,7 +407,7 @@ namespace PPC_InterfaceMonitor
 
         private void PPC_InterfaceMonitor_Haupt_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            
+            this.tSpecialFunctions.Enabled = true;
         }
 
         private void PPC_InterfaceMonitor_Haupt_KeyUp(object sender, KeyEventArgs e)
@@ -472,7 +472,7 @@ namespace PPC_InterfaceMonitor
 
         private void sfNudInterval_ValueChanged(object sender, EventArgs e)
         {
-            this.tiTUpdate.Interval = ((int)this.sfNudInterval.Value) / 1000;
+            this.tiTUpdate.Interval = (int)this.sfNudInterval.Value;
         }
 
 

@@ -190,12 +190,12 @@ namespace PPC_InterfaceMonitor {
 
         private void updateStatus() {
             if (interfaceIndex != -1 && !String.IsNullOrEmpty( interfaceName )) {
-                // Counts as active when any of these hold: the interface reports DOWN, the
+                // Counts as active when any of these hold: the interface is not DOWN, the
                 // connection state is Connected, the Bluetooth hardware is up, or a last
                 // connection time is known.
-                active = dwOperStatus( this.interfaceIndex ) == IF_OPER_STATUS.DOWN ||
-                         getConnectionState( this.interfaceName ) == Status_Constants.Connected ||
-                        (interfaceName.Equals( BLUETOOTH, StringComparison.OrdinalIgnoreCase ) && getBthGetHardwareStatus() == BthStatus.UP) ||
+                active = dwOperStatus( this.interfaceIndex ) != IF_OPER_STATUS.DOWN ||
+                         getConnectionState( this.interfaceName ) == Status_Constants.CONNMGR_STATUS_CONNECTED ||
+                        (interfaceName.Equals( BLUETOOTH, StringComparison.OrdinalIgnoreCase ) && getBthGetHardwareStatus() == BthStatus.HCI_HARDWARE_RUNNING) ||
                          !getLastConnectionTime.Equals( DateTime.MinValue );
             } else {
                 active = false;
