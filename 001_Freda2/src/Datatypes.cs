@@ -961,4 +961,32 @@ namespace Freda2
         public WordAttributes attribs;
     }
   
+
+    // Whether a WordRef points at a known word, at nothing, or at a word whose page is not yet known.
+    public enum WordRefValidity { Valid, Invalid, TBD }
+
+    // The measured size of one word, as the sizes cache stores it (two Int16s).
+    public struct SizeS
+    {
+        public short Width;
+        public short Height;
+    }
+
+    // One entry of the table of contents.
+    public struct TocEntry
+    {
+        public string href;
+        public string text;
+        public string id;
+        public int playOrder;
+        public TableOfContents subEntries;
+    }
+
+    // What to search for, where to start, and in which direction.
+    public class FindParameters
+    {
+        public string searchFor;
+        public WordRef startAt;
+        public bool searchForwards;
+    }
 }
