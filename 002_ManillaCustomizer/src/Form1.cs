@@ -17,6 +17,8 @@ namespace Manilla_Customizer
     {
         private String Whereami;
         private String Wallpaper;
+        // The device's \Windows folder: MANILLA_WINDOWS_DIR, else the folder Windows beside the program.
+        private String WindowsFolder;
         private string ItemResetFile;
         private string ItemLocationFolder;
         private string ItemBackupFolder;
@@ -46,6 +48,7 @@ namespace Manilla_Customizer
                                                  byte[] bArray,
                                                  ProcessInfo oProc);
 
+        [StructLayout(LayoutKind.Sequential)]
         public class ProcessInfo
         {
             public Int32 Process;
@@ -63,7 +66,7 @@ namespace Manilla_Customizer
         }
         private void SwitchToday()
         {
-            string AppPath = Whereami + "\\NoPluginsToday.exe";
+            string AppPath = Path.Combine(Whereami, "NoPluginsToday.exe");
             string CmdLine = "";
             ProcessInfo proc = new ProcessInfo();
             // The return value is ignored. If NoPluginsToday.exe is missing, nothing visible
@@ -117,8 +120,9 @@ namespace Manilla_Customizer
         {
             // The application folder comes from the assembly's CodeBase. All item, reset and
             // backup paths are built relative to it.
-            Whereami = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
-            Wallpaper = Whereami + "\\Startup.jpg";
+            Whereami = Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
+            Wallpaper = Path.Combine(Whereami, "Startup.jpg");
+            WindowsFolder = Environment.GetEnvironmentVariable("MANILLA_WINDOWS_DIR") ?? Path.Combine(Whereami, "Windows");
         }
         private void ResetManila()
         {
@@ -128,7 +132,7 @@ namespace Manilla_Customizer
                 String fname;
                 while ((fname = sr.ReadLine()) != null)
                 {
-                    fname = "\\Windows\\" + fname;
+                    fname = Path.Combine(WindowsFolder, fname);
                     // Setting only the Archive attribute clears read-only, hidden and system
                     // flags, so that the delete that follows is not refused because of them.
                     try { FileEx.SetAttributes(fname, FileAttributes.Archive); }
@@ -168,8 +172,8 @@ namespace Manilla_Customizer
                 // "Clock1.jpg" gives the item name "Clock1". The files to install are then
                 // expected in a subfolder "Clock1" beside the preview image.
                 ItemData[ItemTotal, 0] = FileName.Remove(FileName.Length - 4, 4);
-                ItemData[ItemTotal, 1] = ItemLocationFolder + "\\" + ItemData[ItemTotal, 0];
-                ItemData[ItemTotal, 2] = ItemLocationFolder + "\\" + FileName;
+                ItemData[ItemTotal, 1] = Path.Combine(ItemLocationFolder, ItemData[ItemTotal, 0]);
+                ItemData[ItemTotal, 2] = Path.Combine(ItemLocationFolder, FileName);
                 ItemTotal++;
             }
             // The loop leaves ItemTotal one past the last filled row. After this step ItemMax
@@ -230,7 +234,7 @@ namespace Manilla_Customizer
             {
                 FullName = fname;
                 FileName = Path.GetFileName(fname);
-                WriteFile = Path.Combine("\\windows\\", FileName);
+                WriteFile = Path.Combine(WindowsFolder, FileName);
                 // The name is recorded before the copy is tried. A file whose copy fails is still
                 // listed, and a later reset will try to delete it.
                 file.WriteLine(FileName);                
@@ -254,9 +258,9 @@ namespace Manilla_Customizer
             StartupImage.Visible = false;
             ManilaButton.Visible = false;
             ItemDescription = "Clock";
-            ItemLocationFolder = Whereami + "\\Clocks";
-            ItemResetFile = Whereami + "\\ResetClock.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\Clocks";
+            ItemLocationFolder = Path.Combine(Whereami, "Clocks");
+            ItemResetFile = Path.Combine(Whereami, "ResetClock.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "Clocks");
             LoadItemConfig("Slide to Select Clock");
             ItemImage.SizeMode = PictureBoxSizeMode.StretchImage;
             // LoadItemConfig must run first, because it fills ItemData and ItemMax, which
@@ -268,9 +272,9 @@ namespace Manilla_Customizer
         {
             StartupImage.Visible = false;
             ItemDescription = "Iconset";
-            ItemLocationFolder = Whereami + "\\Icons";
-            ItemResetFile = Whereami + "\\ResetIcons.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\Icons";
+            ItemLocationFolder = Path.Combine(Whereami, "Icons");
+            ItemResetFile = Path.Combine(Whereami, "ResetIcons.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "Icons");
             LoadItemConfig("Slide to Select IconSet");
             // Icon previews are centered at their natural size, while clock previews are stretched
             // to fill the box.
@@ -282,9 +286,9 @@ namespace Manilla_Customizer
         {
             StartupImage.Visible = false;
             ItemDescription = "Slider";
-            ItemLocationFolder = Whereami + "\\Sliders";
-            ItemResetFile = Whereami + "\\ResetSlider.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\Sliders";
+            ItemLocationFolder = Path.Combine(Whereami, "Sliders");
+            ItemResetFile = Path.Combine(Whereami, "ResetSlider.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "Sliders");
             LoadItemConfig("Slide to Select Slider");
             ItemImage.SizeMode = PictureBoxSizeMode.CenterImage;
             UpdateItem();
@@ -294,9 +298,9 @@ namespace Manilla_Customizer
         {
             StartupImage.Visible = false;
             ItemDescription = "TopCurtain";
-            ItemLocationFolder = Whereami + "\\TopCurtains";
-            ItemResetFile = Whereami + "\\TopCurtains.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\TopCurtains";
+            ItemLocationFolder = Path.Combine(Whereami, "TopCurtains");
+            ItemResetFile = Path.Combine(Whereami, "TopCurtains.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "TopCurtains");
             LoadItemConfig("Slide to Select TopCurtain");
             ItemImage.SizeMode = PictureBoxSizeMode.CenterImage;
             UpdateItem();
@@ -306,9 +310,9 @@ namespace Manilla_Customizer
         {
             StartupImage.Visible = false;
             ItemDescription = "BottomCurtain";
-            ItemLocationFolder = Whereami + "\\BottomCurtains";
-            ItemResetFile = Whereami + "\\BottomCurtains.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\BottomCurtains";
+            ItemLocationFolder = Path.Combine(Whereami, "BottomCurtains");
+            ItemResetFile = Path.Combine(Whereami, "BottomCurtains.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "BottomCurtains");
             LoadItemConfig("Slide to Select BottomCurtain");
             ItemImage.SizeMode = PictureBoxSizeMode.CenterImage;
             UpdateItem();
@@ -318,9 +322,9 @@ namespace Manilla_Customizer
         {
             StartupImage.Visible = false;
             ItemDescription = "WallPaper";
-            ItemLocationFolder = Whereami + "\\WallPapers";
-            ItemResetFile = Whereami + "\\Wallpapers.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\WallPapers";
+            ItemLocationFolder = Path.Combine(Whereami, "WallPapers");
+            ItemResetFile = Path.Combine(Whereami, "Wallpapers.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "WallPapers");
             LoadItemConfig("Slide to Select WallPaper");
             ItemImage.SizeMode = PictureBoxSizeMode.CenterImage;
             UpdateItem();
@@ -329,9 +333,9 @@ namespace Manilla_Customizer
         {
             StartupImage.Visible = false;
             ItemDescription = "TouchFocus";
-            ItemLocationFolder = Whereami + "\\TouchFocus";
-            ItemResetFile = Whereami + "\\TouchFocus.txt";
-            ItemBackupFolder = Whereami + "\\Backups\\TouchFocus";
+            ItemLocationFolder = Path.Combine(Whereami, "TouchFocus");
+            ItemResetFile = Path.Combine(Whereami, "TouchFocus.txt");
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "TouchFocus");
             LoadItemConfig("Slide to Select TouchFocus");
             ItemImage.SizeMode = PictureBoxSizeMode.CenterImage;
             UpdateItem();
@@ -370,7 +374,7 @@ namespace Manilla_Customizer
                 this.Update();
                 // A full reset first regenerates ResetManila.txt from every *_manila file now in
                 // \Windows and then deletes all of them. Nothing is backed up beforehand.
-                ItemResetFile = Whereami + "\\ResetManila.txt";
+                ItemResetFile = Path.Combine(Whereami, "ResetManila.txt");
                 this.ManilaButton.Text = "Generating File List ...";
                 GetManilaFromWindows();
                 ResetManila();
@@ -412,8 +416,8 @@ namespace Manilla_Customizer
             {
                 FullName = fname;
                 FileName = Path.GetFileName(fname);
-                WindowsFile = "\\Windows\\" + FileName;
-                BackupFile = ItemBackupFolder + "\\" + FileName;
+                WindowsFile = Path.Combine(WindowsFolder, FileName);
+                BackupFile = Path.Combine(ItemBackupFolder, FileName);
                 // The attributes of any old backup copy are cleared first, so that File.Copy with
                 // overwrite can replace it.
                 try { FileEx.SetAttributes(BackupFile, FileAttributes.Archive); }
@@ -446,10 +450,10 @@ namespace Manilla_Customizer
                     string WriteName;
                     FullName = fname;
                     FileName = Path.GetFileName(fname);
-                    // RestoreItemFolder always ends in a backslash, as every caller sets it, so a
+                    // RestoreItemFolder always ends in a separator, as every caller sets it, so a
                     // plain concatenation gives a valid path.
                     SourceName = RestoreItemFolder + FileName;
-                    WriteName = "\\Windows\\" + FileName;
+                    WriteName = Path.Combine(WindowsFolder, FileName);
                     // The target in \Windows has its flags cleared before it is overwritten, in
                     // the same way as in the apply and reset paths.
                     try { FileEx.SetAttributes(WriteName, FileAttributes.Archive); }
@@ -480,7 +484,7 @@ namespace Manilla_Customizer
             // This redirects the shared backup folder field to the Manila folder, so
             // RemoveOldBackupFiles clears the full theme backup. The field stays pointed there
             // until a category is picked again.
-            ItemBackupFolder = Whereami + "\\Backups\\Manila";
+            ItemBackupFolder = Path.Combine(Whereami, "Backups", "Manila");
             RemoveOldBackupFiles();
             this.ManilaButton.Text = "Generating File List" ;
             DateTime TodaysDate;
@@ -491,20 +495,18 @@ namespace Manilla_Customizer
             // The creation time of mode9.dll is the reference point: any _manila file created at
             // exactly that moment is skipped, and only those with a different creation time are
             // backed up.
-            TodaysDate = File.GetCreationTime("\\windows\\mode9.dll");
-            String[] files = Directory.GetFiles("\\windows", "*_manila");
+            TodaysDate = File.GetCreationTime(Path.Combine(WindowsFolder, "mode9.dll"));
+            String[] files = Directory.GetFiles(WindowsFolder, "*_manila");
             foreach (String fname in files)
             {
                 FileName = fname;
                 FileDate = File.GetCreationTime(FileName);
                 if (FileDate != TodaysDate)
                 {
-                    // This strips the first 9 characters, which is the length of "\windows\". So
-                    // "\windows\clock_manila" becomes "clock_manila". It relies on
-                    // Directory.GetFiles returning paths with exactly that prefix.
-                    FileName = fname.Substring(9, FileName.Length - 9);
-                    FromName = "\\windows\\" + FileName;
-                    ToName = ItemBackupFolder + "\\" + FileName;
+                    // This keeps only the file name, so "clock_manila" is copied under its own name.
+                    FileName = Path.GetFileName(fname);
+                    FromName = Path.Combine(WindowsFolder, FileName);
+                    ToName = Path.Combine(ItemBackupFolder, FileName);
                     ManilaButton.Text = FromName;
                     try
                     {
@@ -520,16 +522,15 @@ namespace Manilla_Customizer
         private void GetManilaFromWindows()
         {
             StreamWriter file = new StreamWriter(ItemResetFile);
-            String[] files = Directory.GetFiles("\\windows", "*_manila");
+            String[] files = Directory.GetFiles(WindowsFolder, "*_manila");
             string FullName;
             string FileName;
             foreach (String fname in files)
             {
                 FullName = fname;
-                // As in the full backup, the first 9 characters ("\windows\") are cut so that only
-                // bare file names go into the reset file. ResetManila adds "\Windows\" back when
-                // it reads them.
-                FileName = fname.Substring(9, FullName.Length - 9);
+                // As in the full backup, only bare file names go into the reset file. ResetManila
+                // adds the \Windows folder back when it reads them.
+                FileName = Path.GetFileName(fname);
                 file.WriteLine(FileName);
             }
             file.Close();
@@ -560,39 +561,39 @@ namespace Manilla_Customizer
         }
         private void UndoClock_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\Clocks\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "Clocks") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
         private void UndoIcons_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\Icons\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "Icons") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
         private void UndoSlider_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\Sliders\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "Sliders") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
         private void UndoTopCurtain_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\TopCurtains\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "TopCurtains") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
         private void UndoBottomCurtain_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\BottomCurtains\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "BottomCurtains") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
         private void UndoWallpaper_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\WallPapers\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "WallPapers") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
         private void CompleteManilaRestore_Click(object sender, EventArgs e)
         {
             // The status overlay is made visible before the confirmation, so the restore progress
             // text has somewhere to show.
-            RestoreItemFolder = Whereami + "\\Backups\\Manila\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "Manila") + Path.DirectorySeparatorChar;
             StartupImage.Visible = true;
             ManilaButton.Visible = true;
             ManilaButton.Text = "Awaiting response ...";
@@ -602,13 +603,13 @@ namespace Manilla_Customizer
 
         private void UndoWallpaper_Click_1(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\WallPapers\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "WallPapers") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
 
         private void TouchFocusUndo_Click(object sender, EventArgs e)
         {
-            RestoreItemFolder = Whereami + "\\Backups\\TouchFocus\\";
+            RestoreItemFolder = Path.Combine(Whereami, "Backups", "TouchFocus") + Path.DirectorySeparatorChar;
             RestoreLastItem();
         }
     }
