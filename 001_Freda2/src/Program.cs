@@ -332,12 +332,12 @@ namespace Freda2
             catch (Exception e)
             {
                 // The second call below passes e again, so the exception is logged twice.
-                // ProgramFolder is then set to the assumed install folder. The earlier assignment
-                // of "\" is overwritten straight away.
+                // ProgramFolder is then set to the program's own folder (the local path of the
+                // assembly's CodeBase URI). The earlier assignment of "\" is overwritten straight away.
                 ProgramFolder = @"\";
                 LogMessage("Unexpected exception reading program folder from registry:", e);
-                LogMessage("Assuming program folder is \\program files\\freda", e);
-                ProgramFolder = @"\Program Files\Freda";
+                LogMessage("Assuming program folder is the folder of Freda2.exe", e);
+                ProgramFolder = Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             }
             // SlovoEd path
             try
