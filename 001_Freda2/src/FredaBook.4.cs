@@ -44,7 +44,7 @@ namespace Freda2
             Int64 streamCrcLength = -1;
 
             // Have to use Ionic.Zip v1.7 compact framework as the file names contains UTF-8 encoded directory names.
-            ZipFile archive = Ionic.Zip.ZipFile.Read(localEpubArchiveName);
+            Ionic.Zip.ZipFile archive = Ionic.Zip.ZipFile.Read(localEpubArchiveName);
             Ionic.Zip.ZipEntry entryExists = archive[chapters[chapterNumber].chapterName];
             // The EPUB file is zipped with a rootfolder, containing mimetype, META-INF, OEBPS or whatever
             // hence the chapter name is also tried relative to the opfFolderName
