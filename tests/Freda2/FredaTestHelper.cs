@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Threading;
+using Freda2;
+
+namespace Tests.Freda2
+{
+    // Starts Freda2 as Program.Main does, without the registry and Application.Run: a fresh
+    // temporary folder is the program folder (with the shipped logo and test-book image), its
+    // "temp" subfolder the tempfolder setting. Returns once the library has loaded.
+    public static class FredaTestHelper
+    {
+        public static string ProgramFolder;
+        public static string TempFolder;
+
+        public static void Start()
+        {
+            if (ProgramFolder != null)
+            {
+                try { Directory.Delete(ProgramFolder, true); } catch (Exception) { }
+            }
+            ProgramFolder = Path.Combine(Path.GetTempPath(), "fredatest-" + Guid.NewGuid().ToString("N"));
+            TempFolder = Path.Combine(ProgramFolder, "temp");
+            Directory.CreateDirectory(TempFolder);
+            foreach (string name in new string[] { "freda2logo.bmp", "freda_image.jpeg" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(ProgramFolder, name));
+
+            Program.ProgramFolder = ProgramFolder;
+            lock (FredaLibrary.libraryLoadLock)
+            {
+                FredaLibrary.loaded = false;
+            }
+            Program.GreyScreen = new FormGreyScreen();
+            Program.Display = new FredaDisplay();
+            Program.Control = new FredaControl();
+            Program.Book = new FredaBook();
+            Program.LoadSettings(false);
+            Program.Control.ApplySetting("tempfolder", TempFolder);
+            Program.LoadBookshelf();
+            URICache.Init();
+            while (!FredaLibrary.loaded)
+                Thread.Sleep(50);
+        }
+    }
+}
