@@ -340,7 +340,7 @@ namespace PPC_InterfaceMonitor
                 this.sfNudJarX.Value = this.tGraph.getJarX();
                 this.sfNudJarY.Value = this.tGraph.getJarY();
 
-                this.sfLbAppSize.Text = Marshal.SizeOf(this).ToString() + " Byte";
+                this.sfLbAppSize.Text = GC.GetTotalMemory(false).ToString() + " Byte";
             }
         }
 
@@ -1375,6 +1375,11 @@ namespace PPC_InterfaceMonitor
             0,
             0,
             0});
+			this.sfNudInterval.Minimum = new decimal(new int[] {
+            1,
+            0,
+            0,
+            0});
 			this.sfNudInterval.Name = "sfNudInterval";
 			this.sfNudInterval.Size = new System.Drawing.Size(48, 22);
 			this.sfNudInterval.TabIndex = 1;
@@ -1466,7 +1471,7 @@ namespace PPC_InterfaceMonitor
 			// 
 			this.sfNudJarY.Location = new System.Drawing.Point(32, 24);
 			this.sfNudJarY.Maximum = new decimal(new int[] {
-            10000,
+            2147483647,
             0,
             0,
             0});
@@ -1536,6 +1541,7 @@ namespace PPC_InterfaceMonitor
 			this.Controls.Add(this.lbRepaint);
 			this.Controls.Add(this.lbSF);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
+			this.KeyPreview = true;
 			this.MaximizeBox = false;
 			this.Menu = this.mainMenu;
 			this.Name = "PPC_InterfaceMonitor_Haupt";

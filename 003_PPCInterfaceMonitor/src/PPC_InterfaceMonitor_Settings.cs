@@ -174,7 +174,7 @@ namespace PPC_InterfaceMonitor
 			this.label3.Location = new System.Drawing.Point(0, 64);
 			this.label3.Name = "label3";
 			this.label3.Size = new System.Drawing.Size(60, 13);
-			this.label3.Text = "duration limit:";
+			this.label3.Text = "time limit:";
 			this.label3.TextAlign = System.Drawing.ContentAlignment.TopRight;
 			// 
 			// nudHours
