@@ -362,12 +362,12 @@ namespace Freda2
     {
       #region get artwork for measuring
       if (_MMeasureBitmap == null)
-        _MMeasureBitmap = new Bitmap(10, 10, PixelFormat.Format16bppRgb565);
+        _MMeasureBitmap = new Bitmap(10, 10, PixelFormat.Format32bppRgb);
       Graphics g = Graphics.FromImage(_MMeasureBitmap);
       if (_MErrorBitmap ==null) {
         Font fixedFont = new Font(FontFamily.GenericMonospace, 10, FontStyle.Regular);
         SizeF sizeOfText = g.MeasureString("ERROR",fixedFont);
-        _MErrorBitmap = new Bitmap((int)sizeOfText.Width, (int)sizeOfText.Height, PixelFormat.Format16bppRgb565);
+        _MErrorBitmap = new Bitmap((int)sizeOfText.Width, (int)sizeOfText.Height, PixelFormat.Format32bppRgb);
         System.Drawing.Graphics errg = System.Drawing.Graphics.FromImage(_MErrorBitmap);
         SolidBrush myBrush = new SolidBrush(Color.Black);
         errg.Clear(Color.Gray);
