@@ -17,9 +17,11 @@ namespace Freda2
             AutoScaleDimensions = new SizeF(96F, 96F);
             AutoScaleMode = AutoScaleMode.Dpi;
             BackColor = Color.Gray;
-            ClientSize = new Size(240, 320);
+            ClientSize = Screen.PrimaryScreen.Bounds.Size;
             ControlBox = false;
             FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
+            Location = new Point(0, 0);
             MinimizeBox = false;
             Name = "FormGreyScreen";
             ShowInTaskbar = false;

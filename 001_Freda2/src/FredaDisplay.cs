@@ -69,8 +69,10 @@ public class FredaDisplay : Form
         this.AutoScaleDimensions       = new System.Drawing.SizeF(96F, 96F);
         this.AutoScaleMode             = System.Windows.Forms.AutoScaleMode.Dpi;
         this.AutoScroll                = true;
-        this.ClientSize                = new System.Drawing.Size(240, 320);
+        // The whole screen, as on the device, also where no window manager maximizes the form.
+        this.ClientSize                = Screen.PrimaryScreen.Bounds.Size;
         this.ControlBox                = false;
+        this.StartPosition             = System.Windows.Forms.FormStartPosition.Manual;
         this.Location                  = new System.Drawing.Point(0, 0);
         this.MinimizeBox               = false;
         this.Name                      = "FredaDisplay";
