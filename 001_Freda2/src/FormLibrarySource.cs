@@ -46,7 +46,7 @@ namespace Freda2
         private void buttonFolder_Click(object sender, EventArgs e)
         {
             FormLibraryAddFolder f = new FormLibraryAddFolder(this);
-            f.rootFolder = "\\";
+            f.rootFolder = Path.DirectorySeparatorChar.ToString();
             f.labelFolder.Text = null;
             // The grey screen goes up and this window is hidden before the modal dialog, so only
             // the dialog sits over the grey backdrop.
