@@ -260,6 +260,7 @@ namespace Freda2 {
                                         precededByWhiteSpace = true;
                                     }
                                 }
+                            }
                                     // check whether last split element is empty ie whitespace
                                     if (splitByWhiteSpace.Length > 0)
                                     {
@@ -272,7 +273,6 @@ namespace Freda2 {
                                             precededByWhiteSpace = true;
                                         }
                                     }
-                                }
 
 
                             }
