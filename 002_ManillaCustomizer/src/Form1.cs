@@ -76,6 +76,8 @@ namespace Manilla_Customizer
         private void Form_MouseMove(object sender, MouseEventArgs e)
         {
             //  Mouse Handling Code
+            // A stylus only moves while it touches; a mouse moving with no button down is no drag.
+            if (e.Button == MouseButtons.None) return;
             MoveX = e.X;
             MoveY = e.Y;
             // A horizontal drag of more than 200 pixels counts as one swipe. Dragging right steps

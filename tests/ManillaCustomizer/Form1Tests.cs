@@ -112,6 +112,7 @@ namespace Tests.ManillaCustomizer
             Call("ClockSelect_Click");
             var first = Control<TextBox>("ItemNameText").Text;
             Drag(300, 150);
+            Call("Form_MouseMove", new MouseEventArgs(MouseButtons.None, 0, 0, 50, 0));
             Assert.Equal("1 of 3", Control<TextBox>("CurrentItemText").Text);
             Drag(300, 99);
             Assert.Equal("2 of 3", Control<TextBox>("CurrentItemText").Text);
