@@ -20,7 +20,7 @@ namespace SmsExporter
         /// The file name is fixed and sits in the folder of the running assembly, so every export
         /// targets the same file.
         /// </summary>
-        private static readonly string ExportFileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar + "SMS.xml";
+        private static readonly string ExportFileName = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + Path.DirectorySeparatorChar + "SMS.xml";
 
 		/// <summary>
 		/// Required designer variable.
