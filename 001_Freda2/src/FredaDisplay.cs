@@ -102,6 +102,9 @@ public class FredaDisplay : Form
         // Required to initialise stuff
         //
         InitializeComponent();
+        // The window exists from the start (as on the device), so callbacks from the book's
+        // thread that come before Application.Run are invoked on this thread.
+        CreateHandle();
 
         _mMouseTrail = new List<Point>();
         _mPreviousBitmap = null;
