@@ -93,10 +93,8 @@ namespace Freda2 {
           else {
             RaiseWorkerPriority(); // most of the time we don't care about performance here but this could slow down front-end actions, and hence we raise our priority only while processing
             OnBookNotifyFinished();
-            // Reset comes before WaitOne, so the thread waits only for a signal that arrives after
-            // this point. A signal raised earlier in the loop is discarded here, which is why the
-            // state is rechecked on every pass.
-            _mBackgroundThreadWakeUpEvent.Reset();
+            // A signal raised since the state was checked is kept, so it ends the wait at once and
+            // the state is rechecked on the next pass.
             _mBackgroundThreadWakeUpEvent.WaitOne(); // blocks the thread until another signals it
 
             LowerWorkerPriority();  // we were suspended, alert the user to user input availability
@@ -112,7 +110,6 @@ namespace Freda2 {
           else {
             RaiseWorkerPriority(); // most of the time we don't care about performance here but this could slow down front-end actions, and hence we raise our priority only while processing
             OnBookNotifyFinished();
-            _mBackgroundThreadWakeUpEvent.Reset();
             _mBackgroundThreadWakeUpEvent.WaitOne(); // blocks the thread until another signals it
 
             LowerWorkerPriority();  // we were suspended, alert the user to user input availability
