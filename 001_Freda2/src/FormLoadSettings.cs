@@ -48,6 +48,9 @@ namespace Freda2
         private void FormLoadSettings_Load(object sender, EventArgs e)
         {
             _mCancelButtonClicked = false;
+            // Activated needs a window manager to give the focus; without one only this hides
+            // the grey screen.
+            Program.GreyScreen.Hide();
         }
 
         private void FormLoadSettings_Activated(object sender, EventArgs e)
