@@ -125,7 +125,7 @@ namespace Tests.Freda2
                     f.textBoxValue.Text = "1.5";
                     Call(f, "menuItemOK_Click");
                 }),
-                When<FormManageSettings>(f =>
+                When<FormManageSettings>(f => (float)f.settings["linespacing"].value == 1.5f, f =>
                 {
                     SettingsListBox list = (SettingsListBox)Get(f, "settingsListBox1");
                     int i = list.SettingsToDisplay.FindIndex(s => s.name == "linespacing");
@@ -157,7 +157,7 @@ namespace Tests.Freda2
                     f.checkBoxValue.Checked = !before;
                     Call(f, "menuItemOK_Click");
                 }),
-                When<FormManageSettings>(f => Call(f, "menuItemCancel_Click")));
+                When<FormManageSettings>(f => (bool)f.settings["showpagenumber"].value != before, f => Call(f, "menuItemCancel_Click")));
 
             Assert.Equal(before, (bool)Program.Control.GetSettingValue("showpagenumber"));
         }
@@ -182,7 +182,7 @@ namespace Tests.Freda2
                     f.trackBarBlue.Value = 50;
                     Call(f, "menuItemOK_Click");
                 }),
-                When<FormTextAppearance>(f =>
+                When<FormTextAppearance>(f => f.fgColour.ToArgb() == Color.FromArgb(100, 0, 50).ToArgb(), f =>
                 {
                     ComboBox sizes = (ComboBox)Get(f, "comboBoxFontSize");
                     sizes.SelectedIndex = sizes.Items.IndexOf("16");
@@ -255,9 +255,8 @@ namespace Tests.Freda2
                     f.listBoxSettingsName.SelectedItem = "Night";
                     Call(f, "menuItemLoad_Click");
                 }),
-                When<FormManageSettings>(f =>
+                When<FormManageSettings>(f => ((Color)f.settings["bgcolor"].value).ToArgb() == Color.Black.ToArgb(), f =>
                 {
-                    Assert.Equal(Color.Black.ToArgb(), ((Color)f.settings["bgcolor"].value).ToArgb());
                     Assert.Equal(33, (int)f.settings["maxmargin"].value);
                     Call(f, "menuItemLoad_Click");
                 }),
@@ -266,9 +265,57 @@ namespace Tests.Freda2
                     f.listBoxSettingsName.SelectedItem = "-Restore Factory Settings-";
                     Call(f, "menuItemLoad_Click");
                 }),
-                When<FormManageSettings>(f => Call(f, "menuItemUseSettings_Click")));
+                When<FormManageSettings>(f => (int)f.settings["maxmargin"].value != 33, f => Call(f, "menuItemUseSettings_Click")));
             Assert.Equal(Setting.Factory("maxmargin").value, Program.Control.GetSettingValue("maxmargin"));
             Assert.Equal(FredaTestHelper.TempFolder, (string)Program.Control.GetSettingValue("tempfolder"));
+        }
+
+        // "-Whenever this book is opened-" saves the ticked settings for the open book; they are
+        // applied when the book opens again.
+        [Fact]
+        public void BookSettingsAreAppliedWhenTheBookOpensAgain()
+        {
+            FredaTestHelper.Start();
+            string book = Path.Combine(FredaTestHelper.ProgramFolder, "book.txt");
+            File.WriteAllText(book, "Some words in a book.\n\nAnd a second paragraph.\n");
+            Program.Control.OpenBookURI("file://" + book);
+            WaitFor(() => !Program.Book.noBook && !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1);
+
+            RunScript(() => Program.Control.UIAction(FredaControl.Command.Settings, null),
+                When<FormManageSettings>(f =>
+                {
+                    f.settings["linespacing"].value = 2.0f;
+                    Call(f, "menuItemSave_Click");
+                }),
+                When<FormSaveSettings>(f =>
+                {
+                    f.comboBoxPresetName.Text = "-Whenever this book is opened-";
+                    f.checkBoxes[f.saveableSettingNames.IndexOf("linespacing")].Checked = true;
+                    Call(f, "menuItemOK_Click");
+                }),
+                When<FormManageSettings>(f => Call(f, "menuItemCancel_Click")));
+
+            string bookId = (string)Program.Control.GetSettingValue("bookname");
+            Settings inFile = new Settings();
+            inFile.LoadFromFile(Program.BookSettingsFileName(bookId));
+            Assert.Equal(1, inFile.Count);
+            Assert.Equal(1.0f, (float)Program.Control.GetSettingValue("linespacing"));
+
+            Program.Control.UIAction(FredaControl.Command.CloseBook, null);
+            WaitFor(() => Program.Book.noBook);
+            Program.Control.OpenBook(bookId);
+            WaitFor(() => (float)Program.Control.GetSettingValue("linespacing") == 2.0f);
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
         }
 
         // ---- Driving modal dialogs ----
@@ -276,13 +323,22 @@ namespace Tests.Freda2
         class Step
         {
             public Type formType;
+            public Func<Form, bool> ready;
             public Action<Form> act;
         }
 
         static Step When<T>(Action<T> act) where T : Form
         {
+            return When<T>(f => true, act);
+        }
+
+        // ready waits for what the dialog just closed hands back: a form is shown again before
+        // the ShowDialog that hid it returns.
+        static Step When<T>(Func<T, bool> ready, Action<T> act) where T : Form
+        {
             Step s = new Step();
             s.formType = typeof(T);
+            s.ready = f => ready((T)f);
             s.act = f => act((T)f);
             return s;
         }
@@ -318,7 +374,7 @@ namespace Tests.Freda2
                 Form form = null;
                 foreach (Form open in FormsOpen())
                 {
-                    if (open.Visible && open.GetType() == steps[next].formType) form = open;
+                    if (open.Visible && open.GetType() == steps[next].formType && steps[next].ready(open)) form = open;
                 }
                 if (form == null)
                 {
