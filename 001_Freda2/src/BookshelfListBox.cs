@@ -148,6 +148,8 @@ namespace Freda2
 		}
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
+			// A stylus only moves while it touches; a mouse passing over the list scrolls nothing.
+			if (e.Button == MouseButtons.None) return;
 			int xdiff;
 			if (lastMouseMoveX != -1)
 			{
@@ -343,17 +345,17 @@ namespace Freda2
 				if (offScreen != null) offScreen.Dispose();
                 if (NumRows > drawCount)
                 {
-                    vs.Visible = true;
-                    vs.LargeChange = drawCount * ItemHeight;
 					// The bitmap leaves room for the vertical bar and the 1-pixel border. OnPaint
 					// draws it at offset (1,1) inside the black frame.
 					offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
+                    vs.Visible = true;
+                    vs.LargeChange = drawCount * ItemHeight;
                 }
                 else
                 {
+					offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
                     vs.Visible = false;
                     vs.LargeChange = NumRows * ItemHeight;
-					offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
                 }
                 // Maximum is the full content height, so vs.Value is a pixel offset. Row index is
                 // (vs.Value + y) / ItemHeight throughout.
@@ -514,15 +516,15 @@ namespace Freda2
 			if (offScreen != null) offScreen.Dispose();
 			if (NumRows > drawCount)
 			{
+				offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
 				vs.Visible = true;
 				vs.LargeChange = drawCount * ItemHeight;
-				offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
 			}
 			else
 			{
+				offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
 				vs.Visible = false;
 				vs.LargeChange = NumRows * ItemHeight;
-				offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
 			}
 			vs.Maximum = NumRows * ItemHeight;
 

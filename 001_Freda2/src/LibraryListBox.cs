@@ -141,6 +141,8 @@ namespace Freda2
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            // A stylus only moves while it touches; a mouse passing over the list scrolls nothing.
+            if (e.Button == MouseButtons.None) return;
             if (lastMouseMoveX != -1)
             {
                 int xDelta = lastMouseMoveX - e.X;
@@ -299,15 +301,15 @@ namespace Freda2
                     offScreen.Dispose();
                 if (NumRows > visibleRows)
                 {
+                    offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
                     vs.Visible = true;
                     vs.LargeChange = visibleRows * ItemHeight;
-                    offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
                 }
                 else
                 {
+                    offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
                     vs.Visible = false;
                     vs.LargeChange = NumRows * ItemHeight;
-                    offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
                 }
                 // Scroll range is measured in pixels: every row adds ItemHeight.
                 vs.Maximum = NumRows * ItemHeight;
@@ -466,15 +468,15 @@ namespace Freda2
                 offScreen.Dispose();
             if (NumRows > visibleRows)
             {
+                offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
                 vs.Visible = true;
                 vs.LargeChange = visibleRows * ItemHeight;
-                offScreen = new Bitmap(ClientSize.Width - VSCROLL_WIDTH - 1, ClientSize.Height - 2);
             }
             else
             {
+                offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
                 vs.Visible = false;
                 vs.LargeChange = NumRows * ItemHeight;
-                offScreen = new Bitmap(ClientSize.Width - 1, ClientSize.Height - 2);
             }
             vs.Maximum = NumRows * ItemHeight;
 
