@@ -81,7 +81,7 @@ namespace Freda2
                 listBoxEntries.EndUpdate();
                 if (_mShownCatalog.entries.Count == 0)
                 {
-                    labelTitle.Text = "No entries could be read from this catalog.";
+                    labelTitle.Text = "(no entries)";
                 }
             }
             finally

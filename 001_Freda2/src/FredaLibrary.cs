@@ -251,10 +251,18 @@ namespace Freda2
             }
         }
 
+        /// <summary>
+        /// A list may still hold rows of books just removed until it refreshes: such a row gives
+        /// null here, and leaves the fields unchanged below.
+        /// </summary>
         public static string Get(int row)
         {
             lock (libraryLoadLock)
             {
+                if (row < 0 || row >= _mBooks.Count)
+                {
+                    return null;
+                }
                 return _mBooks[row][ID];
             }
         }
@@ -264,6 +272,10 @@ namespace Freda2
         {
             lock (libraryLoadLock)
             {
+                if (row < 0 || row >= _mBooks.Count)
+                {
+                    return;
+                }
                 string[] book = _mBooks[row];
                 id = book[ID];
                 uri = book[URI];

@@ -315,19 +315,25 @@ namespace Tests.Freda2
         [Fact]
         public void RemoveOneBookAndNothingWhenNoneIsSelected()
         {
-            AddBook("id-a", "Apple", "Bob", "s");
-            AddBook("id-b", "Banana", "Bob", "s");
             var f = new FormLibrary(new Form());
             f.Show();
             var list = Get<LibraryListBox>(f, "libraryListBox1");
+            // one book more than the list shows, so the removal hides the scroll bar while shown
+            int shown = (list.ClientSize.Height - Get<int>(list, "HSCROLL_WIDTH")) /
+                (int)typeof(LibraryListBox).GetProperty("ItemHeight", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+            for (int i = 0; i <= shown; i++)
+                AddBook("id-" + i, "Title " + i, "Bob", "s");
+            Call(f, "timerStartSearching_Tick");
             list.SelectedIndex = -1;
             Call(f, "menuItemRemoveBook_Click");
-            Assert.Equal(2, FredaLibrary.GetRowCount());
-            list.SelectedIndex = 1;
+            Assert.Equal(shown + 1, FredaLibrary.GetRowCount());
+            list.SelectedIndex = 0;
             Call(f, "menuItemRemoveBook_Click");
+            Assert.False(f.IsDisposed);
             f.Dispose();
             Reload();
-            Assert.Equal(new[] { "id-a" }, Ids().ToArray());
+            Assert.Equal(shown, FredaLibrary.GetRowCount());
+            Assert.Null(Title("id-0"));
         }
 
         [Fact]
