@@ -103,7 +103,13 @@ namespace Freda2
             FindParameters findParameters = Program.Display.GetFindParameters();
             if (findParameters.searchFor != null && findParameters.searchFor != "")
             {
+                // Forwards from the top of the page; backwards from the word before it, so that
+                // a word just found is not found again.
                 findParameters.startAt = Program.Book.position;
+                if (!findParameters.searchForwards)
+                {
+                    findParameters.startAt = new WordRef(findParameters.startAt.c, findParameters.startAt.w - 1);
+                }
                 command = FredaControl.Command.Find;
                 commandArgument = findParameters;
                 commandClicked = true;
