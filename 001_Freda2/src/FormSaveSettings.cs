@@ -216,6 +216,9 @@ namespace Freda2
         private void FormSaveSettings_Load(object sender, EventArgs e)
         {
             _mCancelButtonClicked = false;
+            // Activated needs a window manager to give the focus; without one only this hides
+            // the grey screen.
+            Program.GreyScreen.Hide();
         }
 
         private void FormSaveSettings_Activated(object sender, EventArgs e)

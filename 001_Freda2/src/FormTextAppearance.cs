@@ -258,6 +258,9 @@ namespace Freda2
 
 		private void FormTextAppearance_Load(object sender, System.EventArgs e)
 		{ _mCancelButtonClicked = false;
+		    // Activated needs a window manager to give the focus; without one only this hides
+		    // the grey screen.
+		    Program.GreyScreen.Hide();
 		
 		    RefreshAppearanceImage();
 		}
