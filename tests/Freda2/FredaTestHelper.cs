@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Freda2;
 
@@ -25,6 +26,13 @@ namespace Tests.Freda2
             foreach (string name in new string[] { "freda2logo.bmp", "freda_image.jpeg" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(ProgramFolder, name));
 
+            if (Program.Book != null)
+            {
+                // The previous start's book thread must not work on into this start's folders.
+                Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
+                worker.Abort();
+                worker.Join(5000);
+            }
             Program.ProgramFolder = ProgramFolder;
             lock (FredaLibrary.libraryLoadLock)
             {
