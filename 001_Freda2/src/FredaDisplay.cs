@@ -2935,8 +2935,9 @@ public class FredaDisplay : Form
 
     private void LaunchImageViewer(string imageFileName)
     {
-        // The program to open a file of a given type is determined by the OS registry.
-        Process.Start(imageFileName, "");
+        // The program to open a file of a given type is determined by the desktop's file
+        // associations, through xdg-open.
+        Process.Start("xdg-open", "\"" + imageFileName + "\"");
     }
 
     //

@@ -52,7 +52,7 @@ namespace Tests.Freda2
 
         // Runs action while a timer answers the first modal form of type T (or the message box)
         // that opens.
-        static void WithModal<T>(Action<T> answer, Action action) where T : Form
+        static void WithModal<T>(Action<T> answer, Action action, string typeName = null) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 200;
@@ -60,7 +60,7 @@ namespace Tests.Freda2
             {
                 foreach (Form f in Application.OpenForms)
                 {
-                    if (f is T && f.Visible)
+                    if (f is T && f.Visible && (typeName == null || f.GetType().Name.Contains(typeName)))
                     {
                         timer.Stop();
                         answer((T)f);
@@ -147,12 +147,12 @@ namespace Tests.Freda2
             Program.Control.UIAction(FredaControl.Command.GoTo, 2);
             WaitFor(() => Program.Book.position.c == 2);
 
-            WithModal<Form>(f => { if (f.GetType().Name.Contains("MessageBox")) { message = FindLabelText(f); f.Close(); } },
+            WithModal<Form>(f => { message = FindLabelText(f); f.Close(); },
                 () =>
                 {
                     Program.Control.UIAction(FredaControl.Command.Find, new FindParameters { searchFor = "alphaword", searchForwards = true });
                     WaitFor(() => message != null);
-                });
+                }, "MessageBox");
             Assert.Equal("Search string was not found.", message);
             Assert.Equal(2, Program.Book.position.c);
 
@@ -165,6 +165,301 @@ namespace Tests.Freda2
         {
             FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
             return fi != null ? (string)fi.GetValue(f) : f.Text;
+        }
+    
+        // The word details of the n-th word "text" of chapter 0 on the current page, as a tap finds them.
+        static WordDetails WordOnPage(string text)
+        {
+            for (int w = Program.Book.position.w; w < Program.Book.position.w + 400; w++)
+            {
+                WordRef wr = new WordRef(Program.Book.position.c, w);
+                if (WordAt(wr) == text)
+                {
+                    Rectangle box = Rectangle.Empty;
+                    WaitFor(() => (box = Program.Book.GetWordCoordinates(wr)) != Rectangle.Empty);
+                    return Program.Book.GetWordAt(box.X + box.Width / 2, box.Y + box.Height / 2);
+                }
+            }
+            throw new Exception("no word " + text);
+        }
+
+        static WordDetailsMenuItem Item(WordDetails wd)
+        {
+            WordDetailsMenuItem item = new WordDetailsMenuItem();
+            item.wd = wd;
+            return item;
+        }
+
+        // "Find text" on a word's menu finds that word; "Find Again" on the found text goes on.
+        [Fact]
+        public void FindThisWordFromTheTapAndHoldMenuThenFindAgain()
+        {
+            OpenBook();
+            WordDetails wd = WordOnPage("alphaword");
+            Assert.False(wd.isFoundText);
+            Call(Program.Display, "menuItemFindText_Click", Item(wd), EventArgs.Empty);
+            WaitFor(() => Program.Book.position.Equals(wd.wr));
+
+            WordDetails found = WordOnPage("alphaword");
+            Assert.True(found.isFoundText);
+            Call(Program.Display, "menuItemFindAgain_Click", Item(found), EventArgs.Empty);
+            WaitFor(() => Program.Book.position.w > wd.wr.w);
+            Assert.Equal("alphaword", WordAt(Program.Book.position));
+        }
+
+        static void RestartProgram()
+        {
+            Program.Control = new FredaControl();
+            Program.Book = new FredaBook();
+            Program.LoadSettings(false);
+            Program.Control.OpenMostRecentBook();
+            WaitFor(() => !Program.Book.noBook && !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1);
+        }
+
+        // Add at the position (panel) and on a word (menu); list and go to; edit the annotation;
+        // kept in bookmark.dat across a restart; delete.
+        [Fact]
+        public void BookmarksAddListGoToEditKeepAndDelete()
+        {
+            OpenBook();
+            OpenShortcuts(null);
+            PanelButton("Add bookmark").PerformClick();
+            WordDetails wd = WordOnPage("alphaword");
+            Call(Program.Display, "menuItemAddBookmark_Click", Item(wd), EventArgs.Empty);
+            Bookmarks bms = Program.Book.CopyBookmarks();
+            Assert.Equal(2, bms.items.Count);
+            Assert.Equal("line0", bms.items[0].word);
+            Assert.Equal(wd.wr.w, bms.items[1].wr.w);
+            Assert.True(WordOnPage("alphaword").isBookmark);
+
+            // list them and go to the second
+            Program.Control.UIAction(FredaControl.Command.PageForward, null);
+            WaitFor(() => Program.Book.position.w > wd.wr.w);
+            OpenShortcuts(null);
+            WithModal<FormManageBookmarks>(f => { f.listBoxBookmarks.SelectedIndex = 1; MenuClick(f, "Go to"); },
+                () => PanelButton("Bookmarks").PerformClick());
+            Assert.Equal(wd.wr.w, Program.Book.position.w);
+
+            // edit its annotation, as a tap on the bookmark does
+            WithModal<FormEditBookmark>(f => { f.textBoxAnnotation.Text = "a note"; MenuClick(f, "OK"); },
+                () => Call(Program.Display, "menuItemEditBookmark_Click", Item(WordOnPage("alphaword")), EventArgs.Empty));
+            Assert.Equal("a note", Program.Book.CopyBookmarks().items[1].annotation);
+
+            RestartProgram();
+            bms = Program.Book.CopyBookmarks();
+            Assert.Equal(2, bms.items.Count);
+            Assert.Equal("a note", bms.items[1].annotation);
+
+            WithModal<FormEditBookmark>(f => MenuClick(f, "Delete"),
+                () => Call(Program.Display, "menuItemEditBookmark_Click", Item(WordOnPage("alphaword")), EventArgs.Empty));
+            RestartProgram();
+            Assert.Single(Program.Book.CopyBookmarks().items);
+        }
+    
+        // Look up: the word goes on the clipboard and dictionarycommand is started with it;
+        // "(none)" starts nothing and says so.
+        [Fact]
+        public void LookUpAWordInTheDictionary()
+        {
+            OpenBook();
+            string output = Path.Combine(FredaTestHelper.ProgramFolder, "looked-up.txt");
+            Program.Control.ApplySetting("dictionarycommand", "/bin/sh|-c \"echo {0} > " + output + "\"");
+            OpenShortcuts(WordOnPage("alphaword"));
+            PanelButton("Look up").PerformClick();
+            WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
+            Assert.Equal("alphaword", File.ReadAllText(output).Trim());
+            Assert.Equal("alphaword", Clipboard.GetText());
+
+            File.Delete(output);
+            Program.Control.ApplySetting("dictionarycommand", "(none)");
+            string message = null;
+            WithModal<Form>(f => { message = FindLabelText(f); f.Close(); },
+                () => Call(Program.Display, "menuItemLookUp_Click", Item(WordOnPage("alphaword")), EventArgs.Empty), "MessageBox");
+            Assert.StartsWith("No dictionary program", message);
+            Thread.Sleep(300);
+            Assert.False(File.Exists(output));
+        }
+
+        // The image file is handed to the machine's viewer (xdg-open, here a stand-in script first
+        // in PATH that notes its argument).
+        [Fact]
+        public void ViewAnImageHandsTheFileToTheViewer()
+        {
+            OpenBook();
+            string bin = Path.Combine(FredaTestHelper.ProgramFolder, "bin");
+            Directory.CreateDirectory(bin);
+            string output = Path.Combine(FredaTestHelper.ProgramFolder, "viewed.txt");
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + output + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            string image = Path.Combine(FredaTestHelper.ProgramFolder, "freda_image.jpeg");
+
+            WordDetails wd = new WordDetails { text = image, isImage = true, wr = Program.Book.position };
+            OpenShortcuts(wd);
+            Assert.True(PanelButton("View image").Enabled);
+            PanelButton("View image").PerformClick();
+            WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
+            Assert.Equal(image, File.ReadAllText(output).Trim());
+        }
+
+        static void Key(Keys k)
+        {
+            Call(Program.Display, "FredaDisplay_KeyDown", Program.Display, new KeyEventArgs(k));
+        }
+
+        static void Tap(int x, int y)
+        {
+            Call(Program.Display, "FredaDisplay_MouseDown", Program.Display, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            Call(Program.Display, "FredaDisplay_MouseUp", Program.Display, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+        }
+
+        // Autoscroll from the panel plays; Enter pauses; the arrow keys and the plus and minus of
+        // the control panel change the speed by 50 within 100..1000; a tap on the page stops it.
+        [Fact]
+        public void AutoscrollStartPauseSpeedAndStop()
+        {
+            OpenBook();
+            OpenShortcuts(null);
+            PanelButton("Autoscroll").PerformClick();
+            Assert.Equal(FredaControl.RSVPMode.Play, Program.Control.rsvp);
+            WordRef start = Program.Book.position;
+            Program.Display.Show();
+            WaitFor(() => Program.Book.position.w > start.w + 1);
+
+            Key(Keys.Enter);
+            Assert.Equal(FredaControl.RSVPMode.Pause, Program.Control.rsvp);
+            Program.Display.Hide();
+            WordRef paused = Program.Book.position;
+            Thread.Sleep(500);
+            Application.DoEvents();
+            Assert.Equal(paused, Program.Book.position);
+
+            Program.Control.ApplySetting("rsvpwpm", 300f);
+            Key(Keys.Down);
+            Key(Keys.Right);
+            Assert.Equal(400f, (float)Program.Control.GetSettingValue("rsvpwpm"));
+            Key(Keys.Up);
+            Assert.Equal(350f, (float)Program.Control.GetSettingValue("rsvpwpm"));
+            Program.Control.ApplySetting("rsvpwpm", 1000f);
+            Key(Keys.Down);
+            Assert.Equal(1000f, (float)Program.Control.GetSettingValue("rsvpwpm"));
+            Program.Control.ApplySetting("rsvpwpm", 100f);
+            Key(Keys.Left);
+            Assert.Equal(100f, (float)Program.Control.GetSettingValue("rsvpwpm"));
+
+            int w = (int)Program.Control.GetSettingValue("screenwidth");
+            int h = (int)Program.Control.GetSettingValue("screenheight");
+            Tap(3 * w / 4 + 2, h - 8);
+            Assert.Equal(150f, (float)Program.Control.GetSettingValue("rsvpwpm"));
+            Tap(w / 4 - 2, h - 8);
+            Assert.Equal(100f, (float)Program.Control.GetSettingValue("rsvpwpm"));
+
+            Tap(w / 2, h - 8);
+            Assert.Equal(FredaControl.RSVPMode.Play, Program.Control.rsvp);
+            Tap(w / 2, h / 2);
+            Assert.Equal(FredaControl.RSVPMode.Pause, Program.Control.rsvp);
+            Tap(w / 2, h / 2);
+            Assert.Equal(FredaControl.RSVPMode.Off, Program.Control.rsvp);
+        }
+
+        // Backlight locks the backlight on through SetPowerRequirement, and a second tap releases it.
+        [Fact]
+        public void BacklightLockAndRelease()
+        {
+            OpenBook();
+            OpenShortcuts(null);
+            PanelButton("Backlight").PerformClick();
+            Assert.True(Program.Display.BacklightIsLocked());
+            FieldInfo handle = typeof(FredaDisplay).GetField("powerReqHandle", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.NotEqual(IntPtr.Zero, (IntPtr)handle.GetValue(null));
+            OpenShortcuts(null);
+            PanelButton("Backlight").PerformClick();
+            Assert.False(Program.Display.BacklightIsLocked());
+            Assert.Equal(IntPtr.Zero, (IntPtr)handle.GetValue(null));
+        }
+
+        // Rotate steps through the permissible orientations: portrait and landscape for PL.
+        [Fact]
+        public void RotateWithinThePermissibleOrientations()
+        {
+            OpenBook();
+            Microsoft.WindowsCE.Forms.SystemSettings.ScreenOrientation = Microsoft.WindowsCE.Forms.ScreenOrientation.Angle0;
+            Program.Control.ApplySetting("permissibleorientations", Setting.PermissibleOrientations.PL);
+            OpenShortcuts(null);
+            PanelButton("Rotate").PerformClick();
+            Assert.Equal(Microsoft.WindowsCE.Forms.ScreenOrientation.Angle270, Microsoft.WindowsCE.Forms.SystemSettings.ScreenOrientation);
+            OpenShortcuts(null);
+            PanelButton("Rotate").PerformClick();
+            Assert.Equal(Microsoft.WindowsCE.Forms.ScreenOrientation.Angle0, Microsoft.WindowsCE.Forms.SystemSettings.ScreenOrientation);
+        }
+
+        static Bitmap PaintPage()
+        {
+            int w = (int)Program.Control.GetSettingValue("screenwidth");
+            int h = (int)Program.Control.GetSettingValue("screenheight");
+            Bitmap b = new Bitmap(w, h);
+            using (Graphics g = Graphics.FromImage(b))
+            {
+                for (int i = 0; i < 50; i++)
+                {
+                    Program.Display.currentBitmap = null;
+                    Call(Program.Display, "FredaDisplay_Paint", Program.Display, new PaintEventArgs(g, new Rectangle(0, 0, w, h)));
+                    if (Program.Display.currentBitmap != null) break;
+                    Thread.Sleep(50);
+                }
+            }
+            return b;
+        }
+
+        // With showclockandbattery on, the page is painted with the battery and the time in its
+        // bottom left corner.
+        [Fact]
+        public void ClockAndBatteryShownWhenOn()
+        {
+            OpenBook();
+            Program.Control.ApplySetting("showclockandbattery", false);
+            PaintPage(); // the first paint takes the screen size into the settings
+            Bitmap off = PaintPage();
+            Program.Control.ApplySetting("showclockandbattery", true);
+            Bitmap on = PaintPage();
+            int differing = 0;
+            for (int x = 0; x < 60; x++)
+                for (int y = on.Height - 25; y < on.Height; y++)
+                    if (on.GetPixel(x, y) != off.GetPixel(x, y)) differing++;
+            Assert.True(differing > 20, differing.ToString());
+        }
+    
+        // The panel's chapter buttons, go back, the go-to slider (pages of the whole book) and the
+        // table of contents.
+        [Fact]
+        public void PanelChaptersGoBackSliderAndContents()
+        {
+            OpenBook();
+            OpenShortcuts(null);
+            FredaDisplay.frmShortcuts.buttonChapterFwd.PerformClick();
+            WaitFor(() => Program.Book.position.c == 1);
+            OpenShortcuts(null);
+            FredaDisplay.frmShortcuts.buttonChapterBack.PerformClick();
+            WaitFor(() => Program.Book.position.c == 0);
+            OpenShortcuts(null);
+            PanelButton("Go back").PerformClick();
+            Assert.Equal(1, Program.Book.position.c);
+
+            // the slider runs over the pages of the book; the last page is in the last chapter
+            FormShortcuts panel = OpenShortcuts(null);
+            Assert.False(panel.pageNumbersUnavailableforGoTo);
+            Assert.Equal(Program.Book.NumPagesInBook(), panel.trackBar1.Maximum);
+            panel.trackBar1.Value = panel.trackBar1.Maximum;
+            panel.goToSliderMoved = true;
+            PanelButton("Go").PerformClick();
+            Assert.Equal(2, Program.Book.position.c);
+            Assert.Equal(Program.Book.NumPagesInBook(), Program.Book.PageNumberForWord(Program.Book.position, true));
+
+            OpenShortcuts(null);
+            WithModal<FormTOC>(f => { f.listBoxToc.SelectedIndex = 1; MenuClick(f, "Go to"); },
+                () => PanelButton("Contents").PerformClick());
+            WaitFor(() => Program.Book.position.c == 1);
+            Assert.Equal(0, Program.Book.position.w);
         }
     }
 }
