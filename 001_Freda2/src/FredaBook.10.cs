@@ -7,10 +7,13 @@ using System.Threading;
 namespace Freda2
 {
     // Drawing the pages that PaginateChapter laid out, and answering questions about that layout.
-    // Called from the UI thread: chapter locks are only tried, never waited for, and a chapter
-    // that is busy or not ready gives null / -1 / TBD, so the display simply asks again later.
+    // Called from the UI thread: a chapter lock is waited for only briefly (the worker's checks of
+    // a chapter are quick, loading one is not), and a chapter that is busy or not ready gives
+    // null / -1 / TBD, so the display simply asks again later.
     public partial class FredaBook
     {
+        private const int LockWait = 100; // ms
+
         // true while no book is open
         public bool noBook
         {
@@ -41,7 +44,7 @@ namespace Freda2
                 renderedCorrectly = false;
                 return null;
             }
-            if (!Monitor.TryEnter(locks[wr.c])) return null;
+            if (!Monitor.TryEnter(locks[wr.c], LockWait)) return null;
             try
             {
                 if (!ReadyToRenderChapter(wr.c)) return null;
@@ -121,7 +124,7 @@ namespace Freda2
             List<Chapter> chs = chapters;
             List<BookLock> locks = chapterLocks;
             if (wr == null || wr.isInvalid || wr.c < 0 || wr.c >= chs.Count || wr.c >= locks.Count) return "";
-            if (!Monitor.TryEnter(locks[wr.c])) return "";
+            if (!Monitor.TryEnter(locks[wr.c], LockWait)) return "";
             try
             {
                 if (wr.w < 0 || wr.w >= chs[wr.c].WordCount()) return "";
@@ -211,7 +214,7 @@ namespace Freda2
             if (target < 0 || target >= chs.Count) return new FredaLabel(anchor, new WordRef(WordRefValidity.Invalid));
             if (anchor == "") return new FredaLabel(anchor, new WordRef(target, 0));
 
-            if (target < locks.Count && Monitor.TryEnter(locks[target]))
+            if (target < locks.Count && Monitor.TryEnter(locks[target], LockWait))
             {
                 try
                 {
@@ -466,7 +469,7 @@ namespace Freda2
         private bool ChapterReadyNow(int ch)
         {
             List<BookLock> locks = chapterLocks;
-            if (ch < 0 || ch >= locks.Count || !Monitor.TryEnter(locks[ch])) return false;
+            if (ch < 0 || ch >= locks.Count || !Monitor.TryEnter(locks[ch], LockWait)) return false;
             try
             {
                 return ReadyToRenderChapter(ch);
@@ -483,7 +486,7 @@ namespace Freda2
             List<Chapter> chs = chapters;
             List<BookLock> locks = chapterLocks;
             if (noBook || wr == null || wr.isInvalid || wr.isTBD || wr.c < 0 || wr.c >= chs.Count || wr.c >= locks.Count) return;
-            if (!Monitor.TryEnter(locks[wr.c])) return;
+            if (!Monitor.TryEnter(locks[wr.c], LockWait)) return;
             try
             {
                 if (!ReadyToRenderChapter(wr.c)) return;
