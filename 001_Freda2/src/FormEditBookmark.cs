@@ -112,6 +112,8 @@ namespace Freda2
             this.Controls.Add(this.textBoxAnnotation);
             this.Menu = this.mainMenu1;
             this.WindowState = FormWindowState.Maximized;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
             this.Name = "FormEditBookmark";
             this.Text = "Bookmark";
             this.Activated += new EventHandler(this.FormEditBookmark_Activated);

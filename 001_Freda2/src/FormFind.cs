@@ -114,6 +114,8 @@ namespace Freda2
             this.Controls.Add(this.radioButtonSearchBackwards);
             this.Menu = this.mainMenu1;
             this.WindowState = FormWindowState.Maximized;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
             this.Name = "FormFind";
             this.Text = "Find";
             this.Activated += new EventHandler(this.FormFind_Activated);

@@ -98,6 +98,8 @@ namespace Freda2
             this.Controls.Add(this.listBoxBookmarks);
             this.Menu = this.mainMenu1;
             this.WindowState = FormWindowState.Maximized;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
             this.Name = "FormManageBookmarks";
             this.Text = "Bookmarks";
             this.Activated += new EventHandler(this.FormManageBookmarks_Activated);

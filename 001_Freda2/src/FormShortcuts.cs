@@ -209,10 +209,13 @@ namespace Freda2
             // 
             this.AutoScroll = true;
             this.BackColor = Color.Black;
+            this.ForeColor = Color.White;
             this.ClientSize = new Size(480, 800);
             this.ControlBox = false;
             this.FormBorderStyle = FormBorderStyle.None;
             this.WindowState = FormWindowState.Maximized;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
             this.Name = "FormShortcuts";
             this.Text = "Freda";
             this.Activated += new EventHandler(this.FormShortcuts_Activated);

@@ -106,6 +106,8 @@ namespace Freda2
             this.Controls.Add(this.listBoxToc);
             this.Menu = this.mainMenu1;
             this.WindowState = FormWindowState.Maximized;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
             this.Name = "FormTOC";
             this.Text = "Contents";
             this.Activated += new EventHandler(this.FormTOC_Activated);
