@@ -167,10 +167,10 @@ namespace Freda2
                     return new Setting(name, Encoding.UTF8, Invalidates.Book, "Text encoding",
                         "The encoding of text files, and of other books when the override is on.");
                 case "overrideencoding":
-                    return new Setting(name, false, Invalidates.Book, "Override book encoding",
+                    return new Setting(name, false, Invalidates.Words, "Override book encoding",
                         "Reads every book in the chosen text encoding, whatever the book says.");
                 case "smartparabreaksintxtfiles":
-                    return new Setting(name, true, Invalidates.Book, "Smart paragraphs in text files",
+                    return new Setting(name, true, Invalidates.Words, "Smart paragraphs in text files",
                         "Joins the lines of a text file into paragraphs, breaking only at blank lines.");
                 case "unzipfilesfromepub":
                     return new Setting(name, false, Invalidates.Book, "Unzip whole books",
