@@ -264,7 +264,11 @@ namespace Tests.Freda2
             OpenBook();
             string output = Path.Combine(FredaTestHelper.ProgramFolder, "looked-up.txt");
             Program.Control.ApplySetting("dictionarycommand", "/bin/sh|-c \"echo {0} > " + output + "\"");
-            OpenShortcuts(WordOnPage("alphaword"));
+            // a tap and hold on a plain word opens the panel on that word
+            WordRef wr = WordOnPage("alphaword").wr;
+            Rectangle box = Program.Book.GetWordCoordinates(wr);
+            Call(Program.Display, "GestureTapAndHoldLocation", box.X + 2, box.Y + 2);
+            Assert.Equal("alphaword", FredaDisplay.frmShortcuts.selectedWord.text);
             PanelButton("Look up").PerformClick();
             WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
             Assert.Equal("alphaword", File.ReadAllText(output).Trim());
