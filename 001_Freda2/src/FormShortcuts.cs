@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -80,13 +81,13 @@ namespace Freda2
         private void buttonGoTo_Click(object sender, EventArgs e)
         {
             applyButtonClicked = true;
-            Close();
+            CloseItself();
         }
 
         private void buttonReturn_Click(object sender, EventArgs e)
         {
             returnButtonClicked = true;
-            Close();
+            CloseItself();
         }
 
         private void commandButton_Click(object sender, EventArgs e)
@@ -95,7 +96,7 @@ namespace Freda2
             command = (FredaControl.Command)tag[0];
             commandArgument = tag[1];
             commandClicked = true;
-            Close();
+            CloseItself();
         }
 
         private void buttonFind_Click(object sender, EventArgs e)
@@ -113,7 +114,28 @@ namespace Freda2
                 command = FredaControl.Command.Find;
                 commandArgument = findParameters;
                 commandClicked = true;
-                Close();
+                CloseItself();
+            }
+        }
+
+        // The panel closes itself to hand its command on; FredaDisplay cancels that close and
+        // carries the command out. Any other close (the application exiting, even from this
+        // panel's own Exit) goes ahead without the command being handed on again.
+        private bool _mClosingItself;
+
+        private void CloseItself()
+        {
+            _mClosingItself = true;
+            Close();
+            _mClosingItself = false;
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            if (_mClosingItself)
+            {
+                _mClosingItself = false;
+                base.OnClosing(e);
             }
         }
 

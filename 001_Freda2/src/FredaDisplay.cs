@@ -1228,6 +1228,8 @@ public class FredaDisplay : Form
                 Program.Control.UIAction(frmShortcuts.command, frmShortcuts.commandArgument);
             }
 
+            // Exit has disposed the forms by now (the desktop's Application.Exit closes them all).
+            if (Program.Display.IsDisposed) return;
             Program.Display.Show();
             frmShortcuts.Hide();
         }

@@ -450,6 +450,7 @@ namespace Tests.Freda2
             Assert.Equal(1, Program.Book.position.c);
 
             // the slider runs over the pages of the book; the last page is in the last chapter
+            WaitFor(() => Program.Book.NumPagesInBook() != -1);
             FormShortcuts panel = OpenShortcuts(null);
             Assert.False(panel.pageNumbersUnavailableforGoTo);
             Assert.Equal(Program.Book.NumPagesInBook(), panel.trackBar1.Maximum);
