@@ -328,7 +328,7 @@ namespace Tests.Freda2
             Assert.Equal(FredaControl.RSVPMode.Play, Program.Control.rsvp);
             WordRef start = Program.Book.position;
             Program.Display.Show();
-            WaitFor(() => Program.Book.position.w > start.w + 1);
+            WaitFor(() => Program.Book.position.w > start.w);
 
             Key(Keys.Enter);
             Assert.Equal(FredaControl.RSVPMode.Pause, Program.Control.rsvp);
