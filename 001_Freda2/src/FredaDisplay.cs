@@ -2507,6 +2507,8 @@ public class FredaDisplay : Form
 
     private void ScrollPage(GestureDirection direction, int xOffsetInitial, int yOffsetInitial)
     {
+        // repainted afterwards, which renders the pages around the new one and says whether they exist
+        this.Invalidate();
         Graphics g;
         switch (direction)
         {
