@@ -497,6 +497,7 @@ namespace Freda2
                 string meta1 = "";
                 FredaLibrary.Add(folderName, uri, bookIdFN, folderName, title, author,
                                  coverUri, htmlListUri, meta1);
+                FredaLibrary.Save();
                 // This opens the entry just added. If OpenBook's own permission check applies, it
                 // asks again.
                 OpenBook(folderName);
