@@ -128,7 +128,9 @@ namespace Freda2
             try
             {
                 if (wr.w < 0 || wr.w >= chs[wr.c].WordCount()) return "";
-                return chs[wr.c].GetWord(wr.w).s;
+                Word word = chs[wr.c].GetWord(wr.w);
+                // a marker (paragraph break, margin, direction change) has no text
+                return word.isImage && (word.s == "parabreak" || word.s.StartsWith("margin") || word.s.StartsWith("direction-")) ? "" : word.s;
             }
             finally
             {
@@ -136,7 +138,7 @@ namespace Freda2
             }
         }
 
-        // Where the word is drawn on its page.
+        // Where the word is drawn on its page (a marker: where it falls in its line, with no width).
         public Rectangle GetWordCoordinates(WordRef wr)
         {
             Rectangle rect = Rectangle.Empty;
@@ -144,7 +146,7 @@ namespace Freda2
             {
                 foreach (PlacedWord p in placed)
                     if (p.w == wr.w) rect = Rectangle.Round(p.box);
-            });
+            }, true);
             return rect;
         }
 
@@ -285,8 +287,9 @@ namespace Freda2
         // The words of page pg, placed from the chapter's lines, word positions and word sizes:
         // lines go down from the page border by their heights (cut to whole pixels, as paginated);
         // words sit on the bottom of their line. Markers (paragraph breaks, margins, direction
-        // changes) have no box and are left out.
-        private List<PlacedWord> PlaceWordsOnPage(Chapter chap, int pg)
+        // changes) have no box and are left out, unless withMarkers asks for them: then each gets
+        // a box of no width at its start position, the height of its line.
+        private List<PlacedWord> PlaceWordsOnPage(Chapter chap, int pg, bool withMarkers = false)
         {
             int pageBorderWidth = (int)_mTargetSettings["pageborderwidth"].value;
             float linespacing = (float)_mTargetSettings["linespacing"].value;
@@ -302,7 +305,12 @@ namespace Freda2
                 for (int w = l.firstWord; w <= l.lastWord && w - l.firstWord < l.wordStartPosition.Count; w++)
                 {
                     SizeS size = chap.wordSizes[w];
-                    if (size.Width <= 0 || size.Height <= 0) continue;
+                    if (size.Width <= 0 || size.Height <= 0)
+                    {
+                        if (withMarkers)
+                            placed.Add(new PlacedWord { w = w, rows = 1, box = new RectangleF(l.wordStartPosition[w - l.firstWord], top, 0, Math.Max(0, l.height)) });
+                        continue;
+                    }
                     PlacedWord p = new PlacedWord();
                     p.w = w;
                     p.rows = 1;
@@ -481,7 +489,7 @@ namespace Freda2
         }
 
         // Runs use on the placed words of the page holding wr, if that page is ready now.
-        private void UsePage(WordRef wr, Action<Chapter, List<PlacedWord>> use)
+        private void UsePage(WordRef wr, Action<Chapter, List<PlacedWord>> use, bool withMarkers = false)
         {
             List<Chapter> chs = chapters;
             List<BookLock> locks = chapterLocks;
@@ -492,7 +500,7 @@ namespace Freda2
                 if (!ReadyToRenderChapter(wr.c)) return;
                 int pg = chs[wr.c].PageNumberForWord(wr.w);
                 if (pg == -1) return;
-                use(chs[wr.c], PlaceWordsOnPage(chs[wr.c], pg));
+                use(chs[wr.c], PlaceWordsOnPage(chs[wr.c], pg, withMarkers));
             }
             finally
             {

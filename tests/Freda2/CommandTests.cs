@@ -317,18 +317,23 @@ namespace Tests.Freda2
             Call(Program.Display, "FredaDisplay_MouseUp", Program.Display, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
         }
 
-        // Autoscroll from the panel plays; Enter pauses; the arrow keys and the plus and minus of
-        // the control panel change the speed by 50 within 100..1000; a tap on the page stops it.
+        // Autoscroll from the panel plays on through the paragraph break after the first line,
+        // with the keyboard back on the display; Enter pauses; the arrow keys and the plus and
+        // minus of the control panel change the speed by 50 within 100..1000; a tap on the page
+        // stops it.
         [Fact]
         public void AutoscrollStartPauseSpeedAndStop()
         {
             OpenBook();
+            Program.Display.Show();
             OpenShortcuts(null);
             PanelButton("Autoscroll").PerformClick();
             Assert.Equal(FredaControl.RSVPMode.Play, Program.Control.rsvp);
+            Assert.True(Program.Display.Focused);
             WordRef start = Program.Book.position;
-            Program.Display.Show();
-            WaitFor(() => Program.Book.position.w > start.w);
+            Assert.Equal("line0", WordAt(start));
+            WaitFor(() => WordAt(Program.Book.position) == "line1" || Program.Control.rsvp != FredaControl.RSVPMode.Play);
+            Assert.Equal(FredaControl.RSVPMode.Play, Program.Control.rsvp);
 
             Key(Keys.Enter);
             Assert.Equal(FredaControl.RSVPMode.Pause, Program.Control.rsvp);
