@@ -1232,11 +1232,13 @@ public class FredaDisplay : Form
             if (Program.Display.IsDisposed) return;
             Program.Display.Show();
             frmShortcuts.Hide();
+            Program.Display.Focus();
         }
         else if (frmShortcuts.returnButtonClicked)
         {
             Program.Display.Show();
             frmShortcuts.Hide();
+            Program.Display.Focus();
         }
     }
 
