@@ -209,6 +209,7 @@ namespace Tests.Freda2
 
         static void RestartProgram()
         {
+            FredaTestHelper.StopBook();
             Program.Control = new FredaControl();
             Program.Book = new FredaBook();
             Program.LoadSettings(false);

@@ -16,6 +16,7 @@ namespace Tests.Freda2
 
         public static void Start()
         {
+            StopBook();
             if (ProgramFolder != null)
             {
                 try { Directory.Delete(ProgramFolder, true); } catch (Exception) { }
@@ -26,13 +27,6 @@ namespace Tests.Freda2
             foreach (string name in new string[] { "freda2logo.bmp", "freda_image.jpeg" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(ProgramFolder, name));
 
-            if (Program.Book != null)
-            {
-                // The previous start's book thread must not work on into this start's folders.
-                Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
-                worker.Abort();
-                worker.Join(5000);
-            }
             Program.ProgramFolder = ProgramFolder;
             lock (FredaLibrary.libraryLoadLock)
             {
@@ -48,6 +42,18 @@ namespace Tests.Freda2
             URICache.Init();
             while (!FredaLibrary.loaded)
                 Thread.Sleep(50);
+        }
+
+        // Stops the book thread of the previous start: it must not work on into the next start's
+        // folders, nor report its own end (or the loss of its folders) in a message box.
+        public static void StopBook()
+        {
+            if (Program.Book == null) return;
+            Program.SilenceErrorReporting = true;
+            Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
+            worker.Abort();
+            worker.Join(5000);
+            Program.SilenceErrorReporting = false;
         }
     }
 }
