@@ -84,12 +84,6 @@ namespace Freda2
             this.stepSize = stepSize;
         }
 
-        public Setting Copy()
-        {
-            Setting s = (Setting)MemberwiseClone();
-            return s;
-        }
-
         #region Factory settings
 
         // The order in which the settings are listed and saved.
