@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -112,7 +111,7 @@ namespace Freda2
             if (!entry.isBookHref)
             {
                 string href = entry.href;
-                if (!href.Contains("://") && !Path.IsPathRooted(href))
+                if (!href.Contains("://"))
                 {
                     href = new Uri(new Uri(comboBoxURI.Text), href).ToString();
                 }
