@@ -31,9 +31,6 @@ namespace OpenNETCF.Drawing.Imaging
             bottom = r.Bottom;
         }
 
-        public int Width { get { return right - left; } }
-        public int Height { get { return bottom - top; } }
-
         internal Rectangle ToRectangle()
         {
             return new Rectangle(left, top, right - left, bottom - top);
@@ -99,14 +96,12 @@ namespace OpenNETCF.Drawing.Imaging
             return 0;
         }
 
-        // Draws the source part (the whole image when srcRect is null; a srcRect is taken in
-        // pixels here) into dstRect of the device context.
+        // Draws the whole image (Freda2 gives no srcRect) into dstRect of the device context.
         public uint Draw(IntPtr hdc, RECT dstRect, RECT srcRect)
         {
-            Rectangle src = srcRect == null ? new Rectangle(0, 0, _bitmap.Width, _bitmap.Height) : srcRect.ToRectangle();
             using (Graphics g = Graphics.FromHdc(hdc))
             {
-                g.DrawImage(_bitmap, dstRect.ToRectangle(), src, GraphicsUnit.Pixel);
+                g.DrawImage(_bitmap, dstRect.ToRectangle());
             }
             return 0;
         }
