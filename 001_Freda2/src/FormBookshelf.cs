@@ -74,10 +74,6 @@ namespace Freda2
             {
                 bookId = _mRows[i];
             }
-            else
-            {
-                bookId = null;
-            }
             Close();
             returnTo.Show();
         }
