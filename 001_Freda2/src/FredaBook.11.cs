@@ -50,19 +50,17 @@ namespace Freda2
         // Adds a bookmark, replacing any bookmark already on the same word.
         public void SetBookmark(Bookmark bookmark)
         {
-            Bookmarks newBookmarks = new Bookmarks();
-            foreach (Bookmark bm in _mBookmarks.items)
-            {
-                if (bm.wr.c != bookmark.wr.c || bm.wr.w != bookmark.wr.w)
-                {
-                    newBookmarks.Add(bm);
-                }
-            }
+            Bookmarks newBookmarks = BookmarksExcept(bookmark.wr);
             newBookmarks.Add(new Bookmark(bookmark.wr, bookmark.word ?? "", bookmark.annotation ?? ""));
             UseBookmarks(newBookmarks);
         }
 
         public void ClearBookmark(WordRef wr)
+        {
+            UseBookmarks(BookmarksExcept(wr));
+        }
+
+        private Bookmarks BookmarksExcept(WordRef wr)
         {
             Bookmarks newBookmarks = new Bookmarks();
             foreach (Bookmark bm in _mBookmarks.items)
@@ -72,7 +70,7 @@ namespace Freda2
                     newBookmarks.Add(bm);
                 }
             }
-            UseBookmarks(newBookmarks);
+            return newBookmarks;
         }
 
         public Bookmarks CopyBookmarks()
