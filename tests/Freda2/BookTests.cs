@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -11,6 +10,7 @@ using Freda2;
 using Freda2.CSS;
 using Ionic.Zip;
 using Xunit;
+using static Tests.Freda2.CommandTests;
 
 namespace Tests.Freda2
 {
@@ -20,22 +20,6 @@ namespace Tests.Freda2
     [Collection("Freda2")]
     public class BookTests
     {
-        static void WaitFor(Func<bool> condition, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out waiting for " + what + " at " + Program.Book.position.c + "," + Program.Book.position.w);
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
-        static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-        }
-
         static string TextAt(WordRef wr)
         {
             Chapter c = Program.Book.chapters[wr.c];
@@ -62,7 +46,7 @@ namespace Tests.Freda2
         static void Open(string uri)
         {
             Program.Control.OpenBookURI(uri);
-            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1 && !Program.Book.position.isInvalid, uri);
+            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1 && !Program.Book.position.isInvalid);
         }
 
         // Paints the display once, as a repaint does (so it knows whether the pages around are there).
@@ -74,7 +58,7 @@ namespace Tests.Freda2
                 for (int i = 0; i < 2; i++)
                     Call(Program.Display, "FredaDisplay_Paint", Program.Display, new PaintEventArgs(g, Program.Display.ClientRectangle));
             }
-            WaitFor(() => Program.Book.NumPagesInBook() != -1, "pagination");
+            WaitFor(() => Program.Book.NumPagesInBook() != -1);
             using (Bitmap b = new Bitmap(Program.Display.ClientSize.Width, Program.Display.ClientSize.Height))
             using (Graphics g = Graphics.FromImage(b))
                 Call(Program.Display, "FredaDisplay_Paint", Program.Display, new PaintEventArgs(g, Program.Display.ClientRectangle));
@@ -83,12 +67,6 @@ namespace Tests.Freda2
         static void Mouse(string handler, int x, int y)
         {
             Call(Program.Display, handler, Program.Display, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
-        }
-
-        static void Tap(int x, int y)
-        {
-            Mouse("FredaDisplay_MouseDown", x, y);
-            Mouse("FredaDisplay_MouseUp", x, y);
         }
 
         // Two chapters: the first with a heading, a class made bold and centred by the style sheet,
@@ -204,7 +182,7 @@ namespace Tests.Freda2
             // a tap on the web link opens the page the local server gives
             Rectangle webBox = Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "weblink")));
             Tap(webBox.X + webBox.Width / 2, webBox.Y + webBox.Height / 2);
-            WaitFor(() => TextAt(Program.Book.position) == "Served", "the web page");
+            WaitFor(() => TextAt(Program.Book.position) == "Served");
         }
 
         [Fact]
@@ -265,7 +243,7 @@ namespace Tests.Freda2
             int size = (int)Program.Control.GetSettingValue("fontsize");
             Program.Control.UIAction(FredaControl.Command.FontSize, 6);
             Assert.Equal(size + 6, (int)Program.Control.GetSettingValue("fontsize"));
-            WaitFor(() => Program.Book.NumPagesInBook() != -1, "pagination");
+            WaitFor(() => Program.Book.NumPagesInBook() != -1);
             Assert.True(Program.Book.NumPagesInBook() > pages);
             WordRef secondNow = Program.Book.FirstWordOnPage(0, 1);
             Assert.True(secondNow.w < second.w);
@@ -302,9 +280,9 @@ namespace Tests.Freda2
             FredaTestHelper.Start();
             FredaLibrary.AddTestBooks();
             Program.Control.OpenBook("freda:test-novel");
-            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.ReadyToRenderChapter(0), "test book");
+            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.ReadyToRenderChapter(0));
             Program.Control.UIAction(FredaControl.Command.GoTo, "test-chapter-19.freda#laborum");
-            WaitFor(() => Program.Book.position.c == 19 && Program.Book.position.w == 1, "the label");
+            WaitFor(() => Program.Book.position.c == 19 && Program.Book.position.w == 1);
             Assert.Equal("Arbeit", TextAt(Program.Book.position));
         }
 

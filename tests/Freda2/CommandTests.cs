@@ -34,7 +34,7 @@ namespace Tests.Freda2
             WaitFor(() => !Program.Book.noBook && !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1 && !Program.Book.position.isInvalid && !Program.Book.position.isTBD);
         }
 
-        static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        internal static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
             DateTime end = DateTime.Now.AddSeconds(60);
             while (!condition())
@@ -45,7 +45,7 @@ namespace Tests.Freda2
             }
         }
 
-        static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
         }
@@ -166,7 +166,7 @@ namespace Tests.Freda2
             FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
             return fi != null ? (string)fi.GetValue(f) : f.Text;
         }
-    
+
         // The word details of the n-th word "text" of chapter 0 on the current page, as a tap finds them.
         static WordDetails WordOnPage(string text)
         {
@@ -256,7 +256,7 @@ namespace Tests.Freda2
             RestartProgram();
             Assert.Single(Program.Book.CopyBookmarks().items);
         }
-    
+
         // Look up: the word goes on the clipboard and dictionarycommand is started with it;
         // "(none)" starts nothing and says so.
         [Fact]
@@ -312,7 +312,7 @@ namespace Tests.Freda2
             Call(Program.Display, "FredaDisplay_KeyDown", Program.Display, new KeyEventArgs(k));
         }
 
-        static void Tap(int x, int y)
+        internal static void Tap(int x, int y)
         {
             Call(Program.Display, "FredaDisplay_MouseDown", Program.Display, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
             Call(Program.Display, "FredaDisplay_MouseUp", Program.Display, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
@@ -438,7 +438,7 @@ namespace Tests.Freda2
                     if (on.GetPixel(x, y) != off.GetPixel(x, y)) differing++;
             Assert.True(differing > 20, differing.ToString());
         }
-    
+
         // The panel's chapter buttons, go back, the go-to slider (pages of the whole book) and the
         // table of contents.
         [Fact]
