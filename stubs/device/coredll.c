@@ -176,8 +176,6 @@ int CreateProcess(const char *imageName, const char *cmdLine, void *pProcessAttr
 /* the power requirements handed out and not yet taken back */
 struct requirement {
 	struct requirement *next;
-	char device[64];
-	int state;
 };
 static struct requirement *requirements;
 
@@ -187,8 +185,6 @@ void *SetPowerRequirement(const char *device, int ceDevicePowerState, uint32_t d
 	struct requirement *r;
 	if (!device || !(r = calloc(1, sizeof *r)))
 		return NULL;
-	snprintf(r->device, sizeof r->device, "%s", device);
-	r->state = ceDevicePowerState;
 	r->next = requirements;
 	requirements = r;
 	return r;
