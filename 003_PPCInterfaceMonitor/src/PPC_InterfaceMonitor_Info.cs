@@ -20,7 +20,6 @@ namespace PPC_InterfaceMonitor
         private void InitializeComponent() {
 			this.lbName = new System.Windows.Forms.Label();
 			this.lbBuild = new System.Windows.Forms.Label();
-			this.lbDescription = new System.Windows.Forms.Label();
 			this.btOk = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
@@ -41,18 +40,10 @@ namespace PPC_InterfaceMonitor
 			this.lbBuild.Size = new System.Drawing.Size(240, 13);
 			this.lbBuild.TextAlign = System.Drawing.ContentAlignment.TopCenter;
 			// 
-			// lbDescription
-			// 
-			this.lbDescription.Font = new System.Drawing.Font("Times New Roman", 8F, System.Drawing.FontStyle.Regular);
-			this.lbDescription.Location = new System.Drawing.Point(8, 56);
-			this.lbDescription.Name = "lbDescription";
-			this.lbDescription.Size = new System.Drawing.Size(224, 60);
-			this.lbDescription.Text = "Graphs the traffic of one network interface and counts its traffic and connection duration against the limits set for it.";
-			// 
 			// btOk
 			// 
 			this.btOk.DialogResult = System.Windows.Forms.DialogResult.OK;
-			this.btOk.Location = new System.Drawing.Point(84, 124);
+			this.btOk.Location = new System.Drawing.Point(84, 56);
 			this.btOk.Name = "btOk";
 			this.btOk.Size = new System.Drawing.Size(72, 24);
 			this.btOk.TabIndex = 0;
@@ -63,10 +54,9 @@ namespace PPC_InterfaceMonitor
 			this.AcceptButton = this.btOk;
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
-			this.ClientSize = new System.Drawing.Size(240, 156);
+			this.ClientSize = new System.Drawing.Size(240, 88);
 			this.Controls.Add(this.lbName);
 			this.Controls.Add(this.lbBuild);
-			this.Controls.Add(this.lbDescription);
 			this.Controls.Add(this.btOk);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
@@ -81,7 +71,6 @@ namespace PPC_InterfaceMonitor
 
 		private System.Windows.Forms.Label lbName;
 		private System.Windows.Forms.Label lbBuild;
-		private System.Windows.Forms.Label lbDescription;
 		private System.Windows.Forms.Button btOk;
     }
 }
