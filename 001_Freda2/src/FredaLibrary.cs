@@ -401,7 +401,7 @@ namespace Freda2
                 {
                     thumbnail = new Uri(new Uri(catalogUri), thumbnail).ToString();
                 }
-                string id = (entry.id == null || entry.id == "") ? href : entry.id;
+                string id = entry.id == "" ? href : entry.id;
                 Add(id, href, thumbnail, entry.title, entry.author, "", catalogUri, entry.language, entry.summary);
             }
         }
