@@ -193,7 +193,7 @@ namespace PPC_InterfaceMonitor {
                 // Counts as active when any of these hold: the interface is not DOWN, the
                 // connection state is Connected, the Bluetooth hardware is up, or a last
                 // connection time is known.
-                active = dwOperStatus( this.interfaceIndex ) != IF_OPER_STATUS.DOWN ||
+                active = dwOperStatus( this.interfaceIndex ) != IF_OPER_STATUS.IF_OPER_STATUS_NON_OPERATIONAL ||
                          getConnectionState( this.interfaceName ) == Status_Constants.CONNMGR_STATUS_CONNECTED ||
                         (interfaceName.Equals( BLUETOOTH, StringComparison.OrdinalIgnoreCase ) && getBthGetHardwareStatus() == BthStatus.HCI_HARDWARE_RUNNING) ||
                          !getLastConnectionTime.Equals( DateTime.MinValue );

@@ -883,7 +883,6 @@ namespace PPC_SysInfo {
             IF_OPER_STATUS_CONNECTING = 3,
             IF_OPER_STATUS_CONNECTED = 4,
             IF_OPER_STATUS_OPERATIONAL = 5,
-            DOWN = IF_OPER_STATUS_NON_OPERATIONAL,
             /// <summary>
             /// UNKNOWN lies outside the native range. It is returned only by the accessors, when
             /// the interface is not found.
