@@ -10,6 +10,7 @@ using Freda2;
 using Freda2.CSS;
 using Ionic.Zip;
 using Xunit;
+using static Tests.Freda2.FredaTestHelper;
 using static Tests.Freda2.CommandTests;
 
 namespace Tests.Freda2

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Freda2;
 using Xunit;
+using static Tests.Freda2.FredaTestHelper;
 
 namespace Tests.Freda2
 {
@@ -32,22 +33,6 @@ namespace Tests.Freda2
             }
             Program.Control.OpenBookURI("file://" + _bookPath);
             WaitFor(() => !Program.Book.noBook && !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1 && !Program.Book.position.isInvalid && !Program.Book.position.isTBD);
-        }
-
-        internal static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out (line " + line + ") at " + Program.Book.position.c + "," + Program.Book.position.w + " " + WordAt(Program.Book.position) + " panel " + (FredaDisplay.frmShortcuts != null && FredaDisplay.frmShortcuts.Visible));
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
-        internal static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
         }
 
         // Runs action while a timer answers the first modal form of type T (or the message box)

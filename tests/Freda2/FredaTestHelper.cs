@@ -55,5 +55,23 @@ namespace Tests.Freda2
             worker.Join(5000);
             Program.SilenceErrorReporting = false;
         }
+
+        // Waits for condition while the program's messages are handled, at most a minute.
+        public static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!condition())
+            {
+                Xunit.Assert.True(DateTime.Now < end, "timed out (line " + line + ") at " + Program.Book.position.c + "," + Program.Book.position.w + " " + Program.Book.GetWordText(Program.Book.position) + " panel " + (FredaDisplay.frmShortcuts != null && FredaDisplay.frmShortcuts.Visible));
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        // Calls a method of the program's, private ones too (its forms' handlers).
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+        }
     }
 }

@@ -27,8 +27,7 @@ namespace Tests.Freda2
 
         static void Call(object o, string method)
         {
-            o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
-                .Invoke(o, new object[] { o, EventArgs.Empty });
+            FredaTestHelper.Call(o, method, o, EventArgs.Empty);
         }
 
         static T Get<T>(object o, string field)

@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using Freda2;
 using Xunit;
+using static Tests.Freda2.FredaTestHelper;
 
 namespace Tests.Freda2
 {
@@ -307,16 +308,6 @@ namespace Tests.Freda2
             WaitFor(() => (float)Program.Control.GetSettingValue("linespacing") == 2.0f);
         }
 
-        static void WaitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-        }
 
         // ---- Driving modal dialogs ----
 
@@ -429,8 +420,7 @@ namespace Tests.Freda2
 
         static void Call(object o, string handler)
         {
-            o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                .Invoke(o, new object[] { null, EventArgs.Empty });
+            FredaTestHelper.Call(o, handler, null, EventArgs.Empty);
         }
     }
 }
