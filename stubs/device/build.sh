@@ -7,7 +7,6 @@ out=$1
 mkdir -p "$out"
 lib() {
 	c=$1; shift
-	[ -f "$src/$c" ] || return 0
 	gcc -shared -fPIC -O2 -o "$out/$1" "$src/$c"
 	first=$1; shift
 	for name in "$@"; do cp "$out/$first" "$out/$name"; done
