@@ -137,9 +137,7 @@ namespace Freda2 {
           br = true; // do something so our caller wakes us up gain
         }
         if (BookNeedsLoading()) {
-          if (LoadBook()) {
-            _mLoadBookSettingsLastDone.Import(_mTargetSettings);
-          }
+          LoadBook();
           br = true;
         }
         // The chapter count comes from the per-chapter settings list that LoadBook fills, not from

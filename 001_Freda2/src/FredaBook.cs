@@ -340,8 +340,15 @@ namespace Freda2
             _mRenderCache.ClearCache();
             _mOpfFolderName = "";
 
-            // An empty book name loads the empty book with no chapters and an invalid position.
-            string bookId = (string)_mTargetSettings["bookname"].value;
+            // The settings are copied under the lock and recorded as done once this book is in
+            // place, so a book named while this one loads is loaded next. An empty book name
+            // loads the empty book with no chapters and an invalid position.
+            Settings newLoadBookSettingsLastDone = new Settings();
+            lock (settingsLock)
+            {
+                newLoadBookSettingsLastDone.Import(_mTargetSettings);
+            }
+            string bookId = (string)newLoadBookSettingsLastDone["bookname"].value;
             Program.LogMessage("LoadBook: bookId='" + bookId + "'");
 
             if (!FredaLibrary.loaded)
@@ -353,7 +360,6 @@ namespace Freda2
             Program.OomThreshold = -1;
 
             // Prepare to hold local copies of the book we are loading, and the different settings that will be applied
-            Settings newLoadBookSettingsLastDone = new Settings();
             List<Settings> newLoadChapterSettingsLastDone     = new List<Settings>();
             List<Settings> newMeasureSettingsLastDone = new List<Settings>();
             List<Settings> newPaginateSettingsLastDone  = new List<Settings>();
@@ -521,7 +527,14 @@ namespace Freda2
                 newBookmarks = new Bookmarks();
                 newToc = new TableOfContents();
                 Word.PrepareForChapters(0);
-                this._mPosition = new WordRef(WordRefValidity.Invalid);
+                // Not where a book has been opened meanwhile: its start position is already set.
+                lock (settingsLock)
+                {
+                    if (noBook)
+                    {
+                        this._mPosition = new WordRef(WordRefValidity.Invalid);
+                    }
+                }
             }
 
             if (interruptBackgroundProcessing)

@@ -72,7 +72,7 @@ namespace Tests.Freda2
 
         // Two chapters: the first with a heading, a class made bold and centred by the style sheet,
         // a link to the notes of the second and one to the web, an image and 600 words.
-        static string MakeEpub(string webLink)
+        internal static string MakeEpub(string webLink)
         {
             string path = Path.Combine(FredaTestHelper.ProgramFolder, "sample.epub");
             byte[] png;
