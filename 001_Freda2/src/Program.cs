@@ -420,6 +420,18 @@ namespace Freda2
 
         static public void HandleUnexpectedError(string context, Exception e, bool exitIfUndiagnosed)
         {
+            // An error on another thread (the book's) is handled on the display's thread, where
+            // the message box waits for the user and Exit ends the application's loop.
+            if (Display != null && Display.InvokeRequired)
+            {
+                Display.Invoke(new MethodInvoker(delegate { HandleUnexpectedError(context, e, exitIfUndiagnosed); }));
+                // Once the program has exited, this thread has nothing left to do.
+                if (Display.IsDisposed)
+                {
+                    Thread.CurrentThread.Abort();
+                }
+                return;
+            }
             // SilenceErrorReporting guards against re-entry. A second error raised while this one
             // is being handled, for instance from CloseBook, does nothing inside the guarded
             // block, and the reset at the end then clears the flag. Around each message box the

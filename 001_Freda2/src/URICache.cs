@@ -94,10 +94,11 @@ namespace Freda2
                 {
                     // Quick test for an obviously local file.
                     Uri uri = new Uri(uriString);
-                    // file: URIs are never copied into the cache and never get a reference count.
+                    // file: URIs are never copied into the cache and never get a reference count;
+                    // one whose file is missing is not available.
                     if (uri.IsFile)
                     {
-                        return uri.LocalPath;
+                        return System.IO.File.Exists(uri.LocalPath) ? uri.LocalPath : "";
                     }
 
                     URICacheEntry e = null;

@@ -37,7 +37,7 @@ namespace Tests.Freda2
 
         // Runs action while a timer answers the first modal form of type T (or the message box)
         // that opens.
-        static void WithModal<T>(Action<T> answer, Action action, string typeName = null) where T : Form
+        internal static void WithModal<T>(Action<T> answer, Action action, string typeName = null) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 200;
@@ -146,7 +146,7 @@ namespace Tests.Freda2
             Assert.Equal("alphaword", WordAt(Program.Book.position));
         }
 
-        static string FindLabelText(Form f)
+        internal static string FindLabelText(Form f)
         {
             FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
             return fi != null ? (string)fi.GetValue(f) : f.Text;

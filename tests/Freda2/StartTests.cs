@@ -1,5 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Freda2;
+using Ionic.Zip;
 using Xunit;
 using static Tests.Freda2.FredaTestHelper;
 
@@ -41,6 +46,45 @@ namespace Tests.Freda2
                 Program.Control.OpenBookURI(book);
                 WaitFor(() => !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() > 0 && !Program.Book.position.isInvalid);
             }
+        }
+
+        // A book file that is not there gives the empty book and the program's notice.
+        [Fact]
+        public void MissingBookGivesTheEmptyBookAndTheFailureNotice()
+        {
+            FredaTestHelper.Start();
+            Program.Control.OpenBookURI("file://" + Path.Combine(FredaTestHelper.ProgramFolder, "nosuch.epub"));
+            FieldInfo notice = typeof(FredaDisplay).GetField("_mErrorMsg", BindingFlags.Instance | BindingFlags.NonPublic);
+            WaitFor(() => (string)notice.GetValue(Program.Display) == "Failed to load book.");
+            Assert.True(Program.Book.noBook);
+        }
+
+        // An EPUB with no OPF in it fails on the book thread: the program's message shows once,
+        // then the program exits (its display, shown as Application.Run shows it, is closed) and
+        // the book thread ends.
+        [Fact]
+        public void BrokenBookShowsTheProgramsMessageOnceAndExits()
+        {
+            FredaTestHelper.Start();
+            Program.Display.Show();
+            string broken = Path.Combine(FredaTestHelper.ProgramFolder, "broken.epub");
+            using (ZipFile z = new ZipFile())
+            {
+                z.AddEntry("mimetype", "application/epub+zip");
+                z.Save(broken);
+            }
+            Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
+            List<string> messages = new List<string>();
+            CommandTests.WithModal<Form>(f => { messages.Add(CommandTests.FindLabelText(f)); f.Close(); },
+                () =>
+                {
+                    Program.Control.OpenBookURI("file://" + broken);
+                    WaitFor(() => !worker.IsAlive);
+                }, "MessageBox");
+            Assert.Equal(new string[] { "Sorry: Freda has encountered an unexpected problem and has to exit." }, messages);
+            Assert.True(Program.Display.IsDisposed);
+            string log = File.ReadAllText(Path.Combine(FredaTestHelper.ProgramFolder, "logfile.txt"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "Exit\\(\\) called"));
         }
     }
 }
