@@ -432,6 +432,9 @@ namespace PPC_InterfaceMonitor
             }
             else
             {
+                // Focus leaves the page first: during RemoveAt Mono moves it from a removed box
+                // to the tab control before the selected index is updated, which then throws.
+                this.tabTafficValues.Select();
                 this.tabTafficValues.TabPages.RemoveAt(this.tabTafficValues.TabPages.IndexOf(this.tbSpecialFunctions));
             }
 

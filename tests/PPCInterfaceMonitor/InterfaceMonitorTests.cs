@@ -254,6 +254,8 @@ namespace Tests.PPCInterfaceMonitor
             Assert.Equal(Graph.getJarY(), (int)Get<NumericUpDown>("sfNudJarY").Value);
             Assert.True(Graph.getJarY() > 1);
 
+            tabs.SelectedTab = Get<TabPage>("tbSpecialFunctions");
+            Get<NumericUpDown>("sfNudJarX").Focus();
             Handle("tSpecialFunctions_Tick", sf);
             Assert.DoesNotContain(Get<TabPage>("tbSpecialFunctions"), tabs.TabPages.Cast<TabPage>());
         }
