@@ -475,7 +475,7 @@ namespace PPC_InterfaceMonitor
 
         private void sfNudInterval_ValueChanged(object sender, EventArgs e)
         {
-            this.tiTUpdate.Interval = (int)this.sfNudInterval.Value;
+            this.tiTUpdate.Interval = ((int)this.sfNudInterval.Value) * 1000;
         }
 
 

@@ -241,8 +241,8 @@ namespace Tests.PPCInterfaceMonitor
             TabControl tabs = Get<TabControl>("tabTafficValues");
             Assert.Contains(Get<TabPage>("tbSpecialFunctions"), tabs.TabPages.Cast<TabPage>());
 
-            Get<NumericUpDown>("sfNudInterval").Value = 250;
-            Assert.Equal(250, Get<Timer>("tiTUpdate").Interval);
+            Get<NumericUpDown>("sfNudInterval").Value = 2;
+            Assert.Equal(2000, Get<Timer>("tiTUpdate").Interval);
             Get<NumericUpDown>("sfNudJarX").Value = 8;
             Assert.Equal(8, Graph.getJarX());
             Handle("sfBtReset_Click");
