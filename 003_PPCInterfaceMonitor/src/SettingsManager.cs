@@ -45,16 +45,15 @@ namespace PPC_InterfaceMonitor
         xSerializer.Serialize(stream, settings);
         stream.Close();
       }
-      catch (Exception ex)
+      catch (Exception)
       {
         if (stream != null)
         {
           stream.Close();
         }
 
-        // Unlike load, write failures propagate to the caller, so a failed save is never silently
-        // treated as success.
-        throw ex;
+        // Like load, a failed save returns false, which the caller reports.
+        return false;
       }
       return true;
     }

@@ -69,15 +69,14 @@ namespace PPC_InterfaceMonitor
                 serializer.Serialize(writer, _history);
                 writer.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (writer != null)
                 {
                     writer.Close();
                 } 
-                // Unlike load, a failed save is passed on to the caller after the file is closed,
-                // so true is the only value ever returned.
-                throw ex;
+                // Like load, a failed save closes the file and returns false to the caller.
+                return false;
             }
             return true;
         }

@@ -72,7 +72,7 @@ namespace Tests.PPCInterfaceMonitor
             Timer t = new Timer { Interval = 100 };
             t.Tick += (s, e) =>
             {
-                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
                 if (dialog == null || !dialog.Visible) return;
                 t.Stop();
                 act(dialog);
@@ -212,6 +212,13 @@ namespace Tests.PPCInterfaceMonitor
             Assert.Equal(traffic, History(Loopback).Traffic);
             Assert.Equal(1000, Get<SettingsManager>("settingsManager").getInterfaceSettings(Loopback).TrafficLimit);
             Assert.Equal(60, Get<SettingsManager>("settingsManager").getInterfaceSettings(Loopback).DurationLimit);
+
+            File.Delete(Path.Combine(dir, "Data.xml"));
+            Directory.CreateDirectory(Path.Combine(dir, "Data.xml"));
+            string message = null;
+            WhenShown<Form>(d => { message = Get<string>(d, "msgbox_text"); d.Close(); });
+            Handle("mainMenu_Exit");
+            Assert.Equal("Error saving settings to XML.", message);
         }
 
         [Fact]
