@@ -1149,7 +1149,7 @@ namespace PPC_InterfaceMonitor
 			// lbMMaxComplete
 			// 
 			this.lbMMaxComplete.BackColor = System.Drawing.Color.Transparent;
-			this.lbMMaxComplete.ContextMenu = this.contextMenuTraffic;
+			this.lbMMaxComplete.ContextMenu = this.contextMenuMax;
 			this.lbMMaxComplete.Font = new System.Drawing.Font("Times New Roman", 8F, System.Drawing.FontStyle.Regular);
 			this.lbMMaxComplete.Location = new System.Drawing.Point(56, 32);
 			this.lbMMaxComplete.Name = "lbMMaxComplete";

@@ -124,7 +124,7 @@ namespace Tests.PPCInterfaceMonitor
             Handle("muiResetTrafficCounter_Click");
             Tick();
             Assert.True(History(Loopback).Sent < 100000);
-            Handle("muiMaxReset_Click");
+            Get<Label>("lbMMaxComplete").ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "reset").PerformClick();
             Assert.Equal(0, Graph.getBits(TrafficGraph.specTraffic.maxComplete));
 
             MenuItem item = new MenuItem("pause");
