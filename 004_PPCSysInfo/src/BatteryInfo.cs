@@ -93,9 +93,9 @@ namespace PPC_SysInfo
             public byte Reserved1;
             public uint BatteryLifeTime;
             public uint BatteryFullLifeTime;
-            public byte BackupBatteryLifePercent;
-            public byte BackupBatteryFlag;
             public byte Reserved2;
+            public byte BackupBatteryFlag;
+            public byte BackupBatteryLifePercent;
             public byte Reserved3;
             public uint BackupBatteryLifeTime;
             public uint BackupBatteryFullLifeTime;

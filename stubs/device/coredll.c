@@ -23,7 +23,7 @@
 typedef struct {
 	uint8_t ACLineStatus, BatteryFlag, BatteryLifePercent, Reserved1;
 	uint32_t BatteryLifeTime, BatteryFullLifeTime;
-	uint8_t BackupBatteryLifePercent, BackupBatteryFlag, Reserved2, Reserved3;
+	uint8_t Reserved2, BackupBatteryFlag, BackupBatteryLifePercent, Reserved3;
 	uint32_t BackupBatteryLifeTime, BackupBatteryFullLifeTime;
 } SYSTEM_POWER_STATUS_EX;
 
