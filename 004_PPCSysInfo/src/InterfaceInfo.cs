@@ -832,8 +832,8 @@ namespace PPC_SysInfo {
 
         #region interfaces defs
         public enum Type_Constants {
-            CM_CONNTYPE_UNKNOWN = 0x01,
-            CM_CONNTYPE_CELLULAR = 0x02,
+            CM_CONNTYPE_UNKNOWN = 0x00,
+            CM_CONNTYPE_CELLULAR = 0x01,
             CM_CONNTYPE_NIC = 0x02,
             CM_CONNTYPE_BLUETOOTH = 0x03,
             CM_CONNTYPE_UNIMODEM = 0x04,

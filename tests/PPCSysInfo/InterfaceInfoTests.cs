@@ -32,6 +32,7 @@ namespace Tests.PPCSysInfo
             Assert.True(info.update());
             Assert.True(info.dwInOctets(lo) >= received + 8000);
             Assert.True(info.dwOutOctets(lo) >= sent + 8000);
+            Assert.Contains("dwType: 'CM_CONNTYPE_NIC'", info.getConnection("lo").ToString());
         }
 
         [Fact]
