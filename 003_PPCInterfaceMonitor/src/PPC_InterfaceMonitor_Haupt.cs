@@ -432,6 +432,9 @@ namespace PPC_InterfaceMonitor
             }
             else
             {
+                // Focus leaves the page first: during RemoveAt Mono moves it from a removed box
+                // to the tab control before the selected index is updated, which then throws.
+                this.tabTafficValues.Select();
                 this.tabTafficValues.TabPages.RemoveAt(this.tabTafficValues.TabPages.IndexOf(this.tbSpecialFunctions));
             }
 
@@ -472,7 +475,7 @@ namespace PPC_InterfaceMonitor
 
         private void sfNudInterval_ValueChanged(object sender, EventArgs e)
         {
-            this.tiTUpdate.Interval = (int)this.sfNudInterval.Value;
+            this.tiTUpdate.Interval = ((int)this.sfNudInterval.Value) * 1000;
         }
 
 
@@ -1146,7 +1149,7 @@ namespace PPC_InterfaceMonitor
 			// lbMMaxComplete
 			// 
 			this.lbMMaxComplete.BackColor = System.Drawing.Color.Transparent;
-			this.lbMMaxComplete.ContextMenu = this.contextMenuTraffic;
+			this.lbMMaxComplete.ContextMenu = this.contextMenuMax;
 			this.lbMMaxComplete.Font = new System.Drawing.Font("Times New Roman", 8F, System.Drawing.FontStyle.Regular);
 			this.lbMMaxComplete.Location = new System.Drawing.Point(56, 32);
 			this.lbMMaxComplete.Name = "lbMMaxComplete";

@@ -72,7 +72,7 @@ namespace Tests.PPCInterfaceMonitor
             Timer t = new Timer { Interval = 100 };
             t.Tick += (s, e) =>
             {
-                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
                 if (dialog == null || !dialog.Visible) return;
                 t.Stop();
                 act(dialog);
@@ -124,7 +124,7 @@ namespace Tests.PPCInterfaceMonitor
             Handle("muiResetTrafficCounter_Click");
             Tick();
             Assert.True(History(Loopback).Sent < 100000);
-            Handle("muiMaxReset_Click");
+            Get<Label>("lbMMaxComplete").ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "reset").PerformClick();
             Assert.Equal(0, Graph.getBits(TrafficGraph.specTraffic.maxComplete));
 
             MenuItem item = new MenuItem("pause");
@@ -212,6 +212,13 @@ namespace Tests.PPCInterfaceMonitor
             Assert.Equal(traffic, History(Loopback).Traffic);
             Assert.Equal(1000, Get<SettingsManager>("settingsManager").getInterfaceSettings(Loopback).TrafficLimit);
             Assert.Equal(60, Get<SettingsManager>("settingsManager").getInterfaceSettings(Loopback).DurationLimit);
+
+            File.Delete(Path.Combine(dir, "Data.xml"));
+            Directory.CreateDirectory(Path.Combine(dir, "Data.xml"));
+            string message = null;
+            WhenShown<Form>(d => { message = Get<string>(d, "msgbox_text"); d.Close(); });
+            Handle("mainMenu_Exit");
+            Assert.Equal("Error saving settings to XML.", message);
         }
 
         [Fact]
@@ -241,8 +248,8 @@ namespace Tests.PPCInterfaceMonitor
             TabControl tabs = Get<TabControl>("tabTafficValues");
             Assert.Contains(Get<TabPage>("tbSpecialFunctions"), tabs.TabPages.Cast<TabPage>());
 
-            Get<NumericUpDown>("sfNudInterval").Value = 250;
-            Assert.Equal(250, Get<Timer>("tiTUpdate").Interval);
+            Get<NumericUpDown>("sfNudInterval").Value = 2;
+            Assert.Equal(2000, Get<Timer>("tiTUpdate").Interval);
             Get<NumericUpDown>("sfNudJarX").Value = 8;
             Assert.Equal(8, Graph.getJarX());
             Handle("sfBtReset_Click");
@@ -254,6 +261,8 @@ namespace Tests.PPCInterfaceMonitor
             Assert.Equal(Graph.getJarY(), (int)Get<NumericUpDown>("sfNudJarY").Value);
             Assert.True(Graph.getJarY() > 1);
 
+            tabs.SelectedTab = Get<TabPage>("tbSpecialFunctions");
+            Get<NumericUpDown>("sfNudJarX").Focus();
             Handle("tSpecialFunctions_Tick", sf);
             Assert.DoesNotContain(Get<TabPage>("tbSpecialFunctions"), tabs.TabPages.Cast<TabPage>());
         }
