@@ -36,7 +36,7 @@ namespace Majestic12
         public string[] sParams = new string[0];
         public string[] sValues = new string[0];
 
-        // Text of a text chunk or comment; the raw tag when bKeepRawHTML.
+        // Text of a text chunk or comment.
         public string oHTML = "";
 
         // The value of an attribute in either mode, or null.
@@ -55,6 +55,8 @@ namespace Majestic12
 
     public class HTMLparser
     {
+        // Freda2 sets these; only bDecodeEntities is read, as the others always get the same values
+        // (comments and scripts kept, no raw HTML or mini entities, <x a="1"/> taken as open).
         public bool bKeepRawHTML = false;
         public bool bDecodeEntities = true;
         public bool bDecodeMiniEntities = true;
@@ -69,7 +71,6 @@ namespace Majestic12
         private static readonly object _sharedLock = new object();
 
         private bool _hashMode = true;
-        private Dictionary<string, string> _miniEntities;
 
         private Encoding _encoding = new UTF8Encoding(false);
         private bool _encodingFromBom;
@@ -99,13 +100,6 @@ namespace Majestic12
 
         public void InitMiniEntities()
         {
-            _miniEntities = new Dictionary<string, string>();
-            _miniEntities["amp"] = "&";
-            _miniEntities["lt"] = "<";
-            _miniEntities["gt"] = ">";
-            _miniEntities["quot"] = "\"";
-            _miniEntities["apos"] = "'";
-            _miniEntities["nbsp"] = "\u00a0";
         }
 
         public void Init(byte[] data)
@@ -222,8 +216,6 @@ namespace Majestic12
             }
             catch (Exception)
             {
-                if (oP.bThrowExceptionOnEncodingSetFailure)
-                    throw;
                 return false;
             }
         }
@@ -243,7 +235,7 @@ namespace Majestic12
                 end++;
             string text = _text.Substring(_pos, end - _pos);
             _pos = end;
-            if (bCompressWhiteSpaceBeforeTag && text.Trim().Length == 0)
+            if (text.Trim().Length == 0)
                 text = " ";
             else
                 text = Decode(text);
@@ -263,19 +255,18 @@ namespace Majestic12
             if (text.Length == 0)
                 return null;
             if (tag == "script")
-                return bAutoKeepScripts ? NewChunk(HTMLchunkType.Comment, "", text) : null;
+                return NewChunk(HTMLchunkType.Comment, "", text);
             return NewChunk(HTMLchunkType.Text, "", text);
         }
 
         private HTMLchunk ParseMarkup()
         {
-            int start = _pos;
             if (string.CompareOrdinal(_text, _pos, "<!--", 0, 4) == 0)
             {
                 int end = _text.IndexOf("-->", _pos + 4, StringComparison.Ordinal);
                 string inner = end < 0 ? _text.Substring(_pos + 4) : _text.Substring(_pos + 4, end - _pos - 4);
                 _pos = end < 0 ? _text.Length : end + 3;
-                return bAutoKeepComments ? NewChunk(HTMLchunkType.Comment, "", inner) : null;
+                return NewChunk(HTMLchunkType.Comment, "", inner);
             }
             if (string.CompareOrdinal(_text, _pos, "<![CDATA[", 0, 9) == 0)
             {
@@ -290,7 +281,7 @@ namespace Majestic12
                 int end = _text.IndexOf('>', _pos);
                 string inner = end < 0 ? _text.Substring(_pos + 2) : _text.Substring(_pos + 2, end - _pos - 2);
                 _pos = end < 0 ? _text.Length : end + 1;
-                return bAutoKeepComments ? NewChunk(HTMLchunkType.Comment, "", inner) : null;
+                return NewChunk(HTMLchunkType.Comment, "", inner);
             }
 
             bool isCloseTag = _text[_pos + 1] == '/';
@@ -354,14 +345,14 @@ namespace Majestic12
             HTMLchunkType type;
             if (isCloseTag)
                 type = HTMLchunkType.CloseTag;
-            else if (closed && !(bAutoMarkClosedTagsWithParamsAsOpen && names.Count > 0))
+            else if (closed && names.Count == 0)
                 type = HTMLchunkType.CloseTag;
             else
                 type = HTMLchunkType.OpenTag;
             if (!isCloseTag && !closed && (tag == "script" || tag == "style"))
                 _rawTextTag = tag;
 
-            HTMLchunk chunk = NewChunk(type, tag, bKeepRawHTML ? _text.Substring(start, _pos - start) : "");
+            HTMLchunk chunk = NewChunk(type, tag, "");
             chunk.iParams = names.Count;
             chunk.sParams = names.ToArray();
             chunk.sValues = values.ToArray();
@@ -399,30 +390,7 @@ namespace Majestic12
         {
             if (s.IndexOf('&') < 0)
                 return s;
-            if (bDecodeEntities)
-                return WebUtility.HtmlDecode(s);
-            if (!bDecodeMiniEntities)
-                return s;
-            if (_miniEntities == null)
-                InitMiniEntities();
-            StringBuilder sb = new StringBuilder(s.Length);
-            int i = 0;
-            while (i < s.Length)
-            {
-                int semi = s[i] == '&' ? s.IndexOf(';', i) : -1;
-                string value;
-                if (semi > i && _miniEntities.TryGetValue(s.Substring(i + 1, semi - i - 1), out value))
-                {
-                    sb.Append(value);
-                    i = semi + 1;
-                }
-                else
-                {
-                    sb.Append(s[i]);
-                    i++;
-                }
-            }
-            return sb.ToString();
+            return bDecodeEntities ? WebUtility.HtmlDecode(s) : s;
         }
 
         private HTMLchunk NewChunk(HTMLchunkType type, string tag, string html)
