@@ -99,81 +99,81 @@ namespace Freda2
 
         private void InitializeComponent()
         {
-            mainMenu1 = new MainMenu();
-            menuItemOK = new MenuItem();
-            menuItemCancel = new MenuItem();
-            labelName = new Label();
-            labelDocString = new Label();
-            labelColour = new Label();
-            trackBarRed = NewTrackBar("trackBarRed", 120, 0);
-            trackBarGreen = NewTrackBar("trackBarGreen", 160, 1);
-            trackBarBlue = NewTrackBar("trackBarBlue", 200, 2);
-            labelRed = NewLabel("labelRed", 120);
-            labelGreen = NewLabel("labelGreen", 160);
-            labelBlue = NewLabel("labelBlue", 200);
-            SuspendLayout();
+            this.mainMenu1 = new MainMenu();
+            this.menuItemOK = new MenuItem();
+            this.menuItemCancel = new MenuItem();
+            this.labelName = new Label();
+            this.labelDocString = new Label();
+            this.labelColour = new Label();
+            this.trackBarRed = NewTrackBar("trackBarRed", 120, 0);
+            this.trackBarGreen = NewTrackBar("trackBarGreen", 160, 1);
+            this.trackBarBlue = NewTrackBar("trackBarBlue", 200, 2);
+            this.labelRed = NewLabel("labelRed", 120);
+            this.labelGreen = NewLabel("labelGreen", 160);
+            this.labelBlue = NewLabel("labelBlue", 200);
+            this.SuspendLayout();
             //
             // mainMenu1
             //
-            mainMenu1.MenuItems.Add(menuItemOK);
-            mainMenu1.MenuItems.Add(menuItemCancel);
+            this.mainMenu1.MenuItems.Add(this.menuItemOK);
+            this.mainMenu1.MenuItems.Add(this.menuItemCancel);
             //
             // menuItemOK
             //
-            menuItemOK.Text = "OK";
-            menuItemOK.Click += new EventHandler(menuItemOK_Click);
+            this.menuItemOK.Text = "OK";
+            this.menuItemOK.Click += new EventHandler(this.menuItemOK_Click);
             //
             // menuItemCancel
             //
-            menuItemCancel.Text = "Cancel";
-            menuItemCancel.Click += new EventHandler(menuItemCancel_Click);
+            this.menuItemCancel.Text = "Cancel";
+            this.menuItemCancel.Click += new EventHandler(this.menuItemCancel_Click);
             //
             // labelName
             //
-            labelName.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelName.Font = new Font("Tahoma", 10F, FontStyle.Bold);
-            labelName.Location = new Point(4, 4);
-            labelName.Name = "labelName";
-            labelName.Size = new Size(232, 20);
+            this.labelName.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelName.Font = new Font("Tahoma", 10F, FontStyle.Bold);
+            this.labelName.Location = new Point(4, 4);
+            this.labelName.Name = "labelName";
+            this.labelName.Size = new Size(232, 20);
             //
             // labelDocString
             //
-            labelDocString.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelDocString.Location = new Point(4, 26);
-            labelDocString.Name = "labelDocString";
-            labelDocString.Size = new Size(232, 44);
+            this.labelDocString.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelDocString.Location = new Point(4, 26);
+            this.labelDocString.Name = "labelDocString";
+            this.labelDocString.Size = new Size(232, 44);
             //
             // labelColour
             //
-            labelColour.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelColour.BorderStyle = BorderStyle.FixedSingle;
-            labelColour.Location = new Point(4, 74);
-            labelColour.Name = "labelColour";
-            labelColour.Size = new Size(232, 40);
+            this.labelColour.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelColour.BorderStyle = BorderStyle.FixedSingle;
+            this.labelColour.Location = new Point(4, 74);
+            this.labelColour.Name = "labelColour";
+            this.labelColour.Size = new Size(232, 40);
             //
             // FormChooseColour
             //
-            AutoScaleDimensions = new SizeF(96F, 96F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            AutoScroll = true;
-            BackColor = Color.LightGray;
-            ClientSize = new Size(240, 268);
-            Controls.Add(labelName);
-            Controls.Add(labelDocString);
-            Controls.Add(labelColour);
-            Controls.Add(labelRed);
-            Controls.Add(trackBarRed);
-            Controls.Add(labelGreen);
-            Controls.Add(trackBarGreen);
-            Controls.Add(labelBlue);
-            Controls.Add(trackBarBlue);
-            Menu = mainMenu1;
-            Name = "FormChooseColour";
-            Text = "Freda";
-            Load += new EventHandler(FormChooseColour_Load);
-            Closed += new EventHandler(FormChooseColour_Closed);
-            Activated += new EventHandler(FormChooseColour_Activated);
-            ResumeLayout(false);
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.AutoScroll = true;
+            this.BackColor = Color.LightGray;
+            this.ClientSize = new Size(240, 268);
+            this.Controls.Add(this.labelName);
+            this.Controls.Add(this.labelDocString);
+            this.Controls.Add(this.labelColour);
+            this.Controls.Add(this.labelRed);
+            this.Controls.Add(this.trackBarRed);
+            this.Controls.Add(this.labelGreen);
+            this.Controls.Add(this.trackBarGreen);
+            this.Controls.Add(this.labelBlue);
+            this.Controls.Add(this.trackBarBlue);
+            this.Menu = this.mainMenu1;
+            this.Name = "FormChooseColour";
+            this.Text = "Freda";
+            this.Load += new EventHandler(this.FormChooseColour_Load);
+            this.Closed += new EventHandler(this.FormChooseColour_Closed);
+            this.Activated += new EventHandler(this.FormChooseColour_Activated);
+            this.ResumeLayout(false);
         }
 
         private MainMenu mainMenu1;

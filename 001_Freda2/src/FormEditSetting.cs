@@ -225,139 +225,139 @@ namespace Freda2
 
         private void InitializeComponent()
         {
-            mainMenu1 = new MainMenu();
-            menuItemOK = new MenuItem();
-            menuItemCancel = new MenuItem();
-            labelName = new Label();
-            labelDocString = new Label();
-            checkBoxValue = new CheckBox();
-            textBoxValue = new TextBox();
-            buttonMinus = new Button();
-            buttonPlus = new Button();
-            labelLimits = new Label();
-            comboBoxChoice = new ComboBox();
-            labelError = new Label();
-            SuspendLayout();
+            this.mainMenu1 = new MainMenu();
+            this.menuItemOK = new MenuItem();
+            this.menuItemCancel = new MenuItem();
+            this.labelName = new Label();
+            this.labelDocString = new Label();
+            this.checkBoxValue = new CheckBox();
+            this.textBoxValue = new TextBox();
+            this.buttonMinus = new Button();
+            this.buttonPlus = new Button();
+            this.labelLimits = new Label();
+            this.comboBoxChoice = new ComboBox();
+            this.labelError = new Label();
+            this.SuspendLayout();
             //
             // mainMenu1
             //
-            mainMenu1.MenuItems.Add(menuItemOK);
-            mainMenu1.MenuItems.Add(menuItemCancel);
+            this.mainMenu1.MenuItems.Add(this.menuItemOK);
+            this.mainMenu1.MenuItems.Add(this.menuItemCancel);
             //
             // menuItemOK
             //
-            menuItemOK.Text = "OK";
-            menuItemOK.Click += new EventHandler(menuItemOK_Click);
+            this.menuItemOK.Text = "OK";
+            this.menuItemOK.Click += new EventHandler(this.menuItemOK_Click);
             //
             // menuItemCancel
             //
-            menuItemCancel.Text = "Cancel";
-            menuItemCancel.Click += new EventHandler(menuItemCancel_Click);
+            this.menuItemCancel.Text = "Cancel";
+            this.menuItemCancel.Click += new EventHandler(this.menuItemCancel_Click);
             //
             // labelName
             //
-            labelName.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelName.Font = new Font("Tahoma", 10F, FontStyle.Bold);
-            labelName.Location = new Point(4, 4);
-            labelName.Name = "labelName";
-            labelName.Size = new Size(232, 20);
+            this.labelName.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelName.Font = new Font("Tahoma", 10F, FontStyle.Bold);
+            this.labelName.Location = new Point(4, 4);
+            this.labelName.Name = "labelName";
+            this.labelName.Size = new Size(232, 20);
             //
             // labelDocString
             //
-            labelDocString.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelDocString.Location = new Point(4, 26);
-            labelDocString.Name = "labelDocString";
-            labelDocString.Size = new Size(232, 50);
+            this.labelDocString.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelDocString.Location = new Point(4, 26);
+            this.labelDocString.Name = "labelDocString";
+            this.labelDocString.Size = new Size(232, 50);
             //
             // checkBoxValue
             //
-            checkBoxValue.Location = new Point(4, 82);
-            checkBoxValue.Name = "checkBoxValue";
-            checkBoxValue.Size = new Size(232, 30);
-            checkBoxValue.TabIndex = 0;
-            checkBoxValue.Text = "On";
-            checkBoxValue.Visible = false;
+            this.checkBoxValue.Location = new Point(4, 82);
+            this.checkBoxValue.Name = "checkBoxValue";
+            this.checkBoxValue.Size = new Size(232, 30);
+            this.checkBoxValue.TabIndex = 0;
+            this.checkBoxValue.Text = "On";
+            this.checkBoxValue.Visible = false;
             //
             // textBoxValue
             //
-            textBoxValue.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            textBoxValue.Font = new Font("Tahoma", 12F, FontStyle.Regular);
-            textBoxValue.Location = new Point(4, 82);
-            textBoxValue.Name = "textBoxValue";
-            textBoxValue.Size = new Size(232, 27);
-            textBoxValue.TabIndex = 0;
-            textBoxValue.Visible = false;
+            this.textBoxValue.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.textBoxValue.Font = new Font("Tahoma", 12F, FontStyle.Regular);
+            this.textBoxValue.Location = new Point(4, 82);
+            this.textBoxValue.Name = "textBoxValue";
+            this.textBoxValue.Size = new Size(232, 27);
+            this.textBoxValue.TabIndex = 0;
+            this.textBoxValue.Visible = false;
             //
             // buttonMinus
             //
-            buttonMinus.Location = new Point(130, 82);
-            buttonMinus.Name = "buttonMinus";
-            buttonMinus.Size = new Size(50, 27);
-            buttonMinus.TabIndex = 1;
-            buttonMinus.Text = "-";
-            buttonMinus.Visible = false;
-            buttonMinus.Click += new EventHandler(buttonMinus_Click);
+            this.buttonMinus.Location = new Point(130, 82);
+            this.buttonMinus.Name = "buttonMinus";
+            this.buttonMinus.Size = new Size(50, 27);
+            this.buttonMinus.TabIndex = 1;
+            this.buttonMinus.Text = "-";
+            this.buttonMinus.Visible = false;
+            this.buttonMinus.Click += new EventHandler(this.buttonMinus_Click);
             //
             // buttonPlus
             //
-            buttonPlus.Location = new Point(186, 82);
-            buttonPlus.Name = "buttonPlus";
-            buttonPlus.Size = new Size(50, 27);
-            buttonPlus.TabIndex = 2;
-            buttonPlus.Text = "+";
-            buttonPlus.Visible = false;
-            buttonPlus.Click += new EventHandler(buttonPlus_Click);
+            this.buttonPlus.Location = new Point(186, 82);
+            this.buttonPlus.Name = "buttonPlus";
+            this.buttonPlus.Size = new Size(50, 27);
+            this.buttonPlus.TabIndex = 2;
+            this.buttonPlus.Text = "+";
+            this.buttonPlus.Visible = false;
+            this.buttonPlus.Click += new EventHandler(this.buttonPlus_Click);
             //
             // labelLimits
             //
-            labelLimits.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelLimits.Location = new Point(4, 114);
-            labelLimits.Name = "labelLimits";
-            labelLimits.Size = new Size(232, 20);
-            labelLimits.Visible = false;
+            this.labelLimits.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelLimits.Location = new Point(4, 114);
+            this.labelLimits.Name = "labelLimits";
+            this.labelLimits.Size = new Size(232, 20);
+            this.labelLimits.Visible = false;
             //
             // comboBoxChoice
             //
-            comboBoxChoice.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            comboBoxChoice.DropDownStyle = ComboBoxStyle.DropDownList;
-            comboBoxChoice.Font = new Font("Tahoma", 12F, FontStyle.Regular);
-            comboBoxChoice.Location = new Point(4, 82);
-            comboBoxChoice.Name = "comboBoxChoice";
-            comboBoxChoice.Size = new Size(232, 27);
-            comboBoxChoice.TabIndex = 0;
-            comboBoxChoice.Visible = false;
+            this.comboBoxChoice.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.comboBoxChoice.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.comboBoxChoice.Font = new Font("Tahoma", 12F, FontStyle.Regular);
+            this.comboBoxChoice.Location = new Point(4, 82);
+            this.comboBoxChoice.Name = "comboBoxChoice";
+            this.comboBoxChoice.Size = new Size(232, 27);
+            this.comboBoxChoice.TabIndex = 0;
+            this.comboBoxChoice.Visible = false;
             //
             // labelError
             //
-            labelError.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            labelError.ForeColor = Color.DarkRed;
-            labelError.Location = new Point(4, 140);
-            labelError.Name = "labelError";
-            labelError.Size = new Size(232, 40);
+            this.labelError.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.labelError.ForeColor = Color.DarkRed;
+            this.labelError.Location = new Point(4, 140);
+            this.labelError.Name = "labelError";
+            this.labelError.Size = new Size(232, 40);
             //
             // FormEditSetting
             //
-            AutoScaleDimensions = new SizeF(96F, 96F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            AutoScroll = true;
-            BackColor = Color.LightGray;
-            ClientSize = new Size(240, 268);
-            Controls.Add(labelName);
-            Controls.Add(labelDocString);
-            Controls.Add(checkBoxValue);
-            Controls.Add(textBoxValue);
-            Controls.Add(buttonMinus);
-            Controls.Add(buttonPlus);
-            Controls.Add(labelLimits);
-            Controls.Add(comboBoxChoice);
-            Controls.Add(labelError);
-            Menu = mainMenu1;
-            Name = "FormEditSetting";
-            Text = "Freda";
-            Load += new EventHandler(FormEditSetting_Load);
-            Closed += new EventHandler(FormEditSetting_Closed);
-            Activated += new EventHandler(FormEditSetting_Activated);
-            ResumeLayout(false);
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.AutoScroll = true;
+            this.BackColor = Color.LightGray;
+            this.ClientSize = new Size(240, 268);
+            this.Controls.Add(this.labelName);
+            this.Controls.Add(this.labelDocString);
+            this.Controls.Add(this.checkBoxValue);
+            this.Controls.Add(this.textBoxValue);
+            this.Controls.Add(this.buttonMinus);
+            this.Controls.Add(this.buttonPlus);
+            this.Controls.Add(this.labelLimits);
+            this.Controls.Add(this.comboBoxChoice);
+            this.Controls.Add(this.labelError);
+            this.Menu = this.mainMenu1;
+            this.Name = "FormEditSetting";
+            this.Text = "Freda";
+            this.Load += new EventHandler(this.FormEditSetting_Load);
+            this.Closed += new EventHandler(this.FormEditSetting_Closed);
+            this.Activated += new EventHandler(this.FormEditSetting_Activated);
+            this.ResumeLayout(false);
         }
 
         private MainMenu mainMenu1;

@@ -10,24 +10,24 @@ namespace Freda2
     {
         private void InitializeComponent()
         {
-            SuspendLayout();
+            this.SuspendLayout();
             //
             // FormGreyScreen
             //
-            AutoScaleDimensions = new SizeF(96F, 96F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            BackColor = Color.Gray;
-            ClientSize = Screen.PrimaryScreen.Bounds.Size;
-            ControlBox = false;
-            FormBorderStyle = FormBorderStyle.None;
-            StartPosition = FormStartPosition.Manual;
-            Location = new Point(0, 0);
-            MinimizeBox = false;
-            Name = "FormGreyScreen";
-            ShowInTaskbar = false;
-            Text = "Freda";
-            WindowState = FormWindowState.Maximized;
-            ResumeLayout(false);
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.BackColor = Color.Gray;
+            this.ClientSize = Screen.PrimaryScreen.Bounds.Size;
+            this.ControlBox = false;
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Location = new Point(0, 0);
+            this.MinimizeBox = false;
+            this.Name = "FormGreyScreen";
+            this.ShowInTaskbar = false;
+            this.Text = "Freda";
+            this.WindowState = FormWindowState.Maximized;
+            this.ResumeLayout(false);
         }
 
         public FormGreyScreen()

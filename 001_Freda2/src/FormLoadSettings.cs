@@ -60,61 +60,61 @@ namespace Freda2
 
         private void InitializeComponent()
         {
-            mainMenu1 = new MainMenu();
-            menuItemLoad = new MenuItem();
-            menuItemCancel = new MenuItem();
-            label1 = new Label();
-            listBoxSettingsName = new ListBox();
-            SuspendLayout();
+            this.mainMenu1 = new MainMenu();
+            this.menuItemLoad = new MenuItem();
+            this.menuItemCancel = new MenuItem();
+            this.label1 = new Label();
+            this.listBoxSettingsName = new ListBox();
+            this.SuspendLayout();
             //
             // mainMenu1
             //
-            mainMenu1.MenuItems.Add(menuItemLoad);
-            mainMenu1.MenuItems.Add(menuItemCancel);
+            this.mainMenu1.MenuItems.Add(this.menuItemLoad);
+            this.mainMenu1.MenuItems.Add(this.menuItemCancel);
             //
             // menuItemLoad
             //
-            menuItemLoad.Text = "Load";
-            menuItemLoad.Click += new EventHandler(menuItemLoad_Click);
+            this.menuItemLoad.Text = "Load";
+            this.menuItemLoad.Click += new EventHandler(this.menuItemLoad_Click);
             //
             // menuItemCancel
             //
-            menuItemCancel.Text = "Cancel";
-            menuItemCancel.Click += new EventHandler(menuItemCancel_Click);
+            this.menuItemCancel.Text = "Cancel";
+            this.menuItemCancel.Click += new EventHandler(this.menuItemCancel_Click);
             //
             // label1
             //
-            label1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            label1.Location = new Point(3, 6);
-            label1.Name = "label1";
-            label1.Size = new Size(233, 31);
-            label1.Text = "Please select the preset to load";
+            this.label1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            this.label1.Location = new Point(3, 6);
+            this.label1.Name = "label1";
+            this.label1.Size = new Size(233, 31);
+            this.label1.Text = "Please select the preset to load";
             //
             // listBoxSettingsName
             //
-            listBoxSettingsName.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            listBoxSettingsName.Font = new Font("Tahoma", 12F, FontStyle.Regular);
-            listBoxSettingsName.Location = new Point(3, 40);
-            listBoxSettingsName.Name = "listBoxSettingsName";
-            listBoxSettingsName.Size = new Size(233, 225);
-            listBoxSettingsName.TabIndex = 0;
+            this.listBoxSettingsName.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.listBoxSettingsName.Font = new Font("Tahoma", 12F, FontStyle.Regular);
+            this.listBoxSettingsName.Location = new Point(3, 40);
+            this.listBoxSettingsName.Name = "listBoxSettingsName";
+            this.listBoxSettingsName.Size = new Size(233, 225);
+            this.listBoxSettingsName.TabIndex = 0;
             //
             // FormLoadSettings
             //
-            AutoScaleDimensions = new SizeF(96F, 96F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            AutoScroll = true;
-            BackColor = Color.LightGray;
-            ClientSize = new Size(240, 268);
-            Controls.Add(listBoxSettingsName);
-            Controls.Add(label1);
-            Menu = mainMenu1;
-            Name = "FormLoadSettings";
-            Text = "Freda";
-            Load += new EventHandler(FormLoadSettings_Load);
-            Closed += new EventHandler(FormLoadSettings_Closed);
-            Activated += new EventHandler(FormLoadSettings_Activated);
-            ResumeLayout(false);
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.AutoScroll = true;
+            this.BackColor = Color.LightGray;
+            this.ClientSize = new Size(240, 268);
+            this.Controls.Add(this.listBoxSettingsName);
+            this.Controls.Add(this.label1);
+            this.Menu = this.mainMenu1;
+            this.Name = "FormLoadSettings";
+            this.Text = "Freda";
+            this.Load += new EventHandler(this.FormLoadSettings_Load);
+            this.Closed += new EventHandler(this.FormLoadSettings_Closed);
+            this.Activated += new EventHandler(this.FormLoadSettings_Activated);
+            this.ResumeLayout(false);
         }
 
         private MainMenu mainMenu1;
