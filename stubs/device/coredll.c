@@ -4,10 +4,7 @@
  * ReleasePowerRequirement (hand out a handle and take it back), as the C# code declares them
  * (004_PPCSysInfo/src/BatteryInfo.cs, 002_ManillaCustomizer/src/Form1.cs,
  * 001_Freda2/src/FredaDisplay.cs). Strings come as UTF-8. */
-#define _GNU_SOURCE
 #include <dirent.h>
-#include <errno.h>
-#include <fcntl.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -16,7 +13,6 @@
 #include <unistd.h>
 
 #define ERROR_SUCCESS 0
-#define ERROR_INVALID_PARAMETER 87
 #define UNKNOWN_TIME 0xFFFFFFFF
 
 /* in the field order of SYSTEM_POWER_STATUS_EX in BatteryInfo.cs */
@@ -114,19 +110,15 @@ int GetSystemPowerStatusEx(SYSTEM_POWER_STATUS_EX *s, int fUpdate)
 	return 1;
 }
 
-typedef struct {
-	int32_t Process, Thread, ProcessID, ThreadID;
-} PROCESS_INFORMATION;
-
-/* Starts imageName with the words of cmdLine as its arguments and returns at once: nonzero
- * when it started, 0 when it doesn't exist or can't be run. */
+/* Starts imageName with the words of cmdLine as its arguments and returns at once: 0 when it
+ * doesn't exist, else 1. The program is a grandchild, so that no zombie is left behind. */
 int CreateProcess(const char *imageName, const char *cmdLine, void *pProcessAttributes,
                   void *pThreadAttributes, int bInheritsHandle, int dwCreationFlags,
-                  void *pEnvironment, void *pCurrentDir, uint8_t *bArray, PROCESS_INFORMATION *proc)
+                  void *pEnvironment, void *pCurrentDir, uint8_t *bArray, void *proc)
 {
 	char *line, *argv[64];
-	int argc = 0, pipefd[2], err = 0;
-	pid_t child, pid = 0;
+	int argc = 0;
+	pid_t child;
 	if (!imageName || access(imageName, F_OK) != 0)
 		return 0;
 	line = strdup(cmdLine ? cmdLine : "");
@@ -134,70 +126,25 @@ int CreateProcess(const char *imageName, const char *cmdLine, void *pProcessAttr
 	for (char *w = strtok(line, " \t"); w && argc < 63; w = strtok(NULL, " \t"))
 		argv[argc++] = w;
 	argv[argc] = NULL;
-	if (pipe2(pipefd, O_CLOEXEC) != 0) {
-		free(line);
-		return 0;
-	}
-	/* the started program is a grandchild, so that no zombie is left behind; through the
-	 * pipe the child tells its pid {0, pid} and the grandchild the error of exec {1, errno},
-	 * while a successful exec just closes the grandchild's end */
 	if ((child = fork()) == 0) {
-		int msg[2] = { 0, 0 };
-		if ((msg[1] = fork()) == 0) {
+		if (fork() == 0)
 			execv(imageName, argv);
-			msg[0] = 1;
-			msg[1] = errno;
-		}
-		if (write(pipefd[1], msg, sizeof msg) < 0)
-			_exit(127);
-		_exit(msg[0] ? 127 : 0);
+		_exit(0);
 	}
-	close(pipefd[1]);
 	free(line);
-	if (child > 0) {
-		int msg[2];
+	if (child > 0)
 		waitpid(child, NULL, 0);
-		while (read(pipefd[0], msg, sizeof msg) == sizeof msg)
-			if (msg[0])
-				err = msg[1];
-			else
-				pid = msg[1];
-	}
-	close(pipefd[0]);
-	if (err || pid <= 0)
-		return 0;
-	if (proc) {
-		proc->Process = proc->ProcessID = pid;
-		proc->Thread = proc->ThreadID = 0;
-	}
 	return 1;
 }
-
-/* the power requirements handed out and not yet taken back */
-struct requirement {
-	struct requirement *next;
-};
-static struct requirement *requirements;
 
 void *SetPowerRequirement(const char *device, int ceDevicePowerState, uint32_t deviceFlags,
                           void *systemState, uint64_t stateFlags)
 {
-	struct requirement *r;
-	if (!device || !(r = calloc(1, sizeof *r)))
-		return NULL;
-	r->next = requirements;
-	requirements = r;
-	return r;
+	return malloc(1);
 }
 
 uint32_t ReleasePowerRequirement(void *handle)
 {
-	struct requirement **p;
-	for (p = &requirements; *p; p = &(*p)->next)
-		if (*p == handle) {
-			*p = (*p)->next;
-			free(handle);
-			return ERROR_SUCCESS;
-		}
-	return ERROR_INVALID_PARAMETER;
+	free(handle);
+	return ERROR_SUCCESS;
 }
