@@ -24,7 +24,6 @@ namespace Freda2
         private MenuItem menuItemAddAll;
         private MenuItem menuItemMenu;
         private MenuItem menuItemOpen;
-        private MenuItem menuItemReload;
         private MenuItem menuItemCancel;
         public ComboBox comboBoxURI;
         public Button buttonGo;
@@ -185,7 +184,6 @@ namespace Freda2
             this.menuItemAddAll = new MenuItem();
             this.menuItemMenu = new MenuItem();
             this.menuItemOpen = new MenuItem();
-            this.menuItemReload = new MenuItem();
             this.menuItemCancel = new MenuItem();
             this.comboBoxURI = new ComboBox();
             this.buttonGo = new Button();
@@ -206,7 +204,6 @@ namespace Freda2
             // menuItemMenu
             // 
             this.menuItemMenu.MenuItems.Add(this.menuItemOpen);
-            this.menuItemMenu.MenuItems.Add(this.menuItemReload);
             this.menuItemMenu.MenuItems.Add(this.menuItemCancel);
             this.menuItemMenu.Text = "Menu";
             // 
@@ -214,11 +211,6 @@ namespace Freda2
             // 
             this.menuItemOpen.Text = "Open";
             this.menuItemOpen.Click += new EventHandler(this.menuItemOpen_Click);
-            // 
-            // menuItemReload
-            // 
-            this.menuItemReload.Text = "Reload";
-            this.menuItemReload.Click += new EventHandler(this.buttonGo_Click);
             // 
             // menuItemCancel
             // 
