@@ -147,8 +147,16 @@ namespace Tests.Freda2
         {
             FredaTestHelper.Start();
             string web = ServeWebPage("<html><body><p>Served from here.</p></body></html>");
-            Open("file://" + MakeEpub(web));
+            string uri = "file://" + MakeEpub(web);
+            Open(uri);
             Paint();
+
+            // the book is kept in the library and on the bookshelf under its EPUB identifier
+            Assert.Equal("sample-1", (string)Program.Control.GetSettingValue("bookname"));
+            Assert.Equal("sample-1", FredaLibrary.BookIdForURI(uri));
+            Assert.Equal(1, FredaLibrary.GetRowCount());
+            Assert.Equal("sample-1", Bookshelf.GetId(0));
+            Assert.Equal(1, Bookshelf.numEntries);
 
             // the style sheet's class rule reaches the words; the image and the contents are there
             Word loud = Program.Book.chapters[0].GetWord(Find(0, "Loud"));

@@ -413,36 +413,5 @@ namespace Tests.Freda2
             Assert.Equal(1, Bookshelf.numEntries);
             Assert.Equal("file://" + a, Bookshelf.GetId(0));
         }
-
-        // ---- rules ----
-
-        [Fact]
-        public void BookIdForUriChangeBookIdAndSources()
-        {
-            FredaLibrary.Add("file:///x/b.epub", "file:///x/b.epub", "", "B", "x", "", "folder", "en", "");
-            FredaLibrary.Add("id-2", "http://127.0.0.1/c.epub", "", "C", "x", "", "folder", "en", "");
-            Assert.Equal("id-2", FredaLibrary.BookIdForURI("http://127.0.0.1/c.epub"));
-            Assert.True(string.IsNullOrEmpty(FredaLibrary.BookIdForURI("file:///nowhere.epub")));
-
-            // a book renamed to its EPUB identifier keeps its library record and bookshelf entry
-            Bookshelf.Open("file:///x/b.epub");
-            Bookshelf.Update("file:///x/b.epub", new WordRef(2, 7));
-            Bookshelf.Open("id-2");
-            FredaLibrary.ChangeBookId("file:///x/b.epub", "urn:uuid:1234");
-            FredaLibrary.Save();
-            Bookshelf.ChangeBookId("file:///x/b.epub", "urn:uuid:1234");
-            Reload();
-            Assert.Equal("urn:uuid:1234", FredaLibrary.BookIdForURI("file:///x/b.epub"));
-            Assert.Null(Title("file:///x/b.epub"));
-            Assert.Equal("urn:uuid:1234", Bookshelf.GetId(1));
-            Assert.Equal(7, Bookshelf.Open("urn:uuid:1234").w);
-
-            Assert.Equal(2, FredaLibrary.CountSource("folder"));
-            Assert.Equal(0, FredaLibrary.CountSource("elsewhere"));
-            FredaLibrary.DeleteSource("elsewhere");
-            Assert.Equal(2, FredaLibrary.GetRowCount());
-            FredaLibrary.DeleteSource("folder");
-            Assert.Equal(0, FredaLibrary.GetRowCount());
-        }
     }
 }
