@@ -289,7 +289,12 @@ namespace Freda2
         // words sit on the bottom of their line. Markers (paragraph breaks, margins, direction
         // changes) have no box and are left out, unless withMarkers asks for them: then each gets
         // a box of no width at its start position, the height of its line.
-        private List<PlacedWord> PlaceWordsOnPage(Chapter chap, int pg, bool withMarkers = false)
+        private List<PlacedWord> PlaceWordsOnPage(Chapter chap, int pg)
+        {
+            return PlaceWordsOnPage(chap, pg, false);
+        }
+
+        private List<PlacedWord> PlaceWordsOnPage(Chapter chap, int pg, bool withMarkers)
         {
             int pageBorderWidth = (int)_mTargetSettings["pageborderwidth"].value;
             float linespacing = (float)_mTargetSettings["linespacing"].value;
@@ -489,7 +494,12 @@ namespace Freda2
         }
 
         // Runs use on the placed words of the page holding wr, if that page is ready now.
-        private void UsePage(WordRef wr, Action<Chapter, List<PlacedWord>> use, bool withMarkers = false)
+        private void UsePage(WordRef wr, Action<Chapter, List<PlacedWord>> use)
+        {
+            UsePage(wr, use, false);
+        }
+
+        private void UsePage(WordRef wr, Action<Chapter, List<PlacedWord>> use, bool withMarkers)
         {
             List<Chapter> chs = chapters;
             List<BookLock> locks = chapterLocks;
