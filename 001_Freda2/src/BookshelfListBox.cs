@@ -171,19 +171,18 @@ namespace Freda2
 
 			// TickCount starts at -1 in the constructor and is reset in OnMouseDown. When it or
 			// either last position is still unset, there is no previous sample, so velocity is
-			// zeroed rather than computed from a sentinel.
-			if (lastMouseMoveTicks <=0 || lastMouseMoveX == -1 || lastMouseMoveY == -1)
+			// zeroed rather than computed from a sentinel, as it is for a move in the same tick.
+			if (lastMouseMoveTicks <=0 || interval == 0 || lastMouseMoveX == -1 || lastMouseMoveY == -1)
 			{
 				xVelocity = 0;
 				yVelocity = 0;
 			}
 			else
 			{
-				// Velocity is pixels per 100 ms: the move delta divided by (100 / interval).
-				// Example: 20 px in 50 ms gives 20 / 2 = 10. An interval of 0 makes the divisor
-				// infinite, so the velocity becomes 0.
-				xVelocity = (float)(e.X-lastMouseMoveX) / ((float)100/interval);
-				yVelocity = (float)(e.Y-lastMouseMoveY) / ((float)100/interval);
+				// Velocity is pixels per 100 ms: the move delta times 100 / interval.
+				// Example: 20 px in 50 ms gives 20 * 100 / 50 = 40.
+				xVelocity = (float)(e.X-lastMouseMoveX) * 100 / interval;
+				yVelocity = (float)(e.Y-lastMouseMoveY) * 100 / interval;
 			}
 
 			lastMouseMoveY = e.Y;
@@ -201,15 +200,15 @@ namespace Freda2
 			float xVel;
 			float yVel;
 
-			if (lastMouseMoveTicks <=0 || lastMouseMoveX == -1 || lastMouseMoveY == -1)
+			if (lastMouseMoveTicks <=0 || interval == 0 || lastMouseMoveX == -1 || lastMouseMoveY == -1)
 			{
 				xVel = 0;
 				yVel = 0;
 			}
 			else
 			{
-				xVel = (float)(e.X-lastMouseMoveX) / ((float)100/interval);
-				yVel = (float)(e.Y-lastMouseMoveY) / ((float)100/interval);
+				xVel = (float)(e.X-lastMouseMoveX) * 100 / interval;
+				yVel = (float)(e.Y-lastMouseMoveY) * 100 / interval;
 			}
 
 			// The release sample replaces the last move velocity only when it is slower. A pause
@@ -423,7 +422,7 @@ namespace Freda2
 				vs.Value = index * ItemHeight;
 				this.Refresh();
 			}
-			else if (index >= (vs.Value + DrawCount) / ItemHeight)
+			else if (index >= vs.Value / ItemHeight + DrawCount)
 			{
 				// This scrolls so the row becomes the last fully shown row. Example: DrawCount 5,
 				// index 9, height 40 gives vs.Value = (9 - 5 + 1) * 40 = 200.

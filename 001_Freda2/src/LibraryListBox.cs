@@ -165,20 +165,19 @@ namespace Freda2
             }
             int elapsedTicks = System.Environment.TickCount - lastMouseMoveTicks;
 
-            // The first move after a press has no earlier sample to measure, and TickCount can be
-            // zero or negative, so no velocity is taken then.
-            if (lastMouseMoveTicks <= 0 || lastMouseMoveX == -1 || lastMouseMoveY == -1)
+            // The first move after a press has no earlier sample, TickCount can be zero or negative,
+            // and a move in the same tick as the last has no time to measure: no velocity then.
+            if (lastMouseMoveTicks <= 0 || elapsedTicks == 0 || lastMouseMoveX == -1 || lastMouseMoveY == -1)
             {
                 xVelocity = 0;
                 yVelocity = 0;
             }
             else
             {
-                // Velocity is the move scaled by the elapsed milliseconds over 100, so a 20 px
-                // move after 50 ms gives 20 / (100 / 50) = 10. Its sign follows the finger, not
-                // the scroll value.
-                xVelocity = (float)(e.X - lastMouseMoveX) / ((float)100 / (float)elapsedTicks);
-                yVelocity = (float)(e.Y - lastMouseMoveY) / ((float)100 / (float)elapsedTicks);
+                // Velocity is pixels per 100 ms, so a 20 px move after 50 ms gives
+                // 20 * 100 / 50 = 40. Its sign follows the finger, not the scroll value.
+                xVelocity = (float)(e.X - lastMouseMoveX) * 100 / (float)elapsedTicks;
+                yVelocity = (float)(e.Y - lastMouseMoveY) * 100 / (float)elapsedTicks;
             }
 
             lastMouseMoveY = e.Y;
@@ -374,7 +373,7 @@ namespace Freda2
                 vs.Value = index * ItemHeight;
                 Refresh();
             }
-            else if (index >= (vs.Value + DrawCount) / ItemHeight)
+            else if (index >= vs.Value / ItemHeight + DrawCount)
             {
                 vs.Value = (index - DrawCount + 1) * ItemHeight;
                 Refresh();
@@ -392,9 +391,7 @@ namespace Freda2
             switch (e.KeyCode)
             {
                 case System.Windows.Forms.Keys.Down:
-                    // Row bounds here are taken from the scroll range in pixels divided by the row
-                    // height.
-                    if (SelectedIndex < vs.Maximum / ItemHeight)
+                    if (SelectedIndex < NumRows - 1)
                     {
                         EnsureVisible(++SelectedIndex);
                         Refresh();

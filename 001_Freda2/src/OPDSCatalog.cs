@@ -59,8 +59,12 @@ namespace Freda2
                 // Only <name> elements nested inside <author> count as authors; this flag tracks
                 // that nesting across Read calls.
                 bool inAuthorElement = false;
-                while (reader.Read())
+                // ReadElementString leaves the reader on the node after the element, which the
+                // loop must then take as it is rather than read past.
+                bool onNextNode = false;
+                while (onNextNode || reader.Read())
                 {
+                    onNextNode = false;
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
@@ -79,6 +83,7 @@ namespace Freda2
                                     // A title with child elements makes ReadElementString throw,
                                     // so a placeholder is shown instead of losing the whole feed.
                                     title = reader.ReadElementString();
+                                    onNextNode = true;
                                 }
                                 catch(Exception)
                                 {
@@ -88,6 +93,7 @@ namespace Freda2
                             else if (item == null && reader.Name == "title")
                             {
                                 string t = reader.ReadElementString();
+                                onNextNode = true;
                                 if(catalogTitle == "")
                                 {
                                     catalogTitle = t;
@@ -98,6 +104,7 @@ namespace Freda2
                                 try
                                 {
                                     item.language = reader.ReadElementString();
+                                    onNextNode = true;
                                 }
                                 catch (Exception)
                                 {
@@ -109,6 +116,7 @@ namespace Freda2
                                 try
                                 {
                                     item.content = reader.ReadElementString();
+                                    onNextNode = true;
                                 }
                                 catch (Exception)
                                 {
@@ -120,6 +128,7 @@ namespace Freda2
                                 try
                                 {
                                     item.summary = reader.ReadElementString();
+                                    onNextNode = true;
                                 }
                                 catch (Exception)
                                 {
@@ -129,6 +138,7 @@ namespace Freda2
                             else if (item != null && reader.Name == "id")
                             {
                                 item.id = reader.ReadElementString();
+                                onNextNode = true;
                             }
                             else if (item != null && reader.Name == "link")
                             {
@@ -240,6 +250,7 @@ namespace Freda2
                                         {
                                             item.author = item.author + ", " + reader.ReadElementString();
                                         }
+                                        onNextNode = true;
                                     }
                                     catch (Exception)
                                     {

@@ -145,6 +145,25 @@ namespace Tests.Freda2
             Assert.Contains("Author: Bob", detail);
             Assert.Contains("Source: shelf two", detail);
 
+            // Down and Up step through the rows and stop at the last; Home goes back to the first
+            foreach (Keys k in new[] { Keys.Down, Keys.Down, Keys.Down, Keys.Up, Keys.Down, Keys.Down, Keys.Home })
+            {
+                int before = list.SelectedIndex;
+                FredaTestHelper.Call(list, "OnKeyDown", new KeyEventArgs(k));
+                Assert.Equal(k == Keys.Home ? 0 : Math.Min(2, before + (k == Keys.Down ? 1 : -1)), list.SelectedIndex);
+            }
+
+            // a slow drag (20 px in 200 ms) drifts on after the release by less than it was dragged
+            var vs = Get<VScrollBar>(list, "vs");
+            FredaTestHelper.Call(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 60, 0));
+            Thread.Sleep(200);
+            FredaTestHelper.Call(list, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 1, 10, 40, 0));
+            FredaTestHelper.Call(list, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 10, 40, 0));
+            Assert.Equal(20, vs.Value);
+            while (Get<System.Windows.Forms.Timer>(list, "driftTimer").Enabled)
+                FredaTestHelper.Call(list, "driftTimer_Tick", null, EventArgs.Empty);
+            Assert.InRange(vs.Value, 21, 39);
+
             var filter = Get<ComboBox>(f, "comboBoxFilter");
             var text = Get<ComboBox>(f, "comboBoxFilterText");
             filter.SelectedIndex = 0; // author, with suggestions
@@ -248,6 +267,7 @@ namespace Tests.Freda2
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             string baseUri = "http://127.0.0.1:" + port + "/";
+            // served as written: compact, with no line breaks between the elements
             var feeds = new Dictionary<string, string>
             {
                 { "/root.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Root</title>" +
@@ -266,7 +286,7 @@ namespace Tests.Freda2
                     while (true)
                     {
                         HttpListenerContext c = server.GetContext();
-                        byte[] body = Encoding.UTF8.GetBytes(feeds[c.Request.Url.AbsolutePath].Replace("><", ">\n<"));
+                        byte[] body = Encoding.UTF8.GetBytes(feeds[c.Request.Url.AbsolutePath]);
                         c.Response.ContentType = "application/atom+xml";
                         c.Response.OutputStream.Write(body, 0, body.Length);
                         c.Response.Close();
@@ -401,6 +421,9 @@ namespace Tests.Freda2
                 Assert.True(second.R > 200 && second.G < 60, "thumbnail drawn: " + second);
             }
             shelf.bookshelfListBox1.SelectedIndex = 1;
+            FredaTestHelper.Call(shelf.bookshelfListBox1, "OnKeyDown", new KeyEventArgs(Keys.Up));
+            Assert.Equal(0, shelf.bookshelfListBox1.SelectedIndex);
+            FredaTestHelper.Call(shelf.bookshelfListBox1, "OnKeyDown", new KeyEventArgs(Keys.Down));
             Call(shelf, "menuItemOpenBook_Click");
             Assert.Equal("file://" + a, shelf.bookId);
 
