@@ -826,10 +826,10 @@ namespace Freda2 {
                                 entry.subEntries.entries.Add(LoadFromNavPoint(oP, navPointId, navPointPlayOrder));
                             } catch {
                                 Program.LogMessage("Problem with nested navpoint in TOC data: id or playorder missing; no TOC entry will be created");
-                                // A bad nested navPoint replaces any sub-entries already collected
-                                // for this entry, and its own children are then read into this
-                                // entry's scope.
-                                entry.subEntries = new TableOfContents();
+                                // A bad nested navPoint is skipped; its own children are then read
+                                // into this entry's scope.
+                                if (entry.subEntries == null)
+                                    entry.subEntries = new TableOfContents();
                             }
 
                         } else if (oC.sTag.EndsWith("navlabel")) {

@@ -331,13 +331,13 @@ namespace Freda2 {
                                     wordAttribsEncountered.Add(found);
                                 }
                                 
-                                if (htmlStyleAttrib != null && htmlStyleAttrib.Contains(";")) {
+                                if (htmlStyleAttrib != null && htmlStyleAttrib.Contains(":")) {
                                     List<string> split = new List<string>();
                                     split.AddRange(htmlStyleAttrib.Split( ";".ToCharArray() ));
                                     foreach (string oneAttribValue in split) {
                                         if (oneAttribValue.Contains(":")) {
-                                            string name = oneAttribValue.Split(":".ToCharArray())[0];
-                                            string value = oneAttribValue.Split(":".ToCharArray())[1];
+                                            string name = oneAttribValue.Split(":".ToCharArray())[0].Trim();
+                                            string value = oneAttribValue.Split(":".ToCharArray())[1].Trim();
                                             wordAttribsEncountered.SetFromAttributeValue(name, value, null);
                                         }
                                     }
@@ -365,9 +365,9 @@ namespace Freda2 {
                                 if (chunk.sParams[i].Equals("dir"))
                                 {
                                     string val = chunk.sValues[i];
-                                    if (val == "LTR")
+                                    if (val.ToUpper() == "LTR")
                                         wordAttribsEncountered.direction = Word.Direction.LTR;
-                                    else if (val == "RTL")
+                                    else if (val.ToUpper() == "RTL")
                                         wordAttribsEncountered.direction = Word.Direction.RTL;
                                 }
                             }

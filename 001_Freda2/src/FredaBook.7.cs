@@ -558,10 +558,6 @@ namespace Freda2
                                     totalLineWidth += wordWidth;
                             }
                         }
-                        // Takes one gap back off for a gap the sum is assumed to have added. When
-                        // the last word already added none, the line ends up one space narrower
-                        // than counted.
-                        totalLineWidth -= spaceWidth;
                         // Halves (screen + indent - outdent - width). With 240 wide, no margins
                         // and a 100-wide line, the line starts at 70.
                         float currentPosition = screenWidth + marginIndent - marginOutdent - totalLineWidth;
@@ -657,13 +653,12 @@ namespace Freda2
                     if (printedRTLforThisBook == true)
                     {
                         // flip all the word positions
-                        float rhEdge = screenWidth - pageBorderWidth;
                         for (int wordCounter = l.firstWord; wordCounter < l.lastWord + 1; wordCounter++)
                         {
                             // Mirrors each word about the page: a word at x with width w moves to
-                            // rhEdge - (x + w). With screen 240, border 5 and a word at 5 of width
-                            // 40, it moves to 235 - 45 = 190.
-                            float newWordStart = rhEdge - (l.wordStartPosition[wordCounter - l.firstWord] + chapters[ch].wordSizes[wordCounter].Width);
+                            // screenWidth - (x + w). With screen 240 and a word at 5 of width 40,
+                            // it moves to 240 - 45 = 195.
+                            float newWordStart = screenWidth - (l.wordStartPosition[wordCounter - l.firstWord] + chapters[ch].wordSizes[wordCounter].Width);
                             l.wordStartPosition[wordCounter - l.firstWord] = newWordStart;
                         }
                     }

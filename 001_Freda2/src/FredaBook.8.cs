@@ -45,8 +45,8 @@ namespace Freda2
 			if(entity.ToString().CompareTo("#8242")==0) { return("′"); /* prime = minutes = feet,U+2032 ISOtech */}
 			if(entity.ToString().CompareTo("#8243")==0) { return("″"); /* double prime = seconds = inches,U+2033 ISOtech */}
 			if(entity.ToString().CompareTo("euro")==0) { return("€"); }
-			if(entity.ToString().CompareTo("#173")==0) { return(" "); /* soft hyphen = discretionary hyphen,U+00AD ISOnum */}
-			if(entity.ToString().CompareTo("nbsp")==0) { return(""); /* no-break space = non-breaking space,U+00A0 ISOnum */}
+			if(entity.ToString().CompareTo("#173")==0) { return(""); /* soft hyphen = discretionary hyphen,U+00AD ISOnum */}
+			if(entity.ToString().CompareTo("nbsp")==0) { return(" "); /* no-break space = non-breaking space,U+00A0 ISOnum */}
 			if(entity.ToString().CompareTo("#160")==0) { return(" "); /* no-break space = non-breaking space,U+00A0 ISOnum */}
 			if(entity.ToString().CompareTo("#161")==0) { return("¡"); /* inverted exclamation mark, U+00A1 ISOnum */}
 			if(entity.ToString().CompareTo("#162")==0) { return("¢"); /* cent sign,U+00A2 ISOnum */}

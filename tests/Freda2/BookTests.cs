@@ -71,7 +71,8 @@ namespace Tests.Freda2
         }
 
         // Two chapters: the first with a heading, a class made bold and centred by the style sheet,
-        // a link to the notes of the second and one to the web, an image and 600 words.
+        // a link to the notes of the second and one to the web, an image and 600 words. The first
+        // entry of the contents has a good sub-entry, then one without playOrder.
         static string MakeEpub(string webLink)
         {
             string path = Path.Combine(FredaTestHelper.ProgramFolder, "sample.epub");
@@ -95,8 +96,9 @@ namespace Tests.Freda2
                     + "<item id=\"ch1\" href=\"chap1.html\" media-type=\"application/xhtml+xml\"/><item id=\"ch2\" href=\"chap2.html\" media-type=\"application/xhtml+xml\"/></manifest>"
                     + "<spine toc=\"ncx\"><itemref idref=\"ch1\"/><itemref idref=\"ch2\"/></spine></package>");
                 z.AddEntry("OEBPS/toc.ncx", "<?xml version=\"1.0\" encoding=\"utf-8\"?><ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head></head><docTitle><text>Sample</text></docTitle><navMap>"
-                    + "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>Start</text></navLabel><content src=\"chap1.html\"/></navPoint>"
-                    + "<navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>Notes</text></navLabel><content src=\"chap2.html#notes\"/></navPoint></navMap></ncx>");
+                    + "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>Start</text></navLabel><content src=\"chap1.html\"/>"
+                    + "<navPoint id=\"n1a\" playOrder=\"2\"><navLabel><text>Loud</text></navLabel><content src=\"chap1.html\"/></navPoint><navPoint id=\"n1b\"><content src=\"chap1.html\"/></navPoint></navPoint>"
+                    + "<navPoint id=\"n2\" playOrder=\"3\"><navLabel><text>Notes</text></navLabel><content src=\"chap2.html#notes\"/></navPoint></navMap></ncx>");
                 z.AddEntry("OEBPS/style.css", "/* style */ @media print { p { color: red } } h1 { margin-bottom: 1em } .shout, .loud { font-weight: bold; text-align: center; }");
                 z.AddEntry("OEBPS/pic.png", png);
                 z.AddEntry("OEBPS/chap1.html", "<html><head><link rel=\"stylesheet\" type=\"text/css\" href=\"style.css\"/></head><body><h1>Chapter One</h1>"
@@ -156,6 +158,7 @@ namespace Tests.Freda2
             Assert.Equal(Word.Alignment.Center, loud.align);
             Assert.True(File.Exists(Program.Book.chapters[0].GetWord(FindImage(0)).s));
             Assert.Equal(2, Program.Book.toc.entries.Count);
+            Assert.Equal("Loud", Program.Book.toc.entries[0].subEntries.entries[0].text);
 
             // the page is drawn where GetWordAt finds the words: the link in the link colour
             WordRef link = new WordRef(0, Find(0, "notelink"));
@@ -170,6 +173,10 @@ namespace Tests.Freda2
                 Rectangle imageBox = Program.Book.GetWordCoordinates(new WordRef(0, FindImage(0)));
                 Assert.True(HasPixel(page, imageBox, Color.Orange), "image drawn in " + imageBox);
             }
+            // the centred line is as far from the right edge as from the left
+            int left = Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "Loud"))).Left;
+            int right = Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "words"))).Right;
+            Assert.InRange(left - ((int)Program.Control.GetSettingValue("screenwidth") - right), -1, 1);
             WordDetails wd = Program.Book.GetWordAt(box.X + box.Width / 2, box.Y + box.Height / 2);
             Assert.True(wd.isHref);
             Assert.Equal("chap2.html#notes", wd.associatedLabel);
@@ -292,10 +299,19 @@ namespace Tests.Freda2
         {
             FredaTestHelper.Start();
             string html = Path.Combine(FredaTestHelper.ProgramFolder, "page.html");
-            File.WriteAllText(html, "<html><body><h1>Plain Page</h1><p>Some <b>bold</b> text.</p></body></html>");
+            File.WriteAllText(html, "<html><body><h1>Plain Page</h1><p>Some <b>bold</b> text.</p><p style=\"font-weight: bold\">Heavy</p>"
+                + "<p style=\"font-style : italic;\">Slanted</p><p>Mr.&nbsp;Smith</p><p dir=\"rtl\">Right to left</p></body></html>");
             Open("file://" + html);
             Assert.Equal("Plain", TextAt(Program.Book.position));
             Assert.True(Program.Book.chapters[0].GetWord(3).bold);
+            // inline styles, a no-break space between two words, and a right-to-left paragraph
+            // mirrored within the page: its first word ends where a left-to-right line starts
+            Assert.True(Program.Book.chapters[0].GetWord(Find(0, "Heavy")).bold);
+            Assert.True(Program.Book.chapters[0].GetWord(Find(0, "Slanted")).italic);
+            Assert.Equal("Smith", TextAt(new WordRef(0, Find(0, "Mr.") + 1)));
+            int width = (int)Program.Control.GetSettingValue("screenwidth");
+            Assert.Equal(width - Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "Some"))).Left,
+                Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "Right"))).Right);
 
             string txt = Path.Combine(FredaTestHelper.ProgramFolder, "story.txt");
             File.WriteAllText(txt, "Once upon a time.\n\nThe end.\n");
