@@ -46,7 +46,7 @@ namespace Freda2
         {
             if (Visible)
             {
-                buttonLookUp.Enabled = (selectedWord != null);
+                buttonLookUp.Enabled = (selectedWord != null && !selectedWord.isImage);
                 buttonViewImage.Enabled = (selectedWord != null && selectedWord.isImage);
                 UpdateGoToLabel();
             }

@@ -287,6 +287,7 @@ namespace Tests.Freda2
             WordDetails wd = new WordDetails { text = image, isImage = true, wr = Program.Book.position };
             OpenShortcuts(wd);
             Assert.True(PanelButton("View image").Enabled);
+            Assert.False(PanelButton("Look up").Enabled);
             PanelButton("View image").PerformClick();
             WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
             Assert.Equal(image, File.ReadAllText(output).Trim());
