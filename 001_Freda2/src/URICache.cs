@@ -207,11 +207,9 @@ namespace Freda2
         /// <param name="localFileName">Local file to decrement reference count of.</param>
         public static void FinishWithFile(string localFileName)
         {
-            // This takes the bare cache file name, not the full path that GetLocalFile returns, so
-            // passing that result unchanged matches nothing.
             foreach (URICacheEntry e in _mEntries)
             {
-                if (e.cacheFileName == localFileName && e.refCount > 0) // If refcount is 0, DO NOT reduce it - an earlier reset will have done this already.
+                if (e.cacheFileName == Path.GetFileName(localFileName) && e.refCount > 0) // If refcount is 0, DO NOT reduce it - an earlier reset will have done this already.
                 {
                     e.refCount -= 1;
                     break;
@@ -363,9 +361,7 @@ namespace Freda2
             // Find the LRU item.
             for (int i = 0; i < _mEntries.Count; i++)
             {
-                // This scan does not check refCount, so an older entry that is still referenced
-                // can be chosen over the unreferenced starting point.
-                if (_mEntries[i].lastUsedTime < _mEntries[si].lastUsedTime)
+                if (_mEntries[i].refCount == 0 && _mEntries[i].lastUsedTime < _mEntries[si].lastUsedTime)
                 {
                     si = i;
                 }
