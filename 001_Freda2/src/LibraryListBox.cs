@@ -436,6 +436,14 @@ namespace Freda2
             base.OnKeyDown(e);
         }
 
+        // Up and Down are the list's own keys, not a move to the next control.
+        protected override bool IsInputKey(Keys keyData)
+        {
+            if (keyData == Keys.Up || keyData == Keys.Down)
+                return true;
+            return base.IsInputKey(keyData);
+        }
+
         protected int DrawCount
         {
             get
