@@ -51,6 +51,11 @@ namespace Tests.Freda2
             if (Program.Book == null) return;
             Program.SilenceErrorReporting = true;
             Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
+            // It is stopped where it waits (or found ended), not while it opens or writes a cache
+            // file: stopped there, it would leave the file open to the rest of this process.
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while ((worker.ThreadState & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) == 0 && DateTime.Now < end)
+                Thread.Sleep(10);
             worker.Abort();
             worker.Join(5000);
             Program.SilenceErrorReporting = false;
