@@ -50,7 +50,7 @@ namespace Tests.Freda2
         {
             if (Program.Book == null) return;
             Program.SilenceErrorReporting = true;
-            Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
+            Thread worker = BookThread();
             // It is stopped where it waits (or found ended), not while it opens or writes a cache
             // file: stopped there, it would leave the file open to the rest of this process.
             DateTime end = DateTime.Now.AddSeconds(60);
@@ -59,6 +59,11 @@ namespace Tests.Freda2
             worker.Abort();
             worker.Join(5000);
             Program.SilenceErrorReporting = false;
+        }
+
+        public static Thread BookThread()
+        {
+            return (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
         }
 
         // Waits for condition while the program's messages are handled, at most a minute.

@@ -73,7 +73,7 @@ namespace Tests.Freda2
                 z.AddEntry("mimetype", "application/epub+zip");
                 z.Save(broken);
             }
-            Thread worker = (Thread)typeof(FredaBook).GetField("_mWorkerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Book);
+            Thread worker = BookThread();
             List<string> messages = new List<string>();
             CommandTests.WithModal<Form>(f => { messages.Add(CommandTests.FindLabelText(f)); f.Close(); },
                 () =>
