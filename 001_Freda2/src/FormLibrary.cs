@@ -327,6 +327,7 @@ namespace Freda2
             {
                 RefreshRowsToDisplay();
             }
+            RefreshLabels();
 
             return;
         }

@@ -166,11 +166,16 @@ namespace Tests.Freda2
 
             var filter = Get<ComboBox>(f, "comboBoxFilter");
             var text = Get<ComboBox>(f, "comboBoxFilterText");
+            list.SelectedIndex = 0;
             filter.SelectedIndex = 0; // author, with suggestions
             Assert.Equal(new[] { "Alice", "Bob" }, text.Items.Cast<string>().ToArray());
             text.Text = "alice";
             Call(f, "timerStartSearching_Tick");
             Assert.Equal(new[] { 2, 0 }, list.RowsToDisplay.ToArray());
+            // the highlighted row is now another book: the details and the menu follow it
+            Assert.Contains("Title: Banana", Get<TextBox>(f, "textBoxBookDetail").Text);
+            Assert.Equal("Open 'Banana'", Get<MenuItem>(f, "menuItemOpenBook").Text);
+            Assert.Equal("Remove 'Banana'", Get<MenuItem>(f, "menuItemRemoveBook").Text);
             filter.SelectedIndex = 2; // source, with suggestions
             Assert.Equal(2, text.Items.Count);
             text.Text = "two";
