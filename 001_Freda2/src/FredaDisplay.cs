@@ -1091,7 +1091,7 @@ public class FredaDisplay : Form
     private void menuItemLookUp_Click(object sender, EventArgs e)
     {
         WordDetailsMenuItem item = (WordDetailsMenuItem)sender;
-        this.LaunchDictionary(item.wd.text);
+        this.LaunchDictionary(FredaBook.WordTextToSearchString(item.wd.text));
     }
 
     static public FormShortcuts frmShortcuts = null;

@@ -259,6 +259,11 @@ namespace Tests.Freda2
             WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
             Assert.Equal("alphaword", File.ReadAllText(output).Trim());
             Assert.Equal("alphaword", Clipboard.GetText());
+            // the word menu's Look up passes what its label names, without the full stop
+            File.Delete(output);
+            Call(Program.Display, "menuItemLookUp_Click", Item(WordOnPage("text.")), EventArgs.Empty);
+            WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
+            Assert.Equal("text", File.ReadAllText(output).Trim());
 
             File.Delete(output);
             Program.Control.ApplySetting("dictionarycommand", "(none)");
