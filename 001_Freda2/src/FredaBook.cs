@@ -559,13 +559,15 @@ namespace Freda2
             _mFoundWord = null;
             _mFoundStringLength = 0;
 
-            // Load any book-specific settings
+            // Load any book-specific settings. They are recorded as done with this book, so
+            // they do not count as a change that needs another load.
             string newSettingsFileName = Program.BookSettingsFileName(bookId);
             if (File.Exists(newSettingsFileName))
             {
                 Settings s = new Settings();
                 s.LoadFromFile(newSettingsFileName);
                 Program.Control.ApplySettings(s);
+                _mLoadBookSettingsLastDone.Import(s);
             }
             
             return true;

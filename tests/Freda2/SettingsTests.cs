@@ -286,12 +286,14 @@ namespace Tests.Freda2
                 When<FormManageSettings>(f =>
                 {
                     f.settings["linespacing"].value = 2.0f;
+                    f.settings["encoding"].value = Encoding.GetEncoding("iso-8859-1");
                     Call(f, "menuItemSave_Click");
                 }),
                 When<FormSaveSettings>(f =>
                 {
                     f.comboBoxPresetName.Text = "-Whenever this book is opened-";
                     f.checkBoxes[f.saveableSettingNames.IndexOf("linespacing")].Checked = true;
+                    f.checkBoxes[f.saveableSettingNames.IndexOf("encoding")].Checked = true;
                     Call(f, "menuItemOK_Click");
                 }),
                 When<FormManageSettings>(f => Call(f, "menuItemCancel_Click")));
@@ -299,13 +301,23 @@ namespace Tests.Freda2
             string bookId = (string)Program.Control.GetSettingValue("bookname");
             Settings inFile = new Settings();
             inFile.LoadFromFile(Program.BookSettingsFileName(bookId));
-            Assert.Equal(1, inFile.Count);
+            Assert.Equal(2, inFile.Count);
             Assert.Equal(1.0f, (float)Program.Control.GetSettingValue("linespacing"));
 
             Program.Control.UIAction(FredaControl.Command.CloseBook, null);
             WaitFor(() => Program.Book.noBook);
+            int loads = LoadBookRuns(bookId);
             Program.Control.OpenBook(bookId);
             WaitFor(() => (float)Program.Control.GetSettingValue("linespacing") == 2.0f);
+            // the book's own encoding, a setting that needs a new load, does not load it twice
+            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1);
+            Assert.Equal(loads + 1, LoadBookRuns(bookId));
+        }
+
+        static int LoadBookRuns(string bookId)
+        {
+            using (StreamReader r = new StreamReader(new FileStream(Path.Combine(ProgramFolder, "logfile.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return r.ReadToEnd().Split(new[] { "LoadBook: bookId='" + bookId + "'" }, StringSplitOptions.None).Length - 1;
         }
 
 
