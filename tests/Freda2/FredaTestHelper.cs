@@ -72,7 +72,8 @@ namespace Tests.Freda2
             DateTime end = DateTime.Now.AddSeconds(60);
             while (!condition())
             {
-                Xunit.Assert.True(DateTime.Now < end, "timed out (line " + line + ") at " + Program.Book.position.c + "," + Program.Book.position.w + " " + Program.Book.GetWordText(Program.Book.position) + " panel " + (FredaDisplay.frmShortcuts != null && FredaDisplay.frmShortcuts.Visible));
+                if (DateTime.Now >= end)
+                    Xunit.Assert.Fail("timed out (line " + line + ") at " + Program.Book.position.c + "," + Program.Book.position.w + " " + Program.Book.GetWordText(Program.Book.position) + " panel " + (FredaDisplay.frmShortcuts != null && FredaDisplay.frmShortcuts.Visible));
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(20);
             }
