@@ -413,6 +413,8 @@ namespace Freda2
 
         static public bool SilenceErrorReporting = false;
 
+        private delegate void ErrorInvoker(string context, Exception e, bool exitIfUndiagnosed);
+
         static public void HandleUnexpectedError(string context, Exception e)
         {
             HandleUnexpectedError(context, e, true);
@@ -424,7 +426,7 @@ namespace Freda2
             // the message box waits for the user and Exit ends the application's loop.
             if (Display != null && Display.InvokeRequired)
             {
-                Display.Invoke(new MethodInvoker(delegate { HandleUnexpectedError(context, e, exitIfUndiagnosed); }));
+                Display.Invoke(new ErrorInvoker(HandleUnexpectedError), context, e, exitIfUndiagnosed);
                 // Once the program has exited, this thread has nothing left to do.
                 if (Display.IsDisposed)
                 {
