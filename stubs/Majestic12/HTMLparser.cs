@@ -55,14 +55,16 @@ namespace Majestic12
 
     public class HTMLparser
     {
-        // Freda2 sets these; only bDecodeEntities is read, as the others always get the same values
-        // (comments and scripts kept, no raw HTML or mini entities, <x a="1"/> taken as open).
+        // Freda2 sets these. Only bDecodeEntities changes what this parser does; the others hold
+        // what it always does: no raw HTML, no mini entities, text between tags only, comments
+        // and scripts kept (as comments), blank text given as one space, <x a="1"/> taken as open,
+        // and no exception when a page's encoding can't be set.
         public bool bKeepRawHTML = false;
         public bool bDecodeEntities = true;
-        public bool bDecodeMiniEntities = true;
+        public bool bDecodeMiniEntities = false;
         public bool bAutoExtractBetweenTagsOnly = true;
-        public bool bAutoKeepComments = false;
-        public bool bAutoKeepScripts = false;
+        public bool bAutoKeepComments = true;
+        public bool bAutoKeepScripts = true;
         public bool bCompressWhiteSpaceBeforeTag = true;
         public bool bAutoMarkClosedTagsWithParamsAsOpen = true;
         public bool bThrowExceptionOnEncodingSetFailure = false;
