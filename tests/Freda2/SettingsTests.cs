@@ -304,8 +304,10 @@ namespace Tests.Freda2
             Assert.Equal(2, inFile.Count);
             Assert.Equal(1.0f, (float)Program.Control.GetSettingValue("linespacing"));
 
+            // the book thread takes the close (the empty book leaves no position) before the book
+            // opens again; a reopen before that finds the book loaded and loads nothing
             Program.Control.UIAction(FredaControl.Command.CloseBook, null);
-            WaitFor(() => Program.Book.noBook);
+            WaitFor(() => Program.Book.noBook && Program.Book.position.isInvalid);
             int loads = LoadBookRuns(bookId);
             Program.Control.OpenBook(bookId);
             WaitFor(() => (float)Program.Control.GetSettingValue("linespacing") == 2.0f);
