@@ -559,15 +559,14 @@ namespace Freda2
             _mFoundWord = null;
             _mFoundStringLength = 0;
 
-            // Load any book-specific settings. They are recorded as done with this book, so
-            // they do not count as a change that needs another load.
+            // Load any book-specific settings. One that changes how the book is read (such as its
+            // encoding) was not in force for this load, so the worker loads the book again with it.
             string newSettingsFileName = Program.BookSettingsFileName(bookId);
             if (File.Exists(newSettingsFileName))
             {
                 Settings s = new Settings();
                 s.LoadFromFile(newSettingsFileName);
                 Program.Control.ApplySettings(s);
-                _mLoadBookSettingsLastDone.Import(s);
             }
             
             return true;

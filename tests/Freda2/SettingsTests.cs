@@ -278,7 +278,7 @@ namespace Tests.Freda2
         {
             FredaTestHelper.Start();
             string book = Path.Combine(FredaTestHelper.ProgramFolder, "book.txt");
-            File.WriteAllText(book, "Some words in a book.\n\nAnd a second paragraph.\n");
+            File.WriteAllText(book, "Some caf\u00e9 words in a book.\n\nAnd a second paragraph.\n", Encoding.GetEncoding("iso-8859-1"));
             Program.Control.OpenBookURI("file://" + book);
             WaitFor(() => !Program.Book.noBook && !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1);
 
@@ -308,18 +308,11 @@ namespace Tests.Freda2
             // opens again; a reopen before that finds the book loaded and loads nothing
             Program.Control.UIAction(FredaControl.Command.CloseBook, null);
             WaitFor(() => Program.Book.noBook && Program.Book.position.isInvalid);
-            int loads = LoadBookRuns(bookId);
             Program.Control.OpenBook(bookId);
             WaitFor(() => (float)Program.Control.GetSettingValue("linespacing") == 2.0f);
-            // the book's own encoding, a setting that needs a new load, does not load it twice
-            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1);
-            Assert.Equal(loads + 1, LoadBookRuns(bookId));
-        }
-
-        static int LoadBookRuns(string bookId)
-        {
-            using (StreamReader r = new StreamReader(new FileStream(Path.Combine(ProgramFolder, "logfile.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                return r.ReadToEnd().Split(new[] { "LoadBook: bookId='" + bookId + "'" }, StringSplitOptions.None).Length - 1;
+            // the book's own encoding, not in force when the book began to load, is what it is read in
+            WaitFor(() => !Program.Book.bookIsLoading && Program.Book.NumPagesInBook() != -1
+                && Program.Book.GetWordText(new WordRef(0, 1)) == "caf\u00e9");
         }
 
 
