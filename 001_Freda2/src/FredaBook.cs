@@ -559,8 +559,9 @@ namespace Freda2
             _mFoundWord = null;
             _mFoundStringLength = 0;
 
-            // Load any book-specific settings. One that changes how the book is read (such as its
-            // encoding) was not in force for this load, so the worker loads the book again with it.
+            // Load any book-specific settings
+            // One that changes how the book is read (such as its encoding) was not in force for
+            // this load, so the worker loads the book again with it.
             string newSettingsFileName = Program.BookSettingsFileName(bookId);
             if (File.Exists(newSettingsFileName))
             {
