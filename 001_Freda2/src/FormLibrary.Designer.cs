@@ -100,6 +100,7 @@ namespace Freda2
 			// 
 			// comboBoxFilter
 			// 
+			this.comboBoxFilter.DropDownStyle = ComboBoxStyle.DropDownList;
 			this.comboBoxFilter.Font = new Font("Tahoma", 10F, FontStyle.Regular);
 			this.comboBoxFilter.Items.Add("Author contains");
 			this.comboBoxFilter.Items.Add("Title contains");
