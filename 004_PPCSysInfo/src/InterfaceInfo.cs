@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Net;
+using System.Net.NetworkInformation;
 
 namespace PPC_SysInfo {
     public class InterfaceInfo {
@@ -55,11 +56,11 @@ namespace PPC_SysInfo {
             /// Only the first dwPhysAddrLen bytes are used. A length above 8 would make Array.Copy
             /// throw.
             /// </summary>
-            public IPAddress BPhysAddr {
+            public PhysicalAddress BPhysAddr {
                 get {
                     byte[] addr = new byte[dwPhysAddrLen];
                     Array.Copy(bPhysAddr, addr, (int)dwPhysAddrLen);
-                    return new IPAddress(addr);
+                    return new PhysicalAddress(addr);
                 }
             }
             /// <summary>
@@ -487,7 +488,7 @@ namespace PPC_SysInfo {
         /// </summary>
         /// <param name="interfaceIndex">use index as retrieived from getInterfaceIndex(IF_Type)</param>
         /// <returns></returns>
-        public IPAddress bPhysAddr(long interfaceIndex)
+        public PhysicalAddress bPhysAddr(long interfaceIndex)
         {
             int tableIndex = getTableIndex((uint)interfaceIndex);
             if (tableIndex < pIfTable.dwNumEntries && tableIndex > -1)
