@@ -30,6 +30,15 @@ namespace Tests.PPCSysInfo
         }
 
         [Fact]
+        public void TheLoopbacksPhysicalAddressIsItsSixZeroBytes()
+        {
+            InterfaceInfo info = new InterfaceInfo();
+            int lo = info.getInterfaceIndex((uint)InterfaceInfo.IF_Type.IF_TYPE_SOFTWARE_LOOPBACK);
+            Assert.Equal(6, info.dwPhysAddrLen(lo));
+            Assert.Equal("000000000000", info.bPhysAddr(lo).ToString());
+        }
+
+        [Fact]
         public void AnIndexNotInTheTableGivesTheNotFoundValues()
         {
             InterfaceInfo info = new InterfaceInfo();
