@@ -17,7 +17,7 @@
 #define CM_CONNSUBTYPE_NIC_UNKNOWN 0
 #define CM_CONNSUBTYPE_NIC_ETHERNET 1
 #define CM_CONNSUBTYPE_NIC_WIFI 2
-#define CONNMGR_STATUS_CONNECTED 2
+#define CONNMGR_STATUS_CONNECTED 0x10
 /* dwParams: type, subtype, flags, description, adapter name, status, last connect time */
 #define PARAMS (0x1 | 0x2 | 0x10 | 0x40 | 0x80 | 0x100 | 0x200)
 
