@@ -27,6 +27,7 @@ namespace Tests.PPCSysInfo
             Assert.True(info.dwInOctets(lo) >= received + 8000);
             Assert.True(info.dwOutOctets(lo) >= sent + 8000);
             Assert.Contains("dwType: 'CM_CONNTYPE_NIC'", info.getConnection("lo").ToString());
+            Assert.Equal(InterfaceInfo.Status_Constants.CONNMGR_STATUS_CONNECTED, info.getConnectionState("lo"));
         }
 
         [Fact]
