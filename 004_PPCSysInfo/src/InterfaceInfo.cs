@@ -164,10 +164,13 @@ namespace PPC_SysInfo {
                 this.szAdapterName = Marshal.PtrToStringUni(old.pszAdapterName);
                 // A null address pointer, or bytes that IPAddress rejects with ArgumentException,
                 // both give IPAddress.None. As a result IPAddr is never null on a record built
-                // from native data.
+                // from native data. The pointer leads to the count of addresses and, at offset 8,
+                // the first one as a SOCKADDR_STORAGE: an IPv4 one (family 2) has its 4 bytes 4
+                // bytes in, an IPv6 one (family 23) its 16 bytes 8 bytes in.
                 if (!old.pIPAddr.Equals(IntPtr.Zero)) {
-                    byte[] ip = new byte[8];
-                    Marshal.Copy(old.pIPAddr, ip, 0, 8);
+                    bool v6 = Marshal.ReadInt16(old.pIPAddr, 8) == 23;
+                    byte[] ip = new byte[v6 ? 16 : 4];
+                    Marshal.Copy(new IntPtr(old.pIPAddr.ToInt64() + (v6 ? 16 : 12)), ip, 0, ip.Length);
                     try {
                         this.IPAddr = new IPAddress(ip);
                     }catch(ArgumentException) {
