@@ -190,10 +190,11 @@ namespace PPC_InterfaceMonitor {
 
         private void updateStatus() {
             if (interfaceIndex != -1 && !String.IsNullOrEmpty( interfaceName )) {
-                // Counts as active when any of these hold: the interface is not DOWN, the
+                // Counts as active when any of these hold: the interface is up, the
                 // connection state is Connected, the Bluetooth hardware is up, or a last
                 // connection time is known.
-                active = dwOperStatus( this.interfaceIndex ) != IF_OPER_STATUS.IF_OPER_STATUS_NON_OPERATIONAL ||
+                active = dwOperStatus( this.interfaceIndex ) == IF_OPER_STATUS.IF_OPER_STATUS_OPERATIONAL ||
+                         dwOperStatus( this.interfaceIndex ) == IF_OPER_STATUS.IF_OPER_STATUS_CONNECTED ||
                          getConnectionState( this.interfaceName ) == Status_Constants.CONNMGR_STATUS_CONNECTED ||
                         (interfaceName.Equals( BLUETOOTH, StringComparison.OrdinalIgnoreCase ) && getBthGetHardwareStatus() == BthStatus.HCI_HARDWARE_RUNNING) ||
                          !getLastConnectionTime.Equals( DateTime.MinValue );
