@@ -92,6 +92,8 @@ namespace PPC_InterfaceMonitor {
             for (i = 0; i < y / pitch + 1; i++) {
                 gr.DrawLine( px, 0, yStart + i * pitch - 1, x, yStart + i * pitch - 1 );
             }
+            px.Dispose();
+            gr.Dispose();
             return ret;
         }
 
@@ -253,7 +255,7 @@ namespace PPC_InterfaceMonitor {
                             x = (valueCount - currentIndex - 2) * jarX;
 
                             // Joins the last slot of the buffer to slot 0 where the ring wraps.
-                            objGraph.DrawLine( new Pen( colors[tg] ),
+                            objGraph.DrawLine( px,
                                   x, y - (Int32)dTraffic[valueCount - 1, tg] / jarY,
                                  (x + jarX), y - (Int32)dTraffic[0, tg] / jarY
                                  );
@@ -268,6 +270,7 @@ namespace PPC_InterfaceMonitor {
                                        x + index * jarX + jarX, y - (Int32)dTraffic[index + 1, tg] / jarY
                                        );
                             }
+                            px.Dispose();
                         }
                     }
                     backPosCounter = 0;
@@ -289,19 +292,21 @@ namespace PPC_InterfaceMonitor {
                 updateBackPosCounter();
                 for (Int32 i = 0; i < trafficGroups.Length; i++) {
                     if (trafficGroups[i]) {
+                        Pen px = new Pen( colors[i] );
                         // Connects the newest sample to the previous one, wrapping to the last
                         // slot when the index is 0.
                         if (currentIndex != 0) {
-                            objGraph.DrawLine( new Pen( colors[i] ),
+                            objGraph.DrawLine( px,
                                     x - jarX, y - (Int32)dTraffic[currentIndex - 1, i] / jarY,
                                     x, y - (Int32)dTraffic[currentIndex, i] / jarY
                                     );
                         } else {
-                            objGraph.DrawLine( new Pen( colors[i] ),
+                            objGraph.DrawLine( px,
                                         x - jarX, y - (Int32)dTraffic[valueCount - 1, i] / jarY,
                                         x, y - (Int32)dTraffic[0, i] / jarY
                                         );
                         }
+                        px.Dispose();
                     }
                 }
                 repaint = false;
@@ -319,7 +324,7 @@ namespace PPC_InterfaceMonitor {
             bitBackgroundGrid = new Bitmap( 5 * jarX + 1, y + 1 );
             objGraph = Graphics.FromImage( bitGraphClip );
             objGraph.Clear( colors[(Int32)graphObject.background] );
-            Graphics.FromImage( bitBackgroundGrid ).Clear( colors[(Int32)graphObject.background] );
+            using (Graphics gr = Graphics.FromImage( bitBackgroundGrid )) gr.Clear( colors[(Int32)graphObject.background] );
 
             bitGraphClip = drawGrid( ref bitGraphClip, 0, -1 );
             bitBackgroundGrid = drawGrid( ref bitBackgroundGrid, -1, -1 );
