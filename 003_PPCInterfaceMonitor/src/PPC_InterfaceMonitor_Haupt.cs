@@ -483,12 +483,14 @@ namespace PPC_InterfaceMonitor
         {
             PPC_InterfaceMonitor_Info inf = new PPC_InterfaceMonitor_Info();
             inf.ShowDialog();
+            inf.Dispose();
         }
 
         private void menuItem4_Click(object sender, EventArgs e)
         {
             PPC_InterfaceMonitor_Changelog chl = new PPC_InterfaceMonitor_Changelog();
             chl.ShowDialog();
+            chl.Dispose();
         }
 
         private void mainMenu_Exit(object sender, EventArgs e)
@@ -513,6 +515,7 @@ namespace PPC_InterfaceMonitor
             {
                 this.settingsManager.Settings = dialog.Settings;
             }
+            dialog.Dispose();
         }
 
         /// <summary>
