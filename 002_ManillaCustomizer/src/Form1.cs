@@ -163,6 +163,8 @@ namespace Manilla_Customizer
             String[] files = Directory.GetFiles(ItemLocationFolder, "*.jpg");
             // Rows in ItemData start at index 1, and row 0 is never filled. The array has 500
             // rows, so a folder can list at most 499 images.
+            // The rows of the previous category are cleared, so none is shown or applied for this one.
+            Array.Clear(ItemData, 0, ItemData.Length);
             ItemTotal = 1;
             string FileName;
             string DirName;
@@ -210,6 +212,8 @@ namespace Manilla_Customizer
         //  The main function that applies the item - Backup Files first, Remove old files and add the new one in.
         private void ItemApply(string ItemDescription)
         {
+            // A category with no images has no item to apply.
+            if (ItemMax == 0) return;
             //  Backup OLD Files:
             RemoveOldBackupFiles();
             BackupItem();

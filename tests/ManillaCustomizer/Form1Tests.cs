@@ -141,6 +141,21 @@ namespace Tests.ManillaCustomizer
         }
 
         [Fact]
+        public void ACategoryWithNoImagesShowsAndAppliesNoItem()
+        {
+            Directory.CreateDirectory(Path.Combine(app, "Icons"));
+            File.WriteAllText(Path.Combine(app, "ResetIcons.txt"), "");
+            File.WriteAllText(Path.Combine(app, "Backups", "Icons", "saved_manila"), "saved");
+            Call("ClockSelect_Click");
+            Call("IconsSelect_Click");
+            Assert.Equal("", Control<TextBox>("ItemNameText").Text);
+            Assert.Null(Control<PictureBox>("ItemImage").Image);
+            Call("ItemApplyButton_Click");
+            Assert.Empty(Directory.GetFiles(win));
+            Assert.True(File.Exists(Path.Combine(app, "Backups", "Icons", "saved_manila")));
+        }
+
+        [Fact]
         public void UndoRestoresEachCategoryFromItsBackup()
         {
             var handlers = new[] { "UndoClock_Click", "UndoIcons_Click", "UndoSlider_Click", "UndoTopCurtain_Click", "UndoBottomCurtain_Click", "UndoWallpaper_Click_1", "TouchFocusUndo_Click" };
