@@ -207,7 +207,10 @@ namespace Manilla_Customizer
             ItemNameText.Text = ItemData[ItemCurrent, 0];
             CurrentItemText.Text = System.Convert.ToString(ItemCurrent) + " of " + System.Convert.ToString(ItemMax);
             Graphics g = this.CreateGraphics();
+            Image OldImage = ItemImage.Image;
             ItemImage.Image = CreateBitmapFromFile(g, ItemData[ItemCurrent, 2]);
+            if (OldImage != null) OldImage.Dispose();
+            g.Dispose();
         }
         //  The main function that applies the item - Backup Files first, Remove old files and add the new one in.
         private void ItemApply(string ItemDescription)
@@ -549,6 +552,7 @@ namespace Manilla_Customizer
 
             //  This Base image is used to hide the file functions
             StartupImage.Image = CreateBitmapFromFile(g, Wallpaper);
+            g.Dispose();
             // The helper program is run at startup and again on exit.
             SwitchToday();
             StartupImage.BringToFront();
