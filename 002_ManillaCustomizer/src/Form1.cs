@@ -163,6 +163,8 @@ namespace Manilla_Customizer
             String[] files = Directory.GetFiles(ItemLocationFolder, "*.jpg");
             // Rows in ItemData start at index 1, and row 0 is never filled. The array has 500
             // rows, so a folder can list at most 499 images.
+            // The rows of the previous category are cleared, so none is shown or applied for this one.
+            Array.Clear(ItemData, 0, ItemData.Length);
             ItemTotal = 1;
             string FileName;
             string DirName;
@@ -205,11 +207,16 @@ namespace Manilla_Customizer
             ItemNameText.Text = ItemData[ItemCurrent, 0];
             CurrentItemText.Text = System.Convert.ToString(ItemCurrent) + " of " + System.Convert.ToString(ItemMax);
             Graphics g = this.CreateGraphics();
+            Image OldImage = ItemImage.Image;
             ItemImage.Image = CreateBitmapFromFile(g, ItemData[ItemCurrent, 2]);
+            if (OldImage != null) OldImage.Dispose();
+            g.Dispose();
         }
         //  The main function that applies the item - Backup Files first, Remove old files and add the new one in.
         private void ItemApply(string ItemDescription)
         {
+            // A category with no images has no item to apply.
+            if (ItemMax == 0) return;
             //  Backup OLD Files:
             RemoveOldBackupFiles();
             BackupItem();
@@ -545,6 +552,7 @@ namespace Manilla_Customizer
 
             //  This Base image is used to hide the file functions
             StartupImage.Image = CreateBitmapFromFile(g, Wallpaper);
+            g.Dispose();
             // The helper program is run at startup and again on exit.
             SwitchToday();
             StartupImage.BringToFront();
