@@ -417,6 +417,9 @@ namespace Freda2
 		/// <param name="index">index of the item to make visible</param>
 		public void EnsureVisible(int index)
 		{
+			// An index that is no row (End on an empty shelf) scrolls nothing.
+			if (index < 0 || index >= NumRows)
+				return;
 			if (index < vs.Value/ItemHeight)
 			{
 				vs.Value = index * ItemHeight;

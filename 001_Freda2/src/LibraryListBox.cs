@@ -368,6 +368,9 @@ namespace Freda2
         {
             // A row above the view is scrolled to the top. A row below it is scrolled so that it
             // becomes the last fully drawn row.
+            // An index that is no row (End on an empty list) scrolls nothing.
+            if (index < 0 || index >= NumRows)
+                return;
             if (index < vs.Value / ItemHeight)
             {
                 vs.Value = index * ItemHeight;

@@ -189,6 +189,12 @@ namespace Tests.Freda2
             text.Text = "bob";
             Call(f, "timerStartSearching_Tick");
             Assert.Equal(new[] { 1 }, list.RowsToDisplay.ToArray());
+            // on a list that the filter leaves empty, End and Home scroll nothing
+            text.Text = "nobody";
+            Call(f, "timerStartSearching_Tick");
+            Assert.Empty(list.RowsToDisplay);
+            FredaTestHelper.Call(list, "OnKeyDown", new KeyEventArgs(Keys.End));
+            FredaTestHelper.Call(list, "OnKeyDown", new KeyEventArgs(Keys.Home));
             f.Dispose();
         }
 
@@ -401,6 +407,12 @@ namespace Tests.Freda2
             }
             FredaLibrary.Add("file://" + a, "file://" + a, "file://" + cover, "A", "x", "", "s", "en", "");
             FredaLibrary.Add("file://" + b, "file://" + b, "", "B", "x", "", "s", "en", "");
+            using (var empty = new FormBookshelf(new Form()))
+            {
+                // on the empty shelf, End scrolls nothing
+                empty.Show();
+                FredaTestHelper.Call(empty.bookshelfListBox1, "OnKeyDown", new KeyEventArgs(Keys.End));
+            }
 
             // the library hands back the chosen book, which then opens
             var lib = new FormLibrary(new Form());
