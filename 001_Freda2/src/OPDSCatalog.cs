@@ -142,10 +142,9 @@ namespace Freda2
                             }
                             else if (item != null && reader.Name == "link")
                             {
-                                // Missing attributes come back as null. A link without a type
-                                // throws on Contains, which the outer catch turns into a failed
-                                // load.
-                                string type = reader.GetAttribute("type");
+                                // Missing attributes come back as null; a link without a type
+                                // counts as one with an empty type.
+                                string type = reader.GetAttribute("type") ?? "";
                                 string href = reader.GetAttribute("href");
                                 string relAttribute = reader.GetAttribute("rel");
                                 // An atom+xml link names a sub-catalogue. It is used only while no
@@ -186,7 +185,7 @@ namespace Freda2
                             }
                             else if (item == null && reader.Name == "link")
                             {
-                                string type = reader.GetAttribute("type");
+                                string type = reader.GetAttribute("type") ?? "";
                                 string href = reader.GetAttribute("href");
                                 string relAttribute = reader.GetAttribute("rel");
                                 string hrefTitle = reader.GetAttribute("title");

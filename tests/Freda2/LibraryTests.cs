@@ -278,13 +278,14 @@ namespace Tests.Freda2
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             string baseUri = "http://127.0.0.1:" + port + "/";
-            // served as written: compact, with no line breaks between the elements
+            // served as written: compact, with no line breaks between the elements, and links
+            // without a type (self, alternate) that are passed over
             var feeds = new Dictionary<string, string>
             {
                 { "/root.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Root</title>" +
                     "<entry><title>Novels</title><id>nav</id><link type='application/atom+xml;profile=opds-catalog' href='" + baseUri + "novels.xml'/></entry></feed>" },
-                { "/novels.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Novels</title>" +
-                    "<entry><title>First</title><id>urn:book:1</id><author><name>Ann</name></author><link type='application/epub+zip' rel='http://opds-spec.org/acquisition' href='first.epub'/></entry>" +
+                { "/novels.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Novels</title><link rel='self' href='novels.xml'/>" +
+                    "<entry><title>First</title><id>urn:book:1</id><author><name>Ann</name></author><link rel='alternate' href='first.html'/><link type='application/epub+zip' rel='http://opds-spec.org/acquisition' href='first.epub'/></entry>" +
                     "<entry><title>Second</title><id>urn:book:2</id><link type='application/epub+zip' rel='http://opds-spec.org/acquisition' href='second.epub'/></entry></feed>" },
             };
             var server = new HttpListener();
