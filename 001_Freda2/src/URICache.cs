@@ -144,6 +144,9 @@ namespace Freda2
                     string filename = basename + extension;
                     string localFileName = System.IO.Path.Combine(Program.URICacheFolder,filename);
 
+                    // The lock is let go for the transfer, so a caller asking with
+                    // DownloadBehaviour.No is not held up; only the book thread downloads.
+                    System.Threading.Monitor.Exit(_mLock);
                     try
                     {
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uriString);
@@ -179,6 +182,10 @@ namespace Freda2
                     {
                         // Just rethrow this exception.
                         throw e2;
+                    }
+                    finally
+                    {
+                        System.Threading.Monitor.Enter(_mLock);
                     }
 
                     // Make a cache entry to record the new file in!

@@ -344,6 +344,40 @@ namespace Tests.Freda2
         }
 
         [Fact]
+        public void ThumbnailLookupDoesNotWaitForABookDownload()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            string baseUri = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
+            l.Stop();
+            // the server sends the book only once let go (or after ten seconds)
+            var server = new HttpListener();
+            server.Prefixes.Add(baseUri);
+            server.Start();
+            var asked = new ManualResetEvent(false);
+            var letGo = new ManualResetEvent(false);
+            new Thread(delegate ()
+            {
+                HttpListenerContext c = server.GetContext();
+                asked.Set();
+                letGo.WaitOne(10000);
+                c.Response.OutputStream.Write(Encoding.ASCII.GetBytes("book"), 0, 4);
+                c.Response.Close();
+            }) { IsBackground = true }.Start();
+            string book = null;
+            var download = new Thread(delegate () { book = URICache.GetLocalFile(baseUri + "slow.epub", URICache.DownloadBehaviour.Immediate); });
+            download.Start();
+            Assert.True(asked.WaitOne(10000));
+            DateTime start = DateTime.Now;
+            Assert.Equal("", URICache.GetLocalFile(baseUri + "cover.png", URICache.DownloadBehaviour.No));
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(5), "waited for the download");
+            letGo.Set();
+            download.Join();
+            server.Stop();
+            Assert.Equal("book", File.ReadAllText(book));
+        }
+
+        [Fact]
         public void RemoveOneBookAndNothingWhenNoneIsSelected()
         {
             var f = new FormLibrary(new Form());
