@@ -198,7 +198,7 @@ namespace Freda2
                                     //global link
                                     if (href != null && href != "" && hrefTitle != null && hrefTitle != "")
                                     {
-                                        if (fileName.StartsWith("http://") && !href.StartsWith("http://"))
+                                        if (fileName.StartsWith("http") && !href.StartsWith("http"))
                                         {
                                             Uri newURI = new Uri(new Uri(fileName), href);
                                             href = newURI.ToString();
@@ -216,7 +216,7 @@ namespace Freda2
                                 else if (href != null && href != "" && href.EndsWith(".epub") &&
                                     hrefTitle != null && hrefTitle != "")
                                 {
-                                    if (fileName.StartsWith("http://") && !href.StartsWith("http://"))
+                                    if (fileName.StartsWith("http") && !href.StartsWith("http"))
                                     {
                                         Uri newURI = new Uri(new Uri(fileName), href);
                                         href = newURI.ToString();
