@@ -75,6 +75,7 @@ namespace Freda2
                             {
                                 item = new OPDSEntry();
                                 item.author = "";
+                                title = "";
                             }
                             else if (item != null && reader.Name == "title")
                             {
