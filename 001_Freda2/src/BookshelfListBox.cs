@@ -95,6 +95,8 @@ namespace Freda2
 
 		public void SetFont(string fontName)
 		{
+			if (titleFont != null) titleFont.Dispose();
+			if (authorFont != null) authorFont.Dispose();
 			titleFont = new System.Drawing.Font(fontName, 12, FontStyle.Bold);
 			authorFont = new System.Drawing.Font(fontName, 9, FontStyle.Italic);
 
@@ -650,6 +652,8 @@ namespace Freda2
 
 								factory.CreateImageFromFile(thumbnailPath, out image);
 								image.GetThumbnail((uint)imgRect.Width, (uint)imgRect.Height, out thumb);
+								// Only the thumbnail is kept; the full decoded image is released at once.
+								if (System.Runtime.InteropServices.Marshal.IsComObject(image)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(image);
 
 								IntPtr hdc1 = g.GetHdc();
 								RECT imgRectRECT = new RECT(imgRect);

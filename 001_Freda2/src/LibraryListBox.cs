@@ -87,6 +87,9 @@ namespace Freda2
 
         public void SetFont(string fontName)
         {
+            if (titleFont != null) titleFont.Dispose();
+            if (authorFont != null) authorFont.Dispose();
+            if (detailsFont != null) detailsFont.Dispose();
             titleFont = new System.Drawing.Font(fontName, 9, FontStyle.Bold);
             authorFont = new System.Drawing.Font(fontName, 6, FontStyle.Italic);
             detailsFont = new System.Drawing.Font(fontName, 6, FontStyle.Regular);
