@@ -95,6 +95,8 @@ namespace Freda2
 
 		public void SetFont(string fontName)
 		{
+			if (titleFont != null) titleFont.Dispose();
+			if (authorFont != null) authorFont.Dispose();
 			titleFont = new System.Drawing.Font(fontName, 12, FontStyle.Bold);
 			authorFont = new System.Drawing.Font(fontName, 9, FontStyle.Italic);
 
@@ -417,6 +419,9 @@ namespace Freda2
 		/// <param name="index">index of the item to make visible</param>
 		public void EnsureVisible(int index)
 		{
+			// An index that is no row (End on an empty shelf) scrolls nothing.
+			if (index < 0 || index >= NumRows)
+				return;
 			if (index < vs.Value/ItemHeight)
 			{
 				vs.Value = index * ItemHeight;
@@ -647,6 +652,8 @@ namespace Freda2
 
 								factory.CreateImageFromFile(thumbnailPath, out image);
 								image.GetThumbnail((uint)imgRect.Width, (uint)imgRect.Height, out thumb);
+								// Only the thumbnail is kept; the full decoded image is released at once.
+								if (System.Runtime.InteropServices.Marshal.IsComObject(image)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(image);
 
 								IntPtr hdc1 = g.GetHdc();
 								RECT imgRectRECT = new RECT(imgRect);

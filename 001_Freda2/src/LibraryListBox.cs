@@ -87,6 +87,9 @@ namespace Freda2
 
         public void SetFont(string fontName)
         {
+            if (titleFont != null) titleFont.Dispose();
+            if (authorFont != null) authorFont.Dispose();
+            if (detailsFont != null) detailsFont.Dispose();
             titleFont = new System.Drawing.Font(fontName, 9, FontStyle.Bold);
             authorFont = new System.Drawing.Font(fontName, 6, FontStyle.Italic);
             detailsFont = new System.Drawing.Font(fontName, 6, FontStyle.Regular);
@@ -368,6 +371,9 @@ namespace Freda2
         {
             // A row above the view is scrolled to the top. A row below it is scrolled so that it
             // becomes the last fully drawn row.
+            // An index that is no row (End on an empty list) scrolls nothing.
+            if (index < 0 || index >= NumRows)
+                return;
             if (index < vs.Value / ItemHeight)
             {
                 vs.Value = index * ItemHeight;

@@ -75,6 +75,7 @@ namespace Freda2
                             {
                                 item = new OPDSEntry();
                                 item.author = "";
+                                title = "";
                             }
                             else if (item != null && reader.Name == "title")
                             {
@@ -142,10 +143,9 @@ namespace Freda2
                             }
                             else if (item != null && reader.Name == "link")
                             {
-                                // Missing attributes come back as null. A link without a type
-                                // throws on Contains, which the outer catch turns into a failed
-                                // load.
-                                string type = reader.GetAttribute("type");
+                                // Missing attributes come back as null; a link without a type
+                                // counts as one with an empty type.
+                                string type = reader.GetAttribute("type") ?? "";
                                 string href = reader.GetAttribute("href");
                                 string relAttribute = reader.GetAttribute("rel");
                                 // An atom+xml link names a sub-catalogue. It is used only while no
@@ -186,7 +186,7 @@ namespace Freda2
                             }
                             else if (item == null && reader.Name == "link")
                             {
-                                string type = reader.GetAttribute("type");
+                                string type = reader.GetAttribute("type") ?? "";
                                 string href = reader.GetAttribute("href");
                                 string relAttribute = reader.GetAttribute("rel");
                                 string hrefTitle = reader.GetAttribute("title");
@@ -199,7 +199,7 @@ namespace Freda2
                                     //global link
                                     if (href != null && href != "" && hrefTitle != null && hrefTitle != "")
                                     {
-                                        if (fileName.StartsWith("http://") && !href.StartsWith("http://"))
+                                        if (fileName.StartsWith("http") && !href.StartsWith("http"))
                                         {
                                             Uri newURI = new Uri(new Uri(fileName), href);
                                             href = newURI.ToString();
@@ -217,7 +217,7 @@ namespace Freda2
                                 else if (href != null && href != "" && href.EndsWith(".epub") &&
                                     hrefTitle != null && hrefTitle != "")
                                 {
-                                    if (fileName.StartsWith("http://") && !href.StartsWith("http://"))
+                                    if (fileName.StartsWith("http") && !href.StartsWith("http"))
                                     {
                                         Uri newURI = new Uri(new Uri(fileName), href);
                                         href = newURI.ToString();

@@ -189,6 +189,12 @@ namespace Tests.Freda2
             text.Text = "bob";
             Call(f, "timerStartSearching_Tick");
             Assert.Equal(new[] { 1 }, list.RowsToDisplay.ToArray());
+            // on a list that the filter leaves empty, End and Home scroll nothing
+            text.Text = "nobody";
+            Call(f, "timerStartSearching_Tick");
+            Assert.Empty(list.RowsToDisplay);
+            FredaTestHelper.Call(list, "OnKeyDown", new KeyEventArgs(Keys.End));
+            FredaTestHelper.Call(list, "OnKeyDown", new KeyEventArgs(Keys.Home));
             f.Dispose();
         }
 
@@ -272,13 +278,14 @@ namespace Tests.Freda2
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             string baseUri = "http://127.0.0.1:" + port + "/";
-            // served as written: compact, with no line breaks between the elements
+            // served as written: compact, with no line breaks between the elements, and links
+            // without a type (self, alternate) that are passed over
             var feeds = new Dictionary<string, string>
             {
                 { "/root.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Root</title>" +
                     "<entry><title>Novels</title><id>nav</id><link type='application/atom+xml;profile=opds-catalog' href='" + baseUri + "novels.xml'/></entry></feed>" },
-                { "/novels.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Novels</title>" +
-                    "<entry><title>First</title><id>urn:book:1</id><author><name>Ann</name></author><link type='application/epub+zip' rel='http://opds-spec.org/acquisition' href='first.epub'/></entry>" +
+                { "/novels.xml", "<feed xmlns='http://www.w3.org/2005/Atom'><title>Novels</title><link rel='self' href='novels.xml'/>" +
+                    "<entry><title>First</title><id>urn:book:1</id><author><name>Ann</name></author><link rel='alternate' href='first.html'/><link type='application/epub+zip' rel='http://opds-spec.org/acquisition' href='first.epub'/></entry>" +
                     "<entry><title>Second</title><id>urn:book:2</id><link type='application/epub+zip' rel='http://opds-spec.org/acquisition' href='second.epub'/></entry></feed>" },
             };
             var server = new HttpListener();
@@ -334,6 +341,40 @@ namespace Tests.Freda2
             {
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void ThumbnailLookupDoesNotWaitForABookDownload()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            string baseUri = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
+            l.Stop();
+            // the server sends the book only once let go (or after ten seconds)
+            var server = new HttpListener();
+            server.Prefixes.Add(baseUri);
+            server.Start();
+            var asked = new ManualResetEvent(false);
+            var letGo = new ManualResetEvent(false);
+            new Thread(delegate ()
+            {
+                HttpListenerContext c = server.GetContext();
+                asked.Set();
+                letGo.WaitOne(10000);
+                c.Response.OutputStream.Write(Encoding.ASCII.GetBytes("book"), 0, 4);
+                c.Response.Close();
+            }) { IsBackground = true }.Start();
+            string book = null;
+            var download = new Thread(delegate () { book = URICache.GetLocalFile(baseUri + "slow.epub", URICache.DownloadBehaviour.Immediate); });
+            download.Start();
+            Assert.True(asked.WaitOne(10000));
+            DateTime start = DateTime.Now;
+            Assert.Equal("", URICache.GetLocalFile(baseUri + "cover.png", URICache.DownloadBehaviour.No));
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(5), "waited for the download");
+            letGo.Set();
+            download.Join();
+            server.Stop();
+            Assert.Equal("book", File.ReadAllText(book));
         }
 
         [Fact]
@@ -401,6 +442,12 @@ namespace Tests.Freda2
             }
             FredaLibrary.Add("file://" + a, "file://" + a, "file://" + cover, "A", "x", "", "s", "en", "");
             FredaLibrary.Add("file://" + b, "file://" + b, "", "B", "x", "", "s", "en", "");
+            using (var empty = new FormBookshelf(new Form()))
+            {
+                // on the empty shelf, End scrolls nothing
+                empty.Show();
+                FredaTestHelper.Call(empty.bookshelfListBox1, "OnKeyDown", new KeyEventArgs(Keys.End));
+            }
 
             // the library hands back the chosen book, which then opens
             var lib = new FormLibrary(new Form());
