@@ -96,11 +96,9 @@ namespace Freda2 {
                                             encoding = System.Text.Encoding.UTF8;
                                         else
                                             encoding = System.Text.Encoding.GetEncoding(encodingName);
-                                    } catch (PlatformNotSupportedException) {
+                                    } catch (Exception) {
                                         // An unsupported name falls back to the platform default
-                                        // rather than aborting the parse. Other exception types
-                                        // from GetEncoding are not caught here and end up in the
-                                        // outer handler, which rethrows.
+                                        // rather than aborting the parse.
                                         encoding = System.Text.Encoding.Default;
                                         Program.LogMessage("LoadOpfFromEpub, while reading OPF data, failed to set encoding: " + encodingName);
                                     }
@@ -750,7 +748,7 @@ namespace Freda2 {
                                             encoding = System.Text.Encoding.UTF8;
                                         else
                                             encoding = System.Text.Encoding.GetEncoding(encodingName);
-                                    } catch (PlatformNotSupportedException) {
+                                    } catch (Exception) {
                                         encoding = System.Text.Encoding.Default;
                                         Program.LogMessage("LoadNcxFromEpub, while reading TOC data, failed to set encoding: " + encodingName);
                                     }

@@ -566,7 +566,7 @@ namespace Freda2 {
                                                 enc = System.Text.Encoding.UTF8;
                                             else
                                                 enc = System.Text.Encoding.GetEncoding(sEncoding);
-                                          } catch (PlatformNotSupportedException) {
+                                          } catch (Exception) {
                                               enc = System.Text.Encoding.GetEncoding(0);
                                               Program.LogMessage("LoadEpubChapter failed to set encoding: " + sEncoding);
                                           }

@@ -321,6 +321,12 @@ namespace Tests.Freda2
             Assert.Equal(width - Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "Some"))).Left,
                 Program.Book.GetWordCoordinates(new WordRef(0, Find(0, "Right"))).Right);
 
+            // an XML declaration naming an encoding this runtime does not know is read in the default one
+            string odd = Path.Combine(FredaTestHelper.ProgramFolder, "odd.html");
+            File.WriteAllText(odd, "<?xml version=\"1.0\" encoding=\"x-unknown\"?><html><body><p>Odd page</p></body></html>");
+            WithModal<Form>(f => f.Close(), () => Open("file://" + odd), "MessageBox");
+            Assert.Equal("Odd", TextAt(Program.Book.position));
+
             string txt = Path.Combine(FredaTestHelper.ProgramFolder, "story.txt");
             File.WriteAllText(txt, "Once upon a time.\n\nThe end.\n");
             Open(new Uri(txt).AbsoluteUri);
