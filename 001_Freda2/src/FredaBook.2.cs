@@ -633,7 +633,7 @@ namespace Freda2 {
         }
 
         /// <summary>
-        /// Any read or parse error yields null, after logging. The stream is not closed here.
+        /// Any read or parse error yields null, after logging.
         /// </summary>
         private TableOfContents LoadNcxFromFile(string ncxFileName, string bookId, string bookURI) {
             try {
@@ -641,6 +641,7 @@ namespace Freda2 {
                 BinaryReader binReader = new BinaryReader(ncxFileStream);
                 long byteCount = new FileInfo(ncxFileName).Length;
                 byte[] ncxData = binReader.ReadBytes((int)byteCount);
+                binReader.Close();
                 return LoadNcxFromByteArray(bookId, bookURI, ncxData);
             } catch (Exception expt) {
                 Program.LogMessage("Problem loading TOC file '" + ncxFileName + "' for book " + bookId + " (" + bookURI + ")", expt);
@@ -659,7 +660,6 @@ namespace Freda2 {
                 byte[] ncxData = null;
                 long byteCount = 0;
 
-                // The ZipFile is not disposed here.
                 ZipFile zf = ZipFile.Read(localFile);
                 foreach (ZipEntry e in zf) {
                     string shortName = Path.GetFileName(e.FileName);
@@ -696,6 +696,7 @@ namespace Freda2 {
                         break;
                     }
                 }
+                zf.Dispose();
                 return LoadNcxFromByteArray(bookId, bookURI, ncxData);
             } catch (Exception expt) {
                 Program.LogMessage("Problem loading TOC from EPUB for book " + bookId + " (" + bookURI + ")", expt);

@@ -77,6 +77,7 @@ namespace Freda2
                         chapters[chapterNumber].chapterName + "' using the archive indexer; even using  a brute-force search.");
                     // The archive holds no entry by that name. The caller gets false and no text
                     // is handed to the page builder.
+                    archive.Dispose();
                     return false;
                 }
             }
@@ -125,6 +126,7 @@ namespace Freda2
                     }
                 }
             }
+            archive.Dispose();
             // Load the HTML chapter file into the FredaBook.chapters[chapterNumber] instance.
             return LoadHtmlChapterFromByteArray(chapterNumber, byteStreamDecompressed, bookId, true);
         }

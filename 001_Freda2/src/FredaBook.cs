@@ -604,6 +604,7 @@ namespace Freda2
                     break;
                 }
             }
+            z.Dispose();
 
             if (found)
             {
@@ -664,6 +665,7 @@ namespace Freda2
 
                 }
             }
+            z.Dispose();
         }
 
 
@@ -997,6 +999,7 @@ namespace Freda2
                     break;
                 }
             }
+            z.Dispose();
 
             
             // If the archive holds no OPF, buffer is still null when passed on.

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -136,6 +137,22 @@ namespace Tests.Freda2
             return "http://127.0.0.1:" + port + "/web.html";
         }
 
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] target, int size);
+
+        // How many times this process has the file open, from /proc/self/fd.
+        static int OpenCount(string file)
+        {
+            int n = 0;
+            byte[] target = new byte[4096];
+            foreach (string fd in Directory.GetFileSystemEntries("/proc/self/fd"))
+            {
+                int length = readlink(fd, target, target.Length);
+                if (length > 0 && Encoding.UTF8.GetString(target, 0, length) == file) n++;
+            }
+            return n;
+        }
+
         static bool HasPixel(Bitmap page, Rectangle box, Color c)
         {
             for (int x = Math.Max(0, box.Left); x < Math.Min(page.Width, box.Right); x++)
@@ -152,6 +169,9 @@ namespace Tests.Freda2
             string uri = "file://" + MakeEpub(web);
             Open(uri);
             Paint();
+            // a chapter read (again) from the book leaves the book closed
+            Call(Program.Book, "LoadEpubChapterFromArchive", 1, "sample-1");
+            Assert.Equal(0, OpenCount(uri.Substring(7)));
 
             // the book is kept in the library and on the bookshelf under its EPUB identifier
             Assert.Equal("sample-1", (string)Program.Control.GetSettingValue("bookname"));
