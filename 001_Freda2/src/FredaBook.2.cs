@@ -672,10 +672,8 @@ namespace Freda2 {
                             byte[] block;
                             while (true) {
                                 int n;
-                                // A fresh 2048-byte block is used for each read. Every block
-                                // except possibly the last holds a full 2048 bytes, otherwise the
-                                // index i*2048+j used when copying would be wrong. A short read in
-                                // the middle could break this.
+                                // A fresh 2048-byte block is used for each read, with the count
+                                // it holds, as a read may return fewer bytes before the end.
                                 block = new byte[2048];
                                 n = s.Read(block, 0, block.Length);
                                 if (n <= 0) break;
@@ -689,9 +687,10 @@ namespace Freda2 {
                                 Program.LogMessage("Warning: EPUB file " + bookURI + ":" +
                                                                 String.Format("The NCX Entry failed the CRC Check. (0x{0:X8}!=0x{1:X8})", s.Crc, e.Crc));
                             ncxData = new byte[byteCount];
+                            int offset = 0;
                             for (int i = 0; i < blocks.Count; i++)
                                 for (int j = 0; j < actualLength[i]; ++j)
-                                    ncxData[(i * 2048) + j] = blocks[i][j];
+                                    ncxData[offset++] = blocks[i][j];
                         }
                         break;
                     }

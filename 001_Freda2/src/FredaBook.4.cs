@@ -116,13 +116,14 @@ namespace Freda2
                 }
                 // The total of all reads gives the size. An empty entry gives a zero-length array.
                 byteStreamDecompressed = new byte[streamCrcLength];
+                int offset = 0;
                 for (int i = 0; i < bigStream.Count; i++)
                 {
                     for (int j = 0; j < bigStreamSize[i]; j++)
                     {
-                        // Chunk i starts at i * 2048, the buffer size used in the read loop. For
-                        // example, byte 5 of chunk 2 lands at offset 4101.
-                        byteStreamDecompressed[i * 2048 + j] = bigStream[i][j];
+                        // Each chunk follows the bytes of the chunks before it, as a read may
+                        // return fewer than 2048 bytes before the end of the entry.
+                        byteStreamDecompressed[offset++] = bigStream[i][j];
                     }
                 }
             }

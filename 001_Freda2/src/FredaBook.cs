@@ -987,11 +987,12 @@ namespace Freda2
 
                         // Copy the entire file into a contiguous buffer, so we can close the zipfile
                         buffer = new byte[fileSize];
+                        int offset = 0;
                         for (int j = 0; j < buffers.Count; j++)
                         {
                             for (int k = 0; k < sizes[j]; k++)
                             {
-                                buffer[j * BUFFER_SIZE + k] = buffers[j][k];
+                                buffer[offset++] = buffers[j][k];
                             }
                         }
                     }
