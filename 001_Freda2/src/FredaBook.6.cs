@@ -374,18 +374,21 @@ namespace Freda2
         errg.DrawString("ERROR", fixedFont, myBrush, 0, 0);
       }
       #endregion
-      if (!ReadyToMeasureChapter(ch))
+      if (!ReadyToMeasureChapter(ch)) {
+        g.Dispose();
         return false;
+      }
 
 
+      Font normalFont = null, boldFont = null, italicFont = null, largeFont = null;
       try
       {
         int dim = Math.Min((int)_mTargetSettings["screenwidth"].value, (int)_mTargetSettings["screenheight"].value);
 
-        Font normalFont = new Font((string) _mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
-        Font boldFont = new Font((string) _mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Bold);
-        Font italicFont = new Font((string) _mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Italic);
-        Font largeFont = new Font((string) _mTargetSettings["fontname"].value, 3+(int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
+        normalFont = new Font((string) _mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
+        boldFont = new Font((string) _mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Bold);
+        italicFont = new Font((string) _mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Italic);
+        largeFont = new Font((string) _mTargetSettings["fontname"].value, 3+(int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
 
         chapters[ch].wordSizes.Clear();
         List<SizeS> wordSizes = new List<SizeS>();
@@ -526,6 +529,14 @@ namespace Freda2
       {
         chapters[ch].wordSizes.Clear();
         throw e;
+      }
+      finally
+      {
+        g.Dispose();
+        if (normalFont != null) normalFont.Dispose();
+        if (boldFont != null) boldFont.Dispose();
+        if (italicFont != null) italicFont.Dispose();
+        if (largeFont != null) largeFont.Dispose();
       }
       return true;
     }

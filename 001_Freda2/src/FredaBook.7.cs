@@ -97,19 +97,21 @@ namespace Freda2
 
             if (!ReadyToPaginateChapter(ch))
             {
+                g.Dispose();
                 return false;
             }
 
+            Font font = null, boldfont = null, italicfont = null, largefont = null;
             try
             {
                 // copy from _mTargetSettings for thread safety
                 int usableScreen = Math.Min((int)_mTargetSettings["screenwidth"].value, (int)_mTargetSettings["screenheight"].value);
                 int screenWidth = (int)_mTargetSettings["screenwidth"].value;
                 int screenHeight = (int)_mTargetSettings["screenheight"].value;
-                Font font = new Font((String)_mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
-                Font boldfont = new Font((String)_mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Bold);
-                Font italicfont = new Font((String)_mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Italic);
-                Font largefont = new Font((string)_mTargetSettings["fontname"].value, 3 + (int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
+                font = new Font((String)_mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
+                boldfont = new Font((String)_mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Bold);
+                italicfont = new Font((String)_mTargetSettings["fontname"].value, (int)_mTargetSettings["fontsize"].value, FontStyle.Italic);
+                largefont = new Font((string)_mTargetSettings["fontname"].value, 3 + (int)_mTargetSettings["fontsize"].value, FontStyle.Regular);
                 bool forceIndentFirstLine = (bool)_mTargetSettings["forceindentfirstline"].value;
                 bool suppressConsecutiveBlankLines = (bool)_mTargetSettings["suppressconsecutiveblanklines"].value;
                 bool forceLineBreakAfterPara = (bool)_mTargetSettings["forcelinebreakafterpara"].value;
@@ -678,6 +680,14 @@ namespace Freda2
                     chapters[ch].pagesFirstLines.Clear();
                 // Rethrowing with "throw e" resets the stack trace to this line.
                 throw e;
+            }
+            finally
+            {
+                g.Dispose();
+                if (font != null) font.Dispose();
+                if (boldfont != null) boldfont.Dispose();
+                if (italicfont != null) italicfont.Dispose();
+                if (largefont != null) largefont.Dispose();
             }
 
             return true;
