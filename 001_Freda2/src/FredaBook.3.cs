@@ -793,6 +793,7 @@ namespace Freda2 {
         if (interruptBackgroundProcessing) {
           interruptBackgroundProcessing = false;
           chapters[ch].EmptyWords(ch); // free up any memory we've allocated
+          reader.Close();
           throw new InterruptRequestedException();
         }
 
