@@ -598,7 +598,7 @@ namespace Freda2 {
                                         string targetFile;
                                         // URLs are expected to be "/directory/file.html" or "../directory/file.html" or "http://website/directory/file.html" etc
                                         // .. means we need to calculate the relative path between the chapter file and target
-                                        if (hrefDecoded.StartsWith("/") || hrefDecoded.StartsWith("\\") || hrefDecoded.StartsWith("http://"))
+                                        if (hrefDecoded.StartsWith("/") || hrefDecoded.StartsWith("\\") || hrefDecoded.StartsWith("http://") || hrefDecoded.StartsWith("https://"))
                                         {
                                             targetFile = hrefDecoded.Replace(@"\", @"/");
                                         }

@@ -648,7 +648,7 @@ public class FredaDisplay : Form
 
     private void GestureTapHref(string label)
     {
-        if (label.StartsWith("http://") == true)
+        if (label.StartsWith("http://") == true || label.StartsWith("https://") == true)
         {
             Program.Control.OpenBookURI(label);
         }
