@@ -777,6 +777,8 @@ namespace Freda2
 
             chapters = new List<Chapter>();
             string tempFileName = URICache.GetLocalFile(bookURI, URICache.DownloadBehaviour.Immediate);
+            // A file that is missing or cannot be downloaded gives no chapters, as for an EPUB.
+            if (tempFileName == "") return null;
             Chapter c = new Chapter(bookURI, tempFileName, "0", 0);
             chapters.Add(c);
             if (interruptBackgroundProcessing)

@@ -346,6 +346,9 @@ namespace Tests.Freda2
             File.WriteAllText(odd, "<?xml version=\"1.0\" encoding=\"x-unknown\"?><html><body><p>Odd page</p></body></html>");
             WithModal<Form>(f => f.Close(), () => Open("file://" + odd), "MessageBox");
             Assert.Equal("Odd", TextAt(Program.Book.position));
+            // a page that is not there gives the empty book
+            Program.Control.OpenBookURI("file://" + Path.Combine(FredaTestHelper.ProgramFolder, "nosuch.html"));
+            WaitFor(() => Program.Book.noBook);
 
             string txt = Path.Combine(FredaTestHelper.ProgramFolder, "story.txt");
             File.WriteAllText(txt, "Once upon a time.\n\nThe end.\n");
