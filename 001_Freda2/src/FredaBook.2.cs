@@ -96,11 +96,9 @@ namespace Freda2 {
                                             encoding = System.Text.Encoding.UTF8;
                                         else
                                             encoding = System.Text.Encoding.GetEncoding(encodingName);
-                                    } catch (PlatformNotSupportedException) {
+                                    } catch (Exception) {
                                         // An unsupported name falls back to the platform default
-                                        // rather than aborting the parse. Other exception types
-                                        // from GetEncoding are not caught here and end up in the
-                                        // outer handler, which rethrows.
+                                        // rather than aborting the parse.
                                         encoding = System.Text.Encoding.Default;
                                         Program.LogMessage("LoadOpfFromEpub, while reading OPF data, failed to set encoding: " + encodingName);
                                     }
@@ -635,7 +633,7 @@ namespace Freda2 {
         }
 
         /// <summary>
-        /// Any read or parse error yields null, after logging. The stream is not closed here.
+        /// Any read or parse error yields null, after logging.
         /// </summary>
         private TableOfContents LoadNcxFromFile(string ncxFileName, string bookId, string bookURI) {
             try {
@@ -643,6 +641,7 @@ namespace Freda2 {
                 BinaryReader binReader = new BinaryReader(ncxFileStream);
                 long byteCount = new FileInfo(ncxFileName).Length;
                 byte[] ncxData = binReader.ReadBytes((int)byteCount);
+                binReader.Close();
                 return LoadNcxFromByteArray(bookId, bookURI, ncxData);
             } catch (Exception expt) {
                 Program.LogMessage("Problem loading TOC file '" + ncxFileName + "' for book " + bookId + " (" + bookURI + ")", expt);
@@ -661,7 +660,6 @@ namespace Freda2 {
                 byte[] ncxData = null;
                 long byteCount = 0;
 
-                // The ZipFile is not disposed here.
                 ZipFile zf = ZipFile.Read(localFile);
                 foreach (ZipEntry e in zf) {
                     string shortName = Path.GetFileName(e.FileName);
@@ -674,10 +672,8 @@ namespace Freda2 {
                             byte[] block;
                             while (true) {
                                 int n;
-                                // A fresh 2048-byte block is used for each read. Every block
-                                // except possibly the last holds a full 2048 bytes, otherwise the
-                                // index i*2048+j used when copying would be wrong. A short read in
-                                // the middle could break this.
+                                // A fresh 2048-byte block is used for each read, with the count
+                                // it holds, as a read may return fewer bytes before the end.
                                 block = new byte[2048];
                                 n = s.Read(block, 0, block.Length);
                                 if (n <= 0) break;
@@ -691,13 +687,15 @@ namespace Freda2 {
                                 Program.LogMessage("Warning: EPUB file " + bookURI + ":" +
                                                                 String.Format("The NCX Entry failed the CRC Check. (0x{0:X8}!=0x{1:X8})", s.Crc, e.Crc));
                             ncxData = new byte[byteCount];
+                            int offset = 0;
                             for (int i = 0; i < blocks.Count; i++)
                                 for (int j = 0; j < actualLength[i]; ++j)
-                                    ncxData[(i * 2048) + j] = blocks[i][j];
+                                    ncxData[offset++] = blocks[i][j];
                         }
                         break;
                     }
                 }
+                zf.Dispose();
                 return LoadNcxFromByteArray(bookId, bookURI, ncxData);
             } catch (Exception expt) {
                 Program.LogMessage("Problem loading TOC from EPUB for book " + bookId + " (" + bookURI + ")", expt);
@@ -750,7 +748,7 @@ namespace Freda2 {
                                             encoding = System.Text.Encoding.UTF8;
                                         else
                                             encoding = System.Text.Encoding.GetEncoding(encodingName);
-                                    } catch (PlatformNotSupportedException) {
+                                    } catch (Exception) {
                                         encoding = System.Text.Encoding.Default;
                                         Program.LogMessage("LoadNcxFromEpub, while reading TOC data, failed to set encoding: " + encodingName);
                                     }

@@ -604,6 +604,7 @@ namespace Freda2
                     break;
                 }
             }
+            z.Dispose();
 
             if (found)
             {
@@ -664,6 +665,7 @@ namespace Freda2
 
                 }
             }
+            z.Dispose();
         }
 
 
@@ -775,6 +777,8 @@ namespace Freda2
 
             chapters = new List<Chapter>();
             string tempFileName = URICache.GetLocalFile(bookURI, URICache.DownloadBehaviour.Immediate);
+            // A file that is missing or cannot be downloaded gives no chapters, as for an EPUB.
+            if (tempFileName == "") return null;
             Chapter c = new Chapter(bookURI, tempFileName, "0", 0);
             chapters.Add(c);
             if (interruptBackgroundProcessing)
@@ -985,11 +989,12 @@ namespace Freda2
 
                         // Copy the entire file into a contiguous buffer, so we can close the zipfile
                         buffer = new byte[fileSize];
+                        int offset = 0;
                         for (int j = 0; j < buffers.Count; j++)
                         {
                             for (int k = 0; k < sizes[j]; k++)
                             {
-                                buffer[j * BUFFER_SIZE + k] = buffers[j][k];
+                                buffer[offset++] = buffers[j][k];
                             }
                         }
                     }
@@ -997,6 +1002,7 @@ namespace Freda2
                     break;
                 }
             }
+            z.Dispose();
 
             
             // If the archive holds no OPF, buffer is still null when passed on.
