@@ -2943,7 +2943,15 @@ public class FredaDisplay : Form
     {
         // The program to open a file of a given type is determined by the desktop's file
         // associations, through xdg-open.
-        Process.Start("xdg-open", "\"" + imageFileName + "\"");
+        try
+        {
+            Process.Start("xdg-open", "\"" + imageFileName + "\"");
+        }
+        catch (Exception ex)
+        {
+            Program.LogMessage("Exception when launching image viewer for " + imageFileName + ":", ex);
+            Program.Display.ShowMessageBox("Problem launching image viewer. Tap OK to continue.");
+        }
     }
 
     //

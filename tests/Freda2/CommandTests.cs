@@ -296,6 +296,19 @@ namespace Tests.Freda2
             PanelButton("View image").PerformClick();
             WaitFor(() => File.Exists(output) && File.ReadAllText(output).Trim() != "");
             Assert.Equal(image, File.ReadAllText(output).Trim());
+
+            // with no viewer on the machine, the program says so and goes on
+            string path = Environment.GetEnvironmentVariable("PATH");
+            string message = null;
+            try
+            {
+                Environment.SetEnvironmentVariable("PATH", FredaTestHelper.TempFolder);
+                OpenShortcuts(wd);
+                WithModal<Form>(f => { message = FindLabelText(f); f.Close(); }, () => PanelButton("View image").PerformClick(), "MessageBox");
+            }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+            Assert.StartsWith("Problem launching image viewer", message);
+            Assert.False(FredaDisplay.frmShortcuts.IsDisposed);
         }
 
         static void Key(Keys k)
