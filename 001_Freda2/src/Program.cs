@@ -435,8 +435,8 @@ namespace Freda2
                 return;
             }
             // SilenceErrorReporting guards against re-entry. A second error raised while this one
-            // is being handled, for instance from CloseBook, does nothing inside the guarded
-            // block, and the reset at the end then clears the flag. Around each message box the
+            // is being handled, for instance from CloseBook, does nothing, and only the call that
+            // set the flag clears it again at its end. Around each message box the
             // flag is briefly set to false so the box can be shown, then set back to true before
             // the book is closed or the program exits.
             if (!SilenceErrorReporting)
@@ -550,8 +550,8 @@ namespace Freda2
                     LogMessage("HandleUnexpectedError has failed while trying to diagnose exception:", e);
                     Exit();
                 }
+                SilenceErrorReporting = false;
             }
-            SilenceErrorReporting = false;
         }
 
         // -------------------------------------------------------
