@@ -73,6 +73,7 @@ namespace Freda2
             {
                 maxWidth = Math.Max(maxWidth, (int)g.MeasureString(s, listBoxSources.Font).Width);
             }
+            g.Dispose();
             listBoxSources.Width = maxWidth + 5;   // (+5 fudge factor!)
         }
 

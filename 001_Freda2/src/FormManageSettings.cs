@@ -156,8 +156,7 @@ namespace Freda2
             }
 
 
-            // Font is never disposed here, and the brushes made with new SolidBrush are not
-            // disposed either.
+            // The brushes made with new SolidBrush are not disposed.
             Font font = new Font(fontName, (float)fontSize, FontStyle.Regular);
 
             int height = this.pictureBoxTextAppearance.Height;
@@ -209,8 +208,13 @@ namespace Freda2
             int top = rect.Top + (rect.Height - (int)stringSize.Height) / 2;
 
             gr.DrawString(text, font, new SolidBrush(fgColour), left, top);
+            font.Dispose();
 
 
+            if (this.pictureBoxTextAppearance.Image != null)
+            {
+                this.pictureBoxTextAppearance.Image.Dispose();
+            }
             this.pictureBoxTextAppearance.Image = bmp;
             gr.Dispose();
         }

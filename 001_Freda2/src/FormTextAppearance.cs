@@ -328,6 +328,7 @@ namespace Freda2
 			{	fgColour = fm.labelColour.BackColor;
 				RefreshAppearanceImage();
 			}
+			fm.Dispose();
 		}
 		
 		private void buttonLink_Click(object sender, EventArgs e)
@@ -345,6 +346,7 @@ namespace Freda2
 			{	linkColour = fm.labelColour.BackColor;
 				RefreshAppearanceImage();
 			}
+			fm.Dispose();
 		}
 		
 		private void buttonBackground_Click(object sender, EventArgs e)
@@ -362,6 +364,7 @@ namespace Freda2
 			{	bgColour = fm.labelColour.BackColor;
 				RefreshAppearanceImage();
 			}
+			fm.Dispose();
 		}
 
 		private void comboBoxTexture_SelectedIndexChanged(object sender, EventArgs e)
@@ -461,6 +464,10 @@ namespace Freda2
             message = "Italic text";
             l = g.MeasureString(message, fontI);
             g.DrawString(message, fontI, new SolidBrush(fgColour), 8, (float)y);
+            fontB.Dispose();
+            fontO.Dispose();
+            fontI.Dispose();
+            fontH.Dispose();
 
             // The old preview bitmap is disposed before it is replaced. From then on the picture
             // box holds the new canvas, so only the Graphics is disposed here.
