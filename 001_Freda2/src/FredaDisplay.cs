@@ -189,6 +189,8 @@ public class FredaDisplay : Form
             int opponentY = this.ClientRectangle.Height - (dim + 1);
             Rectangle rect = new Rectangle(opponentX, opponentY, dim, dim);
             g.FillRectangle(fgbrush, rect);
+            g.Dispose();
+            fgbrush.Dispose();
 
             progressBarState++;
             if (progressBarState == 10) progressBarState = 0;
@@ -322,6 +324,7 @@ public class FredaDisplay : Form
                      new SolidBrush(Color.Red),
                      rect.Left + rect.Width / 2 - size.Width / 2,
                      rect.Top + rect.Height / 2 - size.Height / 2);
+        font.Dispose();
         g.Dispose();
     }
 
@@ -397,6 +400,10 @@ public class FredaDisplay : Form
 
         rect.Inflate(-dim / 8, -dim / 8);
         g.FillRectangle(errbrush, rect);
+        g.Dispose();
+        fgbrush.Dispose();
+        bgbrush.Dispose();
+        errbrush.Dispose();
     }
 
 
@@ -516,6 +523,7 @@ public class FredaDisplay : Form
                 result = new Bookmark(bm.wr, bm.word, frmEditBookmark.textBoxAnnotation.Text);
             }
         }
+        frmEditBookmark.Dispose();
 
         return result;
     }
@@ -537,6 +545,7 @@ public class FredaDisplay : Form
         {
             result.searchFor = null;
         }
+        frmFind.Dispose();
 
         return result;
     }
@@ -1359,6 +1368,7 @@ public class FredaDisplay : Form
 
             g.DrawString(timeString, font, new SolidBrush(currentColor), 11, screenHeight - g.MeasureString(timeString, font).Height);
         }
+        font.Dispose();
 
     }
     
@@ -1431,6 +1441,7 @@ public class FredaDisplay : Form
                             new Point(arrowOffset - 5, screenHeight - 4)
                           };
         g.FillPolygon(new SolidBrush(fgcolor), points);
+        font.Dispose();
     }
 
     public enum RSVPHitLocation { Plus, Minus, ControlPanel, Page }
@@ -1445,6 +1456,7 @@ public class FredaDisplay : Form
 
         Graphics g = this.CreateGraphics();
         SizeF tinySize = g.MeasureString("AAA", font);
+        font.Dispose();
 
         if ((y >= screenHeight - (4 + tinySize.Height)) && (y <= screenHeight - 4))
         {
@@ -1456,6 +1468,7 @@ public class FredaDisplay : Form
                                 (int)(screenHeight - (4 + tinySize.Height)),
                                 (int)tinySize.Height,
                                 (int)tinySize.Height);
+                g.Dispose();
                 return RSVPHitLocation.Minus;
             }
             else if ((x >= 3 * screenWidth / 4) && (x <= 3 * screenWidth / 4 + tinySize.Height))
@@ -1466,15 +1479,18 @@ public class FredaDisplay : Form
                                 (int)(screenHeight - (4 + tinySize.Height)),
                                 (int)tinySize.Height,
                                 (int)tinySize.Height);
+                g.Dispose();
                 return RSVPHitLocation.Plus;
             }
             else
             {
+                g.Dispose();
                 return RSVPHitLocation.ControlPanel;
             }
         }
         else
         {
+            g.Dispose();
             return RSVPHitLocation.Page;
         }
     }
