@@ -1,6 +1,6 @@
 /* Stand-in for the device's Btdrt.dll: BthGetHardwareStatus, answered from this machine's
  * Bluetooth controllers (/sys/class/bluetooth/hci*), in the values of BthStatus in
- * 004_PPCSysInfo/src/InterfaceInfo.cs. */
+ * PPC_SysInfo/src/InterfaceInfo.cs. */
 #include <glob.h>
 #include <stdio.h>
 

@@ -1,6 +1,6 @@
 /* Stand-in for the device's Cellcore.dll: ConnMgrQueryDetailedStatus, one connection status
  * record for each network interface of this machine that is up, in the layout of
- * CONNMGR_CONNECTION_DETAILED_STATUS in 004_PPCSysInfo/src/InterfaceInfo.cs (64-bit pointers).
+ * CONNMGR_CONNECTION_DETAILED_STATUS in PPC_SysInfo/src/InterfaceInfo.cs (64-bit pointers).
  * The last connect time is when this process first saw the interface up. */
 #include <stdint.h>
 #include <sys/time.h>

@@ -1,6 +1,6 @@
 /* Stand-in for the device's Iphlpapi.dll: GetIfTable and GetInterfaceInfo, answered from
  * this machine's network interfaces (/sys/class/net), in the layouts that the structs of
- * 004_PPCSysInfo/src/InterfaceInfo.cs marshal. */
+ * PPC_SysInfo/src/InterfaceInfo.cs marshal. */
 #include <stdint.h>
 #include "netif.h"
 
