@@ -3,7 +3,7 @@
  * (starts the named program, does not wait) and SetPowerRequirement /
  * ReleasePowerRequirement (hand out a handle and take it back), as the C# code declares them
  * (PPC_SysInfo/src/BatteryInfo.cs, 002_ManillaCustomizer/src/Form1.cs,
- * 001_Freda2/src/FredaDisplay.cs). Strings come as UTF-8. */
+ * Freda2/src/FredaDisplay.cs). Strings come as UTF-8. */
 #include <dirent.h>
 #include <stdint.h>
 #include <stdio.h>
