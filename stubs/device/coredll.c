@@ -2,7 +2,7 @@
  * supply (/sys/class/power_supply; none: AC online and no system battery), CreateProcess
  * (starts the named program, does not wait) and SetPowerRequirement /
  * ReleasePowerRequirement (hand out a handle and take it back), as the C# code declares them
- * (PPC_SysInfo/src/BatteryInfo.cs, 002_ManillaCustomizer/src/Form1.cs,
+ * (PPC_SysInfo/src/BatteryInfo.cs, ManillaCustomizer/src/Form1.cs,
  * Freda2/src/FredaDisplay.cs). Strings come as UTF-8. */
 #include <dirent.h>
 #include <stdint.h>
