@@ -203,7 +203,7 @@ namespace Manilla_Customizer
             // AboutSelect
             // 
             this.AboutSelect.Text = "About";
-            this.AboutSelect.Click += new System.EventHandler(this.menuItem4_Click);
+            this.AboutSelect.Click += new System.EventHandler(this.AboutSelect_Click);
             // 
             // HelpSelect
             // 

@@ -365,7 +365,7 @@ namespace Manilla_Customizer
             MessageBox.Show("Its Easy Figure it Out :-) Version 0.95");
         }
 
-        private void menuItem4_Click(object sender, EventArgs e)
+        private void AboutSelect_Click(object sender, EventArgs e)
         {
             MessageBox.Show("Written by Jordan Example. None of these Clocks, Icons, Sliders etc was made by Myself. I Simply made this Application to make it easier to switch between Items. Full Credit goes to all people for designing of these items. ", "Manila Customizer");
         }

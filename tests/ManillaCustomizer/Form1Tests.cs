@@ -204,7 +204,7 @@ namespace Tests.ManillaCustomizer
         {
             Answer(DialogResult.OK, DialogResult.OK);
             Call("HelpSelect_Click");
-            Call("menuItem4_Click");
+            Call("AboutSelect_Click");
             Assert.Contains("Version 0.95", boxes[0]);
             Assert.StartsWith("Manila Customizer: Written by", boxes[1]);
         }
