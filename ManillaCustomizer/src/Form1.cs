@@ -143,7 +143,7 @@ namespace Manilla_Customizer
                     {
                         // The button text shows each file as it is processed, as progress
                         // feedback.
-                        this.ManilaButton.Text = System.Convert.ToString(fname);
+                        this.ManilaButton.Text = fname;
                         FileEx.Delete(fname);
                         FilesRestored++;
                     }
@@ -167,10 +167,8 @@ namespace Manilla_Customizer
             Array.Clear(ItemData, 0, ItemData.Length);
             ItemTotal = 1;
             string FileName;
-            string DirName;
             foreach (String fname in files)
             {
-                DirName = fname;
                 FileName = Path.GetFileName(fname);
                 // This drops the last 4 characters, the ".jpg" extension. For example,
                 // "Clock1.jpg" gives the item name "Clock1". The files to install are then
@@ -187,8 +185,7 @@ namespace Manilla_Customizer
             ItemMax = ItemTotal;
             ItemCurrent = 1;
             CurrentItemText.Text = System.Convert.ToString(ItemCurrent) + " of " + System.Convert.ToString(ItemMax);
-            string MySelect = "Click to Apply " + ItemDescription;
-            ItemApplyButton.Text = MySelect;
+            ItemApplyButton.Text = "Click to Apply " + ItemDescription;
             HeaderButton.Text = Category;
         }
         //  This Updates the image upon select of new item
@@ -222,8 +219,7 @@ namespace Manilla_Customizer
             BackupItem();
 
             //  Remove old files
-            string MySelect = "Removing " + ItemDescription + " files ...";
-            ItemApplyButton.Text = MySelect;
+            ItemApplyButton.Text = "Removing " + ItemDescription + " files ...";
             // This deletes every file named in the category's reset file, which means the files of
             // the previously applied item. After this the reset file is rewritten below with the
             // new item's names, so the next apply or reset removes exactly those names.
@@ -235,13 +231,11 @@ namespace Manilla_Customizer
             // applied item's file names.
             StreamWriter file = new StreamWriter(ItemResetFile);
             String[] files = Directory.GetFiles(ItemData[ItemCurrent, 1]);
-            string FullName;
             string FileName;
             string WriteFile;
             // Create new updated files
             foreach (String fname in files)
             {
-                FullName = fname;
                 FileName = Path.GetFileName(fname);
                 WriteFile = Path.Combine(WindowsFolder, FileName);
                 // The name is recorded before the copy is tried. A file whose copy fails is still
@@ -249,7 +243,7 @@ namespace Manilla_Customizer
                 file.WriteLine(FileName);                
                 try
                 {
-                    File.Copy(FullName, WriteFile, true);        //  Copies new items onto device
+                    File.Copy(fname, WriteFile, true);        //  Copies new items onto device
                 }
                 catch
                 {
@@ -257,8 +251,7 @@ namespace Manilla_Customizer
             }
             // End the Script and close the file
             file.Close();
-            string MySelect0 = "Click to Apply " + ItemDescription;
-            ItemApplyButton.Text = MySelect0;
+            ItemApplyButton.Text = "Click to Apply " + ItemDescription;
         }
         //  Defaults and function calls up upon each respective choice in the menu.
         private void ClockSelect_Click(object sender, EventArgs e)
@@ -417,13 +410,11 @@ namespace Manilla_Customizer
             // The backup is driven by the names in the new item's folder. Only \Windows files with
             // those names are saved. Copies whose source does not exist fail silently.
             String[] files = Directory.GetFiles(ItemData[ItemCurrent, 1]);
-            string FullName;
             string FileName;
             string WindowsFile;
             string BackupFile;
             foreach (String fname in files)
             {
-                FullName = fname;
                 FileName = Path.GetFileName(fname);
                 WindowsFile = Path.Combine(WindowsFolder, FileName);
                 BackupFile = Path.Combine(ItemBackupFolder, FileName);
@@ -454,10 +445,8 @@ namespace Manilla_Customizer
                 foreach (String fname in files)
                 {
                     string FileName;
-                    string FullName;
                     string SourceName;
                     string WriteName;
-                    FullName = fname;
                     FileName = Path.GetFileName(fname);
                     // RestoreItemFolder always ends in a separator, as every caller sets it, so a
                     // plain concatenation gives a valid path.
@@ -478,8 +467,7 @@ namespace Manilla_Customizer
                     {
                     }
                 }
-                string MySelect = "Click to Apply " + ItemDescription;
-                ItemApplyButton.Text = MySelect;
+                ItemApplyButton.Text = "Click to Apply " + ItemDescription;
                 ManilaButton.Text = Count + " files Restored";
             }
         }
@@ -532,11 +520,9 @@ namespace Manilla_Customizer
         {
             StreamWriter file = new StreamWriter(ItemResetFile);
             String[] files = Directory.GetFiles(WindowsFolder, "*_manila");
-            string FullName;
             string FileName;
             foreach (String fname in files)
             {
-                FullName = fname;
                 // As in the full backup, only bare file names go into the reset file. ResetManila
                 // adds the \Windows folder back when it reads them.
                 FileName = Path.GetFileName(fname);
