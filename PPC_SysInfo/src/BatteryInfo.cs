@@ -199,7 +199,7 @@ namespace PPC_SysInfo
         }
         public byte Reserved3
         {
-            get { return (byte)systemPWStatus.Reserved3; }
+            get { return systemPWStatus.Reserved3; }
         }
         /// <summary>
         /// Gets information about the number of seconds of backup battery life remaining. 
