@@ -228,7 +228,7 @@ namespace PPC_SysInfo {
         /// </summary>
         private MIB_IFTABLE pIfTable = new MIB_IFTABLE();
         private _IP_INTERFACE_INFO interfaceInfo = new _IP_INTERFACE_INFO();
-        private const int loopBType = 24;
+        private const int loopBType = (int)IF_Type.IF_TYPE_SOFTWARE_LOOPBACK;
         private const string loopBName = "MS Loopback Adapter";
         private List<CONNMGR_CONNECTION_DETAILED_STATUS_EX> connList = new List<CONNMGR_CONNECTION_DETAILED_STATUS_EX>();
 
