@@ -676,7 +676,7 @@ namespace PPC_InterfaceMonitor
 			// 
 			// tiTUpdate
 			// 
-			this.tiTUpdate.Interval = ((int)(1000));
+			this.tiTUpdate.Interval = 1000;
 			this.tiTUpdate.Tick += new System.EventHandler(this.tiTUpdate_Tick);
 			// 
 			// pBGraph

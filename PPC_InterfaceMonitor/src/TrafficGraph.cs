@@ -80,7 +80,6 @@ namespace PPC_InterfaceMonitor {
         }
 
         private Bitmap drawGrid(ref Bitmap bit, Int32 xStart, Int32 yStart) {
-            Bitmap ret = bit;
             // Grid spacing is a twentieth of the width; a 200 pixel graph gets a 10 pixel pitch
             // and 21 vertical lines.
             Int32 pitch = x / gridPitchFactor, i;
@@ -94,7 +93,7 @@ namespace PPC_InterfaceMonitor {
             }
             px.Dispose();
             gr.Dispose();
-            return ret;
+            return bit;
         }
 
         private void setOldTraffic(Int64 receivedTraffic, Int64 sentTraffic) {

@@ -94,8 +94,7 @@ namespace PPC_InterfaceMonitor
             // decimals, e.g. 2 gives "0.00".
             if ( sites == 0) 
             {
-                double myval = Math.Round(number, sites);
-                return myval.ToString("0");
+                return Math.Round(number, sites).ToString("0");
             }
             else 
             {
