@@ -68,21 +68,21 @@ namespace PPC_InterfaceMonitor
         private static string formatMeasure(double measureData, string[] measure, int sites, double breakFaktor) 
         {
             int measureCounter = 0;
-            double options = measureData;
+            double value = measureData;
             while (measureCounter < measure.Length)
             {
-                if (options < breakFaktor)
+                if (value < breakFaktor)
                 {
-                    if (options >= 0.0d)
+                    if (value >= 0.0d)
                     {
-                        return trimMeasure(options, sites) + measure[measureCounter];
+                        return trimMeasure(value, sites) + measure[measureCounter];
                     }
                     else
                     {
                         return trimMeasure(0.0d, sites) + measure[measureCounter];
                     }
                 }                
-                options = options / breakFaktor;
+                value = value / breakFaktor;
                 measureCounter++;
             }
             return String.Empty;
