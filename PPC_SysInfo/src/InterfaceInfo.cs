@@ -340,8 +340,8 @@ namespace PPC_SysInfo {
             GetInterfaceInfo(IntPtr.Zero, ref dwSize);
             IntPtr pInterfaceInfoBytes = Marshal.AllocCoTaskMem((int)dwSize);
             if (GetInterfaceInfo(pInterfaceInfoBytes, ref dwSize) == 0) {
-                // The layout is a leading adapter count at offset 4, followed by fixed-size
-                // index/name entries.
+                // The layout is a leading adapter count at offset 0, followed from offset 4 by
+                // fixed-size index/name entries.
                 interfaceInfo.numAdapters = Marshal.ReadInt32(pInterfaceInfoBytes, 0);
                 // One extra slot is reserved for a loopback entry that is added by hand below.
                 // With 2 native adapters, the array holds 3 and numAdapters ends at 3.
