@@ -21,17 +21,17 @@ namespace Freda2
     /// removed.
     /// </summary>
     WordAttributes HandleClosingTag(string closeTagName, int chapterNumber,
-      ref TrivialDeclarationsInScope inScope2,
+      ref TrivialDeclarationsInScope inScope,
       ref bool inHeading, ref bool inBody, ref bool inParagraph, ref bool inList,
       ref Word.Direction textDirection,
-      ref List<TrivialDocument> internalStyleSheets2, ref string internalStyleSheetText,
+      ref List<TrivialDocument> internalStyleSheets, ref string internalStyleSheetText,
       ref string anchorHref
       )
     {
       WordAttributes ret;
       if (inBody)
       {
-        WordAttributes attrs = inScope2.RemoveAttribsForTag(closeTagName);
+        WordAttributes attrs = inScope.RemoveAttribsForTag(closeTagName);
         // A bottom margin becomes a centred marker word ("marginsmall" etc.) that MeasureChapter
         // turns into a vertical gap. The previous word is first given a line break so the gap
         // starts on its own line.
@@ -80,7 +80,7 @@ namespace Freda2
       ret = new WordAttributes();
       // Rebuilt from every tag still open, so text after this tag takes the combined attributes of
       // the enclosing tags.
-      foreach (var atts in inScope2.tagAttribs) {
+      foreach (var atts in inScope.tagAttribs) {
         ret.Add(atts.attribs);
       }
 
@@ -105,7 +105,7 @@ namespace Freda2
           slp.ParseText(internalStyleSheetText);
           TrivialDocument doc = new TrivialDocument();
           doc.declarations = slp.CSSDocument.ConvertToTrivialDeclarations();
-          internalStyleSheets2.Add(doc);
+          internalStyleSheets.Add(doc);
         }
         catch (System.Exception) {
           Program.LogMessage("Problem opening internal style sheet in chapter "+chapterNumber.ToString());

@@ -320,8 +320,8 @@ namespace Freda2 {
           }
 
           if (_mDeferredTargetLabel != null && _mDeferredTargetLabel.wr.c == ch && ReadyToRenderChapter(ch)) {
-            string thisBooksChapter1Name = chapters[ch].id;
-            string combinedHrefStringWithid = thisBooksChapter1Name + "#" + _mDeferredTargetLabel.id;
+            string thisChapterId = chapters[ch].id;
+            string combinedHrefStringWithid = thisChapterId + "#" + _mDeferredTargetLabel.id;
             FredaLabel lab = HrefToLabel(combinedHrefStringWithid, ch);
             // An unresolved label stays deferred and is retried the next time this chapter does
             // work.

@@ -928,12 +928,12 @@ namespace Freda2
             string _bookTempFolder = Program.BookTempFolder(bookId);
 
             // If an opf already exists, used the already updated files (no need to extract again)
-            string opfFileName2 = Path.Combine(_bookTempFolder, "_freda.opf");
+            string opfFileName = Path.Combine(_bookTempFolder, "_freda.opf");
             // An OPF extracted earlier is reused so the archive does not need unpacking again.
-            if (File.Exists(opfFileName2))
+            if (File.Exists(opfFileName))
             {
                 Program.LogMessage("LoadOpfFromEpub has found OPF file in folder '" + _bookTempFolder + "'.");
-                return LoadOpfFromFile(opfFileName2, bookId, bookURI,
+                return LoadOpfFromFile(opfFileName, bookId, bookURI,
                     ref newBookId, ref opfLoaderUpdatedBookDetails, ref newThumbnailURI, ref newTitle,
                     ref newAuthor, ref newSeries, ref newLanguage, ref newMetadata);
             }
@@ -942,7 +942,7 @@ namespace Freda2
             if ((bool)_mTargetSettings["unzipfilesfromepub"].value)
             {
                 ExtractFilesFromArchive(_bookTempFolder, epubFileName);
-                return LoadOpfFromFile(opfFileName2, bookId, bookURI,
+                return LoadOpfFromFile(opfFileName, bookId, bookURI,
                     ref newBookId, ref opfLoaderUpdatedBookDetails, ref newThumbnailURI, ref newTitle,
                     ref newAuthor, ref newSeries, ref newLanguage, ref newMetadata);
             }
