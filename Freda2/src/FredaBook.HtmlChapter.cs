@@ -10,9 +10,9 @@ namespace Freda2 {
     {
         private bool LoadHtmlChapterFromByteArray(Int32 chapterNumber, byte[] htmlData, string bookId, bool bookIsEpubArchive)
         {
-            string dummyCreator = "", dummyPublisher = "", dummySubjects = "(library not loaded)", dummyDescription = "", dummyKeywords = "", dummyDateTime = "", bookLanguage = "", dummyHash = "";  // not needed here
+            string dummyUri = "", dummyThumbnail = "", dummyTitle = "(library not loaded)", dummyAuthor = "", dummySeries = "", dummySource = "", bookLanguage = "", dummyMetadata = "";  // not needed here
 
-            if (!FredaLibrary.Get(bookId, ref dummyCreator, ref dummyPublisher, ref dummySubjects, ref dummyDescription, ref dummyKeywords, ref dummyDateTime, ref bookLanguage, ref dummyHash))
+            if (!FredaLibrary.Get(bookId, ref dummyUri, ref dummyThumbnail, ref dummyTitle, ref dummyAuthor, ref dummySeries, ref dummySource, ref bookLanguage, ref dummyMetadata))
             {
                 Program.LogMessage("LoadHtmlChapterFromByteArray(" + chapterNumber + "): library does not contain book with id = " + bookId);
                 throw new Exception("Bug in LoadHtmlChapterFromByteArray");

@@ -124,16 +124,16 @@ namespace Freda2
                 bool printedRTLforThisBook = false;
 
                 string bookid = (string)_mTargetSettings["bookname"].value;
-                string shorttitle = "";
-                string fulltitle = "";
-                string path = "(library not loaded)";
-                string version = "";
+                string uri = "";
+                string thumbnail = "";
+                string title = "(library not loaded)";
+                string author = "";
                 string language = "";
-                string genre = "";
-                string thumb = "";
-                string keywords = "";
+                string series = "";
+                string source = "";
+                string metadata = "";
                                 
-                if (!FredaLibrary.Get(bookid, ref shorttitle, ref fulltitle, ref path, ref version, ref genre, ref thumb, ref language, ref keywords))
+                if (!FredaLibrary.Get(bookid, ref uri, ref thumbnail, ref title, ref author, ref series, ref source, ref language, ref metadata))
                 {
                     Program.LogMessage("PaginateChapter(" + ch.ToString() + "): library does not contain book with id = " + bookid);
                     throw new Exception("Bug in PaginateChapter");

@@ -752,14 +752,14 @@ namespace Freda2 {
     private bool LoadTxtChapter(int ch, string bookId) { // note that this routine does *not* set chapters[ch].bookUri, or anchors
 
       string uri = "";
-      string id = "";
-      string name = "(library not loaded)";
+      string thumbnail = "";
+      string title = "(library not loaded)";
       string author = "";
-      string description = "";
-      string author_file_as = "";
+      string series = "";
+      string source = "";
       string language = "";
-      string filename = "";
-      if (!FredaLibrary.Get(bookId, ref uri, ref id, ref name, ref author, ref description, ref author_file_as, ref language, ref filename)) {// (re)load book information
+      string metadata = "";
+      if (!FredaLibrary.Get(bookId, ref uri, ref thumbnail, ref title, ref author, ref series, ref source, ref language, ref metadata)) {// (re)load book information
         Program.LogMessage("LoadTxtChapter(" + ch.ToString() + "): library does not contain book with id = " + bookId);
         throw new Exception("Bug in LoadTxtChapter");
       };

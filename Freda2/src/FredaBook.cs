@@ -381,13 +381,13 @@ namespace Freda2
                 string title = "";
                 string author = "";
                 string series = "";
+                string source = "";
                 string language = "";
-                string lastAccessTime = "";
                 string metadata = "";
 
                 if (!FredaLibrary.Get(bookId, ref bookURI,
-                                              ref thumbnailURI, ref title, ref author, ref series, ref language,
-                                              ref lastAccessTime, ref metadata))
+                                              ref thumbnailURI, ref title, ref author, ref series, ref source,
+                                              ref language, ref metadata))
                 {
                     Program.LogMessage("Book Id was not found in the library: " + bookId);
                 }
@@ -404,7 +404,7 @@ namespace Freda2
                 }
 
                 newChapters = LoadOpf(bookId, bookURI,
-                      ref newBookId, ref opfLoaderUpdatedBookDetails, ref thumbnailURI, ref title, ref author, ref series, ref lastAccessTime, ref metadata);
+                      ref newBookId, ref opfLoaderUpdatedBookDetails, ref thumbnailURI, ref title, ref author, ref series, ref language, ref metadata);
                 Program.Display.OnBookChangeProgress();
                 // On failure the book name is set to empty and the method recurses; that call
                 // takes the empty-book branch and so does not recurse again.
@@ -448,7 +448,7 @@ namespace Freda2
                 if (opfLoaderUpdatedBookDetails)
                 {
                     FredaLibrary.Update(bookId, bookURI,
-                      thumbnailURI, title, author, series, language, lastAccessTime, metadata);
+                      thumbnailURI, title, author, series, source, language, metadata);
                     FredaLibrary.Save();
                 }
 
