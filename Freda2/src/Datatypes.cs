@@ -33,7 +33,7 @@ namespace Freda2
         }
         public Word GetWord(int i)
         {
-            return words[i] as Word;
+            return words[i];
         }
 
         public Word LastWord()
@@ -125,8 +125,7 @@ namespace Freda2
             if (pg >= pagesFirstLines.Count) return -1;
             int lnum = pagesFirstLines[pg];
             if (lnum >= lines.Count) return -1;
-            int w = lines[lnum].firstWord;
-            return w;
+            return lines[lnum].firstWord;
         }
 
         public bool loaded { get; set; }
@@ -224,8 +223,7 @@ namespace Freda2
                             return new WordRef(WordRefValidity.Invalid);
                     }
                 
-                    WordRef wr = Program.Book.FirstWordOnPage(c, nextPageNum);
-                    return wr;
+                    return Program.Book.FirstWordOnPage(c, nextPageNum);
                 }
                 finally {
                     Monitor.Exit(Program.Book.chapterLocks[c]);
@@ -264,8 +262,7 @@ namespace Freda2
                                     if (!Program.Book.ReadyToRenderChapter(c-1))
                                         return new WordRef(WordRefValidity.TBD, c-1, -1);
                                         
-                                    WordRef wr = Program.Book.FirstWordOnPage(c-1, numPagesInChapter-1);
-                                    return wr;
+                                    return Program.Book.FirstWordOnPage(c-1, numPagesInChapter-1);
                                 }
                                 finally {
                                     Monitor.Exit(Program.Book.chapterLocks[c-1]);
@@ -278,8 +275,7 @@ namespace Freda2
                             return new WordRef(WordRefValidity.Invalid);
                     }
                 
-                    WordRef res = Program.Book.FirstWordOnPage(c, prevPageNum);
-                    return res;
+                    return Program.Book.FirstWordOnPage(c, prevPageNum);
                 }
                 finally {
                     Monitor.Exit(Program.Book.chapterLocks[c]);
@@ -814,8 +810,7 @@ namespace Freda2
         
         public override string ToString()
         {
-            String repr = elementName + "." + childClass + ", #" + elementId + ", ." + elementClass;
-            return repr;
+            return elementName + "." + childClass + ", #" + elementId + ", ." + elementClass;
         }
     }
 

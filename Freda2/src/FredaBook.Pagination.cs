@@ -744,8 +744,7 @@ namespace Freda2
                     // has any other number, every field after it is read wrongly.
                     foreach (float f in chapters[chapterNumber].lines[i].wordStartPosition)
                     {
-                        float cap = (float)f;
-                        bw.Write(cap);
+                        bw.Write(f);
                     }
                 }
                 for (int i = 0; i < pageCount; i++)
@@ -925,7 +924,7 @@ namespace Freda2
                 if (graphemeList.Count > 0)
                 {
                     SizeF lastGraphemeSizef = g.MeasureString(graphemeList[0], f);
-                    lastGraphemeWidth = (float)lastGraphemeSizef.Width;
+                    lastGraphemeWidth = lastGraphemeSizef.Width;
                 }
             }
             

@@ -494,8 +494,8 @@ namespace Freda2
               // enlarges it. With dim 240 the limit is 216, so a 432x300 picture scales by 0.5 to
               // 216x150 and a 100x80 picture stays 100x80.
               float scale = Math.Min(Math.Min(scaleforwidth,scaleforheight),1.0F);
-              sz.Width = (float)(((float)width) * scale);
-              sz.Height = (float)(((float)height) * scale);
+              sz.Width = width * scale;
+              sz.Height = height * scale;
             }
           }
           else if (word.italic)

@@ -124,8 +124,7 @@ namespace Freda2
                         // restart.
                         Save();
 
-                        string localFilename = System.IO.Path.Combine(Program.URICacheFolder,e.cacheFileName);
-                        return localFilename;
+                        return System.IO.Path.Combine(Program.URICacheFolder,e.cacheFileName);
                     }
 
                     // Not found in cache.  Download it, unless told not to.
