@@ -639,11 +639,11 @@ namespace Freda2
                 // temporary file but not moved.
                 if ((entryFileName != null) && (entryFileName != ""))
                 {
-                    string lowerFileName = Path.Combine(folderForFiles, entryFileName);
+                    string extractedFileName = Path.Combine(folderForFiles, entryFileName);
 
                     // If file already exists then delete it, as we are supposed to ensure EVERY file is extracted here VERY CAREFULLY
-                    if (File.Exists(lowerFileName)) File.Delete(lowerFileName);
-                    File.Move(tempFileName, lowerFileName);
+                    if (File.Exists(extractedFileName)) File.Delete(extractedFileName);
+                    File.Move(tempFileName, extractedFileName);
 
                     // Check specific filetypes that we need later, and store a known location - with special names so that we can find them
                     if (entryFileName.EndsWith("opf", StringComparison.InvariantCultureIgnoreCase))
@@ -651,7 +651,7 @@ namespace Freda2
                         string newFileName = Path.Combine(folderForFiles, "_freda.opf");
                         // If file already exists then delete it
                         if (File.Exists(newFileName)) File.Delete(newFileName);
-                        File.Copy(lowerFileName, newFileName);
+                        File.Copy(extractedFileName, newFileName);
                     }
 
                     if (entryFileName.EndsWith("ncx", StringComparison.InvariantCultureIgnoreCase))
@@ -659,7 +659,7 @@ namespace Freda2
                         string newFileName = Path.Combine(folderForFiles, "_freda.ncx");
                         // If file already exists then delete it
                         if (File.Exists(newFileName)) File.Delete(newFileName);
-                        File.Copy(lowerFileName, newFileName);
+                        File.Copy(extractedFileName, newFileName);
                     }
 
 

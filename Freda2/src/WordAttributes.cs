@@ -69,133 +69,133 @@ namespace Freda2
         /// </summary>
         public override string ToString()
         {
-            string ToString = "";
+            string summary = "";
 
-            ToString += "a";
+            summary += "a";
             switch (align)
             {
-                case Word.Alignment.Left: ToString += "L"; break;
+                case Word.Alignment.Left: summary += "L"; break;
 
-                case Word.Alignment.Right: ToString += "R"; break;
+                case Word.Alignment.Right: summary += "R"; break;
 
-                case Word.Alignment.Justify: ToString += "J"; break;
+                case Word.Alignment.Justify: summary += "J"; break;
 
-                case Word.Alignment.Center: ToString += "C"; break;
+                case Word.Alignment.Center: summary += "C"; break;
 
-                case null: ToString += "?"; break;
+                case null: summary += "?"; break;
             }
 
-            ToString += ", d";
+            summary += ", d";
             switch (direction)
             {
-                case Word.Direction.LTR: ToString += ">"; break;
+                case Word.Direction.LTR: summary += ">"; break;
 
-                case Word.Direction.RTL: ToString += "<"; break;
+                case Word.Direction.RTL: summary += "<"; break;
 
-                case null: ToString += "?"; break;
+                case null: summary += "?"; break;
             }
 
-            ToString += ", l";
+            summary += ", l";
             switch (isLarge)
             {
-                case true: ToString += "+"; break;
+                case true: summary += "+"; break;
 
-                case false: ToString += "-"; break;
+                case false: summary += "-"; break;
 
-                default: ToString += "?"; break;
+                default: summary += "?"; break;
             }
 
-            ToString += ", i";
+            summary += ", i";
             switch (isItalic)
             {
-                case true: ToString += "+"; break;
+                case true: summary += "+"; break;
 
-                case false: ToString += "-"; break;
+                case false: summary += "-"; break;
               
-                default: ToString += "?"; break;
+                default: summary += "?"; break;
             }
             
-            ToString += ", b";
+            summary += ", b";
             switch (isBold)
             {
-                case true: ToString += "+"; break;
+                case true: summary += "+"; break;
 
-                case false: ToString += "-"; break;
+                case false: summary += "-"; break;
              
-                default: ToString += "?"; break;
+                default: summary += "?"; break;
             }
 
-            ToString += ", M(";
+            summary += ", M(";
             switch (indentLeft)
             {
-                case Word.MarginSize.None: ToString += "0"; break;
+                case Word.MarginSize.None: summary += "0"; break;
 
-                case Word.MarginSize.Small: ToString += "10"; break;
+                case Word.MarginSize.Small: summary += "10"; break;
 
-                case Word.MarginSize.Medium: ToString += "20"; break;
+                case Word.MarginSize.Medium: summary += "20"; break;
 
-                case Word.MarginSize.Large: ToString += "30"; break;
+                case Word.MarginSize.Large: summary += "30"; break;
 
-                case null: ToString += "?"; break;
+                case null: summary += "?"; break;
             }
-            ToString += ", ";
+            summary += ", ";
             switch (indentRight)
             {
-                case Word.MarginSize.None: ToString += "0"; break;
+                case Word.MarginSize.None: summary += "0"; break;
 
-                case Word.MarginSize.Small: ToString += "10"; break;
+                case Word.MarginSize.Small: summary += "10"; break;
 
-                case Word.MarginSize.Medium: ToString += "20"; break;
+                case Word.MarginSize.Medium: summary += "20"; break;
 
-                case Word.MarginSize.Large: ToString += "30"; break;
+                case Word.MarginSize.Large: summary += "30"; break;
 
-                case null: ToString += "?"; break;
+                case null: summary += "?"; break;
             }
-            ToString += ", ";
+            summary += ", ";
             switch (marginAbove)
             {
-                case Word.MarginSize.None: ToString += "0"; break;
+                case Word.MarginSize.None: summary += "0"; break;
 
-                case Word.MarginSize.Small: ToString += "10"; break;
+                case Word.MarginSize.Small: summary += "10"; break;
 
-                case Word.MarginSize.Medium: ToString += "20"; break;
+                case Word.MarginSize.Medium: summary += "20"; break;
 
-                case Word.MarginSize.Large: ToString += "30"; break;
+                case Word.MarginSize.Large: summary += "30"; break;
 
-                case null: ToString += "?"; break;
+                case null: summary += "?"; break;
             }
-            ToString += ", ";
+            summary += ", ";
             switch (marginBelow)
             {
-                case Word.MarginSize.None: ToString += "0"; break;
+                case Word.MarginSize.None: summary += "0"; break;
 
-                case Word.MarginSize.Small: ToString += "10"; break;
+                case Word.MarginSize.Small: summary += "10"; break;
 
-                case Word.MarginSize.Medium: ToString += "20"; break;
+                case Word.MarginSize.Medium: summary += "20"; break;
 
-                case Word.MarginSize.Large: ToString += "30"; break;
+                case Word.MarginSize.Large: summary += "30"; break;
 
-                case null: ToString += "?"; break;
+                case null: summary += "?"; break;
             }
-            ToString += "), F";
+            summary += "), F";
             switch (indentFirst)
             {
-                case true: ToString += "+"; break;
+                case true: summary += "+"; break;
 
-                case false: ToString += "-"; break;
+                case false: summary += "-"; break;
 
-                default: ToString += "?"; break;
+                default: summary += "?"; break;
             }
-            ToString += ", B";
+            summary += ", B";
             switch (pageBreakAfter)
             {
-                case true: ToString += "+"; break;
+                case true: summary += "+"; break;
 
-                case false: ToString += "-"; break;
+                case false: summary += "-"; break;
 
-                default: ToString += "?"; break;
+                default: summary += "?"; break;
             }
-            return ToString;
+            return summary;
         }
 
         public void SetFromDeclarations(List<CSS.Declaration> declarations)
