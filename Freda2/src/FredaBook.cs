@@ -381,13 +381,13 @@ namespace Freda2
                 string title = "";
                 string author = "";
                 string series = "";
+                string source = "";
                 string language = "";
-                string lastAccessTime = "";
                 string metadata = "";
 
                 if (!FredaLibrary.Get(bookId, ref bookURI,
-                                              ref thumbnailURI, ref title, ref author, ref series, ref language,
-                                              ref lastAccessTime, ref metadata))
+                                              ref thumbnailURI, ref title, ref author, ref series, ref source,
+                                              ref language, ref metadata))
                 {
                     Program.LogMessage("Book Id was not found in the library: " + bookId);
                 }
@@ -404,7 +404,7 @@ namespace Freda2
                 }
 
                 newChapters = LoadOpf(bookId, bookURI,
-                      ref newBookId, ref opfLoaderUpdatedBookDetails, ref thumbnailURI, ref title, ref author, ref series, ref lastAccessTime, ref metadata);
+                      ref newBookId, ref opfLoaderUpdatedBookDetails, ref thumbnailURI, ref title, ref author, ref series, ref language, ref metadata);
                 Program.Display.OnBookChangeProgress();
                 // On failure the book name is set to empty and the method recurses; that call
                 // takes the empty-book branch and so does not recurse again.
@@ -448,7 +448,7 @@ namespace Freda2
                 if (opfLoaderUpdatedBookDetails)
                 {
                     FredaLibrary.Update(bookId, bookURI,
-                      thumbnailURI, title, author, series, language, lastAccessTime, metadata);
+                      thumbnailURI, title, author, series, source, language, metadata);
                     FredaLibrary.Save();
                 }
 
@@ -639,11 +639,11 @@ namespace Freda2
                 // temporary file but not moved.
                 if ((entryFileName != null) && (entryFileName != ""))
                 {
-                    string lowerFileName = Path.Combine(folderForFiles, entryFileName);
+                    string extractedFileName = Path.Combine(folderForFiles, entryFileName);
 
                     // If file already exists then delete it, as we are supposed to ensure EVERY file is extracted here VERY CAREFULLY
-                    if (File.Exists(lowerFileName)) File.Delete(lowerFileName);
-                    File.Move(tempFileName, lowerFileName);
+                    if (File.Exists(extractedFileName)) File.Delete(extractedFileName);
+                    File.Move(tempFileName, extractedFileName);
 
                     // Check specific filetypes that we need later, and store a known location - with special names so that we can find them
                     if (entryFileName.EndsWith("opf", StringComparison.InvariantCultureIgnoreCase))
@@ -651,7 +651,7 @@ namespace Freda2
                         string newFileName = Path.Combine(folderForFiles, "_freda.opf");
                         // If file already exists then delete it
                         if (File.Exists(newFileName)) File.Delete(newFileName);
-                        File.Copy(lowerFileName, newFileName);
+                        File.Copy(extractedFileName, newFileName);
                     }
 
                     if (entryFileName.EndsWith("ncx", StringComparison.InvariantCultureIgnoreCase))
@@ -659,7 +659,7 @@ namespace Freda2
                         string newFileName = Path.Combine(folderForFiles, "_freda.ncx");
                         // If file already exists then delete it
                         if (File.Exists(newFileName)) File.Delete(newFileName);
-                        File.Copy(lowerFileName, newFileName);
+                        File.Copy(extractedFileName, newFileName);
                     }
 
 
@@ -928,12 +928,12 @@ namespace Freda2
             string _bookTempFolder = Program.BookTempFolder(bookId);
 
             // If an opf already exists, used the already updated files (no need to extract again)
-            string opfFileName2 = Path.Combine(_bookTempFolder, "_freda.opf");
+            string opfFileName = Path.Combine(_bookTempFolder, "_freda.opf");
             // An OPF extracted earlier is reused so the archive does not need unpacking again.
-            if (File.Exists(opfFileName2))
+            if (File.Exists(opfFileName))
             {
                 Program.LogMessage("LoadOpfFromEpub has found OPF file in folder '" + _bookTempFolder + "'.");
-                return LoadOpfFromFile(opfFileName2, bookId, bookURI,
+                return LoadOpfFromFile(opfFileName, bookId, bookURI,
                     ref newBookId, ref opfLoaderUpdatedBookDetails, ref newThumbnailURI, ref newTitle,
                     ref newAuthor, ref newSeries, ref newLanguage, ref newMetadata);
             }
@@ -942,7 +942,7 @@ namespace Freda2
             if ((bool)_mTargetSettings["unzipfilesfromepub"].value)
             {
                 ExtractFilesFromArchive(_bookTempFolder, epubFileName);
-                return LoadOpfFromFile(opfFileName2, bookId, bookURI,
+                return LoadOpfFromFile(opfFileName, bookId, bookURI,
                     ref newBookId, ref opfLoaderUpdatedBookDetails, ref newThumbnailURI, ref newTitle,
                     ref newAuthor, ref newSeries, ref newLanguage, ref newMetadata);
             }
