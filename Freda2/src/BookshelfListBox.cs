@@ -573,14 +573,14 @@ namespace Freda2
 				int lastIndex = Math.Min(rowsToDisplay.Count - 1, DrawCount + vs.Value/ItemHeight );
 				for (int i = firstIndex; i <= lastIndex; i++) {
 					string row = (string) rowsToDisplay[i];
-					string authorFileAs = "";
+					string uri = "";
 					string thumbnail = "";
 					string title = "";
 					string author = "";
-					string dateRead = "";
-					string annotation = "";
-					string rating = "";
-					string reread = "";
+					string series = "";
+					string source = "";
+					string language = "";
+					string metadata = "";
 
 					//error reporting sometimes tries to access the library
 					//before it is loaded
@@ -595,7 +595,7 @@ namespace Freda2
 						lock (FredaLibrary.libraryLoadLock) { }
 						if (!FredaLibrary.loaded) Thread.Sleep(100);
 					}
-					FredaLibrary.Get(row, ref authorFileAs, ref thumbnail, ref title, ref author, ref dateRead, ref annotation, ref rating, ref reread);
+					FredaLibrary.Get(row, ref uri, ref thumbnail, ref title, ref author, ref series, ref source, ref language, ref metadata);
 
 					//full rectangle of the cell
 					Rectangle cell = new Rectangle(1 - hs.Value, 1 + (i * ItemHeight) - vs.Value, lineLength, ItemHeight);

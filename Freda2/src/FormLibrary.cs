@@ -114,14 +114,14 @@ namespace Freda2
                 {
                     String id = "";
                     String uri = "";
-                    String dir = "";
+                    String thumbnail = "";
                     String title = "";
                     String author = "";
                     String seriesdetail = "";
                     String source = "";
                     String language = "";
                     String metadataX = "";
-                    FredaLibrary.Get(r, ref id, ref uri, ref dir, ref title, ref author, ref seriesdetail,
+                    FredaLibrary.Get(r, ref id, ref uri, ref thumbnail, ref title, ref author, ref seriesdetail,
                         ref source, ref language, ref metadataX);
 
                     String compareAgainst = "";
@@ -174,7 +174,7 @@ namespace Freda2
         {
             String id = "";
             String uri = "";
-            String dir = "";
+            String thumbnail = "";
             String title1 = "";
             String title2 = "";
             String author = "";
@@ -182,9 +182,9 @@ namespace Freda2
             String source = "";
             String language = "";
             String metadataX = "";
-            FredaLibrary.Get(r1, ref id, ref uri, ref dir, ref title1,
+            FredaLibrary.Get(r1, ref id, ref uri, ref thumbnail, ref title1,
                                  ref author, ref series, ref source, ref language, ref metadataX);
-            FredaLibrary.Get(r2, ref id, ref uri, ref dir, ref title2,
+            FredaLibrary.Get(r2, ref id, ref uri, ref thumbnail, ref title2,
                                  ref author, ref series, ref source, ref language, ref metadataX);
             return title1.CompareTo(title2);
         }
@@ -207,7 +207,7 @@ namespace Freda2
 
             String id = "";
             String uri = "";
-            String dir = "";
+            String thumbnail = "";
             String title = "";
             String author = "";
             String series = "";
@@ -219,7 +219,7 @@ namespace Freda2
             // SelectedIndex is a position in the filtered list. It must be mapped back to a
             // catalogue row before calling Get.
             int nominalRow = _mFilteredRows[visibleRange];
-            FredaLibrary.Get(nominalRow, ref id, ref uri, ref dir, ref title, ref author, ref series,
+            FredaLibrary.Get(nominalRow, ref id, ref uri, ref thumbnail, ref title, ref author, ref series,
                              ref source, ref language, ref metadataX);
 
             // Details
@@ -455,7 +455,7 @@ namespace Freda2
             {
                 String bookID = "";
                 String uri = "";
-                String dir = "";
+                String thumbnail = "";
                 String title = "";
                 String author = "";
                 String series = "";
@@ -465,7 +465,7 @@ namespace Freda2
 
                 int visibleRow = id;
                 int nominalRow = _mFilteredRows[visibleRow];
-                FredaLibrary.Get(nominalRow, ref bookID, ref uri, ref dir, ref title, ref author, ref series,
+                FredaLibrary.Get(nominalRow, ref bookID, ref uri, ref thumbnail, ref title, ref author, ref series,
                                  ref source, ref language, ref metadataX);
 
                 // Deletes by book id, read before the refresh, because the catalogue row numbers

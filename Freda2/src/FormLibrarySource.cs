@@ -149,13 +149,13 @@ namespace Freda2
                     // New Book.epub" gives "My New Book".
                     string title = short_fileName;
                     string author = "(unknown)";
-                    string subject = "(unknown)";
-                    string docString = long_fileName;
-                    string travelerString = "(unknown)";
-                    string addedOn = "";
+                    string series = "(unknown)";
+                    string source = long_fileName;
+                    string language = "(unknown)";
+                    string metadata = "";
 
-                    FredaLibrary.Add(fn_id, accessURI, coverGraphic, title, author, subject,
-                                docString, travelerString, addedOn);
+                    FredaLibrary.Add(fn_id, accessURI, coverGraphic, title, author, series,
+                                source, language, metadata);
                     this.openBookIdWhenDone = fn_id;
                 }
                 else
@@ -191,18 +191,18 @@ namespace Freda2
                         // The URL itself serves as the book id, so the caller opens it by that
                         // string.
                         string fn_id = URL;
-                        string accessURI = "";
+                        string coverGraphic = "";
 
-                        string coverGraphic = Path.GetFileNameWithoutExtension(URI.LocalPath);
+                        string title = Path.GetFileNameWithoutExtension(URI.LocalPath);
 
-                        string title = "(unknown)";
                         string author = "(unknown)";
-                        string subject = URL;
-                        string docString = "(unknown)";
-                        string travelerString = "";
+                        string series = "(unknown)";
+                        string source = URL;
+                        string language = "(unknown)";
+                        string metadata = "";
 
-                        FredaLibrary.Add(fn_id, URL, accessURI, coverGraphic, title, author, subject,
-                                    docString, travelerString);
+                        FredaLibrary.Add(fn_id, URL, coverGraphic, title, author, series, source,
+                                    language, metadata);
                         this.openBookIdWhenDone = fn_id;
                     }
                     else

@@ -418,10 +418,10 @@ namespace Freda2
         {
             // Every field starts as "". If Get fills nothing, uri stays "" and the book opens with
             // no network prompt.
-            string uri = "", bookIdFN = "", folderName = "", title = "", author = "", coverUri = "", htmlListUri = "", meta1 = "";
+            string uri = "", thumbnail = "", title = "", author = "", series = "", source = "", language = "", metadata = "";
             // get all the book's details:
-            FredaLibrary.Get(bookId, ref uri, ref bookIdFN, ref folderName, ref title, ref author,
-                                                         ref coverUri, ref htmlListUri, ref meta1);
+            FredaLibrary.Get(bookId, ref uri, ref thumbnail, ref title, ref author, ref series,
+                                                         ref source, ref language, ref metadata);
 
             // Permission is asked only for uris beginning "http:" and only while
             // promptbeforenetworkaccess is true. Answering no closes the current book.
@@ -486,17 +486,17 @@ namespace Freda2
                 // we'll just make up a default book id from it's URI
                 // (but gloss it first)
                 // fill in details and open
-                string bookIdFN = "";
+                string thumbnail = "";
                 // The folder name derived from the uri serves as both the library key and the
-                // folder. bookIdFN stays "".
+                // folder. thumbnail stays "".
                 string folderName = FredaBook.BookIdToFolderName(uri);
-                string title = "(unknown)";
                 string author = "(unknown)";
-                string coverUri = uri;
-                string htmlListUri = "(unknown)";
-                string meta1 = "";
-                FredaLibrary.Add(folderName, uri, bookIdFN, folderName, title, author,
-                                 coverUri, htmlListUri, meta1);
+                string series = "(unknown)";
+                string source = uri;
+                string language = "(unknown)";
+                string metadata = "";
+                FredaLibrary.Add(folderName, uri, thumbnail, folderName, author, series,
+                                 source, language, metadata);
                 FredaLibrary.Save();
                 // This opens the entry just added. If OpenBook's own permission check applies, it
                 // asks again.

@@ -528,16 +528,16 @@ namespace Freda2
             for (int i = firstRow; i <= lastRow; i++)
             {
                 bookRow = rowsToDisplay[i];
+                string id = "";
                 string uri = "";
-                string path = "";
-                string station = "";
+                string thumbnail = "";
                 string title = "";
                 string creator = "";
-                string date = "";
+                string series = "";
                 string source = "";
-                string format = "";
-                string publisher = "";
-                FredaLibrary.Get(bookRow, ref uri, ref path, ref station, ref title, ref creator, ref date, ref source, ref format, ref publisher);
+                string language = "";
+                string metadata = "";
+                FredaLibrary.Get(bookRow, ref id, ref uri, ref thumbnail, ref title, ref creator, ref series, ref source, ref language, ref metadata);
 
                 // Rows are laid out in content coordinates and shifted by both scroll values, so
                 // row i sits at i * ItemHeight - vs.Value.
@@ -555,7 +555,7 @@ namespace Freda2
 
                 // The details column starts halfway along the full line length, not the visible
                 // width, so it scrolls with the row.
-                og.DrawString("URI: " + path, detailsFont, new SolidBrush(Color.Gray), (float)((lineLength / 2) + r.Left), (float)r.Top);
+                og.DrawString("URI: " + uri, detailsFont, new SolidBrush(Color.Gray), (float)((lineLength / 2) + r.Left), (float)r.Top);
                 og.DrawString("Source: " + source, detailsFont, new SolidBrush(Color.Gray), (float)((lineLength / 2) + r.Left), (float)(r.Top + 2 + detailsHeight));
 
                 Program.Book.DrawWord(og, title, titleFont, new SolidBrush(Color.Black), (float)(5 + r.Left), (float)(r.Top), forceDirection, 0);

@@ -171,18 +171,18 @@ namespace Freda2
                                 Thread.Sleep(100);
                             }
                         }
-                        string author = "";
-                        string movts = "";
+                        string uri = "";
+                        string thumbnail = "";
                         string title = "(library not loaded)";
-                        string path = "";
-                        string bookUri = "";
-                        string lastRead = "";
-                        string indexUri = "";
-                        string modified = "";
+                        string author = "";
+                        string series = "";
+                        string source = "";
+                        string language = "";
+                        string metadata = "";
                         // Get only checks that the id exists before opening. The fields it fills
                         // are not used here, and an unknown id is only logged, with no message to
                         // the user.
-                        if (!FredaLibrary.Get(bookId, ref author, ref movts, ref title, ref path, ref bookUri, ref lastRead, ref indexUri, ref modified))
+                        if (!FredaLibrary.Get(bookId, ref uri, ref thumbnail, ref title, ref author, ref series, ref source, ref language, ref metadata))
                         {
                             LogMessage("Main cannot find a book with id '" + bookId + "'");
                         }
