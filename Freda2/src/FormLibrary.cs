@@ -215,10 +215,10 @@ namespace Freda2
             String language = "";
             String metadataX = "";
 
-            int visibleRange = libraryListBox1.SelectedIndex;
+            int visibleRow = libraryListBox1.SelectedIndex;
             // SelectedIndex is a position in the filtered list. It must be mapped back to a
             // catalogue row before calling Get.
-            int nominalRow = _mFilteredRows[visibleRange];
+            int nominalRow = _mFilteredRows[visibleRow];
             FredaLibrary.Get(nominalRow, ref id, ref uri, ref thumbnail, ref title, ref author, ref series,
                              ref source, ref language, ref metadataX);
 
@@ -349,11 +349,9 @@ namespace Freda2
             }
             else
             {
-                var visibleRowId = libraryListBox1.SelectedIndex;
-                int nominalRow = _mFilteredRows[visibleRowId];
-                var nextBookId = FredaLibrary.Get(nominalRow);
-
-                bookId = nextBookId;
+                var visibleRow = libraryListBox1.SelectedIndex;
+                int nominalRow = _mFilteredRows[visibleRow];
+                bookId = FredaLibrary.Get(nominalRow);
             }
 
             Close();
@@ -450,8 +448,8 @@ namespace Freda2
 
         private void menuItemRemoveBook_Click(object sender, EventArgs e)
         {
-            var id = libraryListBox1.SelectedIndex;
-            if (id >= 0 && id < _mFilteredRows.Count)
+            var visibleRow = libraryListBox1.SelectedIndex;
+            if (visibleRow >= 0 && visibleRow < _mFilteredRows.Count)
             {
                 String bookID = "";
                 String uri = "";
@@ -463,7 +461,6 @@ namespace Freda2
                 String language = "";
                 String metadataX = "";
 
-                int visibleRow = id;
                 int nominalRow = _mFilteredRows[visibleRow];
                 FredaLibrary.Get(nominalRow, ref bookID, ref uri, ref thumbnail, ref title, ref author, ref series,
                                  ref source, ref language, ref metadataX);
