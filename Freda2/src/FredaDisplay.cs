@@ -185,9 +185,9 @@ public class FredaDisplay : Form
 
             Graphics g = this.CreateGraphics();
             int dim = Math.Min(this.ClientRectangle.Width, this.ClientRectangle.Height) / 32;
-            int opponentX = this.ClientRectangle.Width - (dim + 1);
-            int opponentY = this.ClientRectangle.Height - (dim + 1);
-            Rectangle rect = new Rectangle(opponentX, opponentY, dim, dim);
+            int cornerX = this.ClientRectangle.Width - (dim + 1);
+            int cornerY = this.ClientRectangle.Height - (dim + 1);
+            Rectangle rect = new Rectangle(cornerX, cornerY, dim, dim);
             g.FillRectangle(fgbrush, rect);
             g.Dispose();
             fgbrush.Dispose();
@@ -390,9 +390,9 @@ public class FredaDisplay : Form
 
         Graphics g = this.CreateGraphics();
         int dim = Math.Min(this.ClientRectangle.Width, this.ClientRectangle.Height) / 32;
-        int opponentX = this.ClientRectangle.Width - (dim + 1);
-        int opponentY = this.ClientRectangle.Height - (dim + 1);
-        Rectangle rect = new Rectangle(opponentX, opponentY, dim, dim);
+        int cornerX = this.ClientRectangle.Width - (dim + 1);
+        int cornerY = this.ClientRectangle.Height - (dim + 1);
+        Rectangle rect = new Rectangle(cornerX, cornerY, dim, dim);
         g.FillRectangle(fgbrush, rect);
 
         rect.Inflate(-dim / 8, -dim / 8);
@@ -1061,13 +1061,13 @@ public class FredaDisplay : Form
     {
         WordDetailsMenuItem item = (WordDetailsMenuItem)sender;
 
-        FindParameters @params;
-        @params = new FindParameters();
-        @params.searchFor = item.wd.text;
-        @params.startAt = item.wd.wr;
-        @params.searchForwards = true;
+        FindParameters findParameters;
+        findParameters = new FindParameters();
+        findParameters.searchFor = item.wd.text;
+        findParameters.startAt = item.wd.wr;
+        findParameters.searchForwards = true;
 
-        Program.Control.UIAction(FredaControl.Command.Find, @params);
+        Program.Control.UIAction(FredaControl.Command.Find, findParameters);
 
         this.currentBitmap = null;
         this.Invalidate();
@@ -1195,8 +1195,8 @@ public class FredaDisplay : Form
             }
             else if (frmShortcuts.command == FredaControl.Command.Custom)
             {
-                string custommand = (string)frmShortcuts.commandArgument;
-                if (custommand == "LookUp")
+                string customCommand = (string)frmShortcuts.commandArgument;
+                if (customCommand == "LookUp")
                 {
                     string lookupText;
                     if (frmShortcuts.selectedWord != null)
@@ -1209,7 +1209,7 @@ public class FredaDisplay : Form
                     }
                     this.LaunchDictionary(lookupText);
                 }
-                else if (custommand == "ViewImage")
+                else if (customCommand == "ViewImage")
                 {
                     string fileName;
                     if (frmShortcuts.selectedWord != null)
@@ -1222,12 +1222,12 @@ public class FredaDisplay : Form
                     }
                     this.LaunchImageViewer(fileName);
                 }
-                else if (custommand == "Backlight")
+                else if (customCommand == "Backlight")
                 {
                     if (Program.Display.BacklightIsLocked()) Program.Display.UnlockBacklight();
                     else Program.Display.LockBacklightOn();
                 }
-                else if (custommand == "Rotate")
+                else if (customCommand == "Rotate")
                 {
                     RotateScreen();
                 }
@@ -1266,8 +1266,8 @@ public class FredaDisplay : Form
     {
         int screenWidth = (int)Program.Control.GetSettingValue("screenwidth");
         int screenHeight = (int)Program.Control.GetSettingValue("screenheight");
-        bool landscape = false;
-        if ((screenWidth >= 400) && (screenHeight >= 400)) landscape = true;
+        bool largeScreen = false;
+        if ((screenWidth >= 400) && (screenHeight >= 400)) largeScreen = true;
 
         Color bgcolor = (Color)Program.Control.GetSettingValue("bgcolor");
         Color fgcolor = (Color)Program.Control.GetSettingValue("fgcolor");
@@ -1283,7 +1283,7 @@ public class FredaDisplay : Form
         Microsoft.WindowsMobile.Status.BatteryLevel batteryLevel = Microsoft.WindowsMobile.Status.SystemState.PowerBatteryStrength;
         Microsoft.WindowsMobile.Status.BatteryState batteryState = Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState;
 
-        if (landscape)
+        if (largeScreen)
         {
             Point[] points = { new Point(3, screenHeight - 2),
                                new Point(3, screenHeight - 22),
@@ -1326,7 +1326,7 @@ public class FredaDisplay : Form
 
             g.DrawString(timeString, font, new SolidBrush(currentColor), 22, screenHeight - g.MeasureString(timeString, font).Height);
         }
-        else // Portrait
+        else // small screen
         {
             Point[] points2 = { new Point(2, screenHeight - 1),
                                 new Point(2, screenHeight - 11),
