@@ -572,7 +572,7 @@ namespace Freda2
 				int firstIndex = Math.Max(vs.Value/ItemHeight -1, 0);
 				int lastIndex = Math.Min(rowsToDisplay.Count - 1, DrawCount + vs.Value/ItemHeight );
 				for (int i = firstIndex; i <= lastIndex; i++) {
-					string row = (string) rowsToDisplay[i];
+					string row = rowsToDisplay[i];
 					string uri = "";
 					string thumbnail = "";
 					string title = "";

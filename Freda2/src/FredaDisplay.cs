@@ -1422,7 +1422,7 @@ public class FredaDisplay : Form
         // ... and a plus on the right
         g.FillRectangle(new SolidBrush(fgcolor), 3 * screenWidth / 4, (int)(screenHeight - (4 + tinySize.Height)), (int)tinySize.Height, (int)tinySize.Height);
         g.DrawRectangle(new Pen(bgcolor), (int)(screenWidth / 4 - tinySize.Height), (int)(screenHeight - (4 + tinySize.Height)), (int)tinySize.Height, (int)tinySize.Height);
-        g.DrawRectangle(new Pen(bgcolor), (int)(3 * screenWidth / 4), (int)(screenHeight - (4 + tinySize.Height)), (int)tinySize.Height, (int)tinySize.Height);
+        g.DrawRectangle(new Pen(bgcolor), 3 * screenWidth / 4, (int)(screenHeight - (4 + tinySize.Height)), (int)tinySize.Height, (int)tinySize.Height);
 
         int x = (int)(tinySize.Height - g.MeasureString("-", font).Width) / 2;
         g.DrawString("-", font, new SolidBrush(bgcolor), screenWidth / 4 + x - tinySize.Height, screenHeight - (4 + tinySize.Height));
@@ -1475,7 +1475,7 @@ public class FredaDisplay : Form
             {
                 Color fgcolor = (Color)Program.Control.GetSettingValue("fgcolor");
                 g.FillRectangle(new SolidBrush(fgcolor),
-                                (int)(3 * screenWidth / 4),
+                                3 * screenWidth / 4,
                                 (int)(screenHeight - (4 + tinySize.Height)),
                                 (int)tinySize.Height,
                                 (int)tinySize.Height);

@@ -473,7 +473,7 @@ namespace Freda2
                                 {
                                     for (int i = 0; i < 1000; ++i)
                                     {
-                                        tmpWriter.Write((uint)0xDEADBEEF);
+                                        tmpWriter.Write(0xDEADBEEF);
                                     }
                                 }
                             }
@@ -492,7 +492,7 @@ namespace Freda2
                                 {
                                     for (int i = 0; i < 1000; ++i)
                                     {
-                                        tmpWriter.Write((uint)0xDEADBEEF);
+                                        tmpWriter.Write(0xDEADBEEF);
                                     }
                                 }
                             }
