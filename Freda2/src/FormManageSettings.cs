@@ -14,7 +14,7 @@ namespace Freda2
         /// Set true only by Cancel; the Closed handler maps it to DialogResult.Cancel, every other
         /// way of closing gives OK.
         /// </summary>
-        bool __mCancelButtonClicked = false;
+        bool _mCancelButtonClicked = false;
 
         /// <summary>
         /// Snapshot taken when the form opens, compared on later redraws so the preview frame turns
@@ -227,19 +227,19 @@ namespace Freda2
             string filePath = Path.Combine(Program.PresetsFolder, preset + ".fst");
             // Loading a preset applies it and closes at once with OK, with no return to the list.
             this.settings.LoadFromFile(filePath);
-            this.__mCancelButtonClicked = false;
+            this._mCancelButtonClicked = false;
             this.Close();
         }
 
         private void menuItemUseSettings_Click(object sender, EventArgs e)
         {
-            this.__mCancelButtonClicked = false;
+            this._mCancelButtonClicked = false;
             this.Close();
         }
 
         private void menuItemCancel_Click(object sender, EventArgs e)
         {
-            this.__mCancelButtonClicked = true;
+            this._mCancelButtonClicked = true;
             this.Close();
         }
 
@@ -248,7 +248,7 @@ namespace Freda2
             // The caller is shown before DialogResult is set, so it must not rely on the result
             // until ShowDialog returns.
             this.returnTo.Show();
-            if (this.__mCancelButtonClicked)
+            if (this._mCancelButtonClicked)
             {
                 this.DialogResult = DialogResult.Cancel;
             }
@@ -260,7 +260,7 @@ namespace Freda2
 
         private void FormManageSettings_Load(object sender, EventArgs e)
         {
-            this.__mCancelButtonClicked = false;
+            this._mCancelButtonClicked = false;
         }
 
         private void pictureBoxTextAppearance_Click(object sender, EventArgs e)
