@@ -114,14 +114,14 @@ namespace Freda2
                 {
                     String id = "";
                     String uri = "";
-                    String dir = "";
+                    String thumbnail = "";
                     String title = "";
                     String author = "";
                     String seriesdetail = "";
                     String source = "";
                     String language = "";
                     String metadataX = "";
-                    FredaLibrary.Get(r, ref id, ref uri, ref dir, ref title, ref author, ref seriesdetail,
+                    FredaLibrary.Get(r, ref id, ref uri, ref thumbnail, ref title, ref author, ref seriesdetail,
                         ref source, ref language, ref metadataX);
 
                     String compareAgainst = "";
@@ -174,7 +174,7 @@ namespace Freda2
         {
             String id = "";
             String uri = "";
-            String dir = "";
+            String thumbnail = "";
             String title1 = "";
             String title2 = "";
             String author = "";
@@ -182,9 +182,9 @@ namespace Freda2
             String source = "";
             String language = "";
             String metadataX = "";
-            FredaLibrary.Get(r1, ref id, ref uri, ref dir, ref title1,
+            FredaLibrary.Get(r1, ref id, ref uri, ref thumbnail, ref title1,
                                  ref author, ref series, ref source, ref language, ref metadataX);
-            FredaLibrary.Get(r2, ref id, ref uri, ref dir, ref title2,
+            FredaLibrary.Get(r2, ref id, ref uri, ref thumbnail, ref title2,
                                  ref author, ref series, ref source, ref language, ref metadataX);
             return title1.CompareTo(title2);
         }
@@ -207,7 +207,7 @@ namespace Freda2
 
             String id = "";
             String uri = "";
-            String dir = "";
+            String thumbnail = "";
             String title = "";
             String author = "";
             String series = "";
@@ -215,11 +215,11 @@ namespace Freda2
             String language = "";
             String metadataX = "";
 
-            int visibleRange = libraryListBox1.SelectedIndex;
+            int visibleRow = libraryListBox1.SelectedIndex;
             // SelectedIndex is a position in the filtered list. It must be mapped back to a
             // catalogue row before calling Get.
-            int nominalRow = _mFilteredRows[visibleRange];
-            FredaLibrary.Get(nominalRow, ref id, ref uri, ref dir, ref title, ref author, ref series,
+            int nominalRow = _mFilteredRows[visibleRow];
+            FredaLibrary.Get(nominalRow, ref id, ref uri, ref thumbnail, ref title, ref author, ref series,
                              ref source, ref language, ref metadataX);
 
             // Details
@@ -349,11 +349,9 @@ namespace Freda2
             }
             else
             {
-                var visibleRowId = libraryListBox1.SelectedIndex;
-                int nominalRow = _mFilteredRows[visibleRowId];
-                var nextBookId = FredaLibrary.Get(nominalRow);
-
-                bookId = nextBookId;
+                var visibleRow = libraryListBox1.SelectedIndex;
+                int nominalRow = _mFilteredRows[visibleRow];
+                bookId = FredaLibrary.Get(nominalRow);
             }
 
             Close();
@@ -450,12 +448,12 @@ namespace Freda2
 
         private void menuItemRemoveBook_Click(object sender, EventArgs e)
         {
-            var id = libraryListBox1.SelectedIndex;
-            if (id >= 0 && id < _mFilteredRows.Count)
+            var visibleRow = libraryListBox1.SelectedIndex;
+            if (visibleRow >= 0 && visibleRow < _mFilteredRows.Count)
             {
                 String bookID = "";
                 String uri = "";
-                String dir = "";
+                String thumbnail = "";
                 String title = "";
                 String author = "";
                 String series = "";
@@ -463,9 +461,8 @@ namespace Freda2
                 String language = "";
                 String metadataX = "";
 
-                int visibleRow = id;
                 int nominalRow = _mFilteredRows[visibleRow];
-                FredaLibrary.Get(nominalRow, ref bookID, ref uri, ref dir, ref title, ref author, ref series,
+                FredaLibrary.Get(nominalRow, ref bookID, ref uri, ref thumbnail, ref title, ref author, ref series,
                                  ref source, ref language, ref metadataX);
 
                 // Deletes by book id, read before the refresh, because the catalogue row numbers
